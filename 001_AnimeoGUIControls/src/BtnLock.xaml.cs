@@ -1,0 +1,20 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media.Animation;
+
+namespace AnimeoGUIControls
+{
+    /// <summary>
+    /// Interaction logic for BtnLock.xaml
+    /// </summary>
+    public partial class BtnLock : UserControl
+    {
+        /// <summary>
+        /// Icon button whose look is defined in its XAML. The class adds no behaviour.
+        /// </summary>
+        public BtnLock()
+        {
+            InitializeComponent();
+        }
+    }
+}

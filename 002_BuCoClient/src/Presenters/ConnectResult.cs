@@ -1,0 +1,30 @@
+using System.ServiceModel;
+using BuCoClient.AnimeoServiceReference;
+using BuCoClient.EventHandlers;
+using BuCoClient.Views;
+using BuCoClient.Views.Interfaces;
+using ZalnoTo;
+using ZalnoTo.DomainModel;
+using ZalnoTo.SystemModel;
+using ZalnoTo.Utilities;
+using Microsoft.WindowsAPICodePack.Dialogs;
+using Sydera.Milania.FloorPlans;
+using I18n = BuCoClient.Properties.Language;
+using Utilities;
+using Ionic.Zip;
+using Microsoft.Practices.Unity;
+using ZalnoTo.SystemModel.SecondaryConfiguration;
+using System.Windows;
+using System.Data.SqlClient;
+using System.Media;
+using System.Windows.Media.Animation;
+using Sydera.Milania.FloorPlans.Parts;
+using Sydera.Milania.FloorPlans.Parts.Behaviors;
+
+namespace BuCoClient.Presenters {
+    /// <summary>
+    /// Outcome of a connection attempt; each failure value pairs with one Show method on
+    /// IConnectView, so adding a value needs a matching view message.
+    /// </summary>
+    public enum ConnectResult { Success, ConnectFailed, LoginFailed, ProtocolNotSupported, ProtocolRequiresBuCoUpdate, ModelNotSupported };
+}

@@ -1,0 +1,12 @@
+using BuCoClient.Views.Wizard;
+using ZalnoTo;
+using ZalnoTo.DomainModel;
+using ZalnoTo.SystemModel;
+
+
+namespace BuCoClient.Presenters.Wizard {
+    /// <summary>
+    /// Which actuators a selection step lists: every actuator, or only those not yet assigned.
+    /// </summary>
+    public enum ActuatorSelectType {All,Unassigned }
+}

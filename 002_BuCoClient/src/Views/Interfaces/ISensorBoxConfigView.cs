@@ -1,0 +1,13 @@
+using ZalnoTo;
+using ZalnoTo.DomainModel;
+using ZalnoTo.SystemModel;
+
+namespace BuCoClient.Views.Interfaces {
+    /// <summary>
+    /// Obsolete; its use produces a compiler warning.
+    /// </summary>
+    [System.Obsolete]
+    public interface ISensorBoxConfigView:IView {
+        string Header { get; }
+    }
+}

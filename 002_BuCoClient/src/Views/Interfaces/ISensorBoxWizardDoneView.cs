@@ -1,0 +1,14 @@
+using System;
+using ZalnoTo;
+using ZalnoTo.DomainModel;
+using ZalnoTo.SystemModel;
+
+namespace BuCoClient.Views.Interfaces {
+    /// <summary>
+    /// Obsolete; its use produces a compiler warning.
+    /// </summary>
+    [Obsolete]
+    public interface ISensorBoxWizardDoneView:IView {
+        string Header { get; }
+    }
+}

@@ -1,0 +1,138 @@
+using System.Linq;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using BuCoClient.Views.Interfaces;
+using ZalnoTo.DomainModel;
+using System.Diagnostics;
+using Utilities.Weather;
+using Utilities;
+using System.Windows.Input;
+
+
+namespace BuCoClient.Views
+{
+    /// <summary>
+    /// Interaction logic for StatusSideView.xaml
+    /// </summary>
+
+    public partial class StatusSideView : ViewBase, IStatusSideView
+    {
+        private Conditions weatherConditions;
+        private IEnumerable<SystemAnomaly> systemAnomalies;
+        private IEnumerable<ForecastData> weatherForecasts;
+        
+        public StatusSideView()
+        {
+            InitializeComponent();
+
+            // Starts with the icon legend collapsed.
+            this.IconLegendExpander.IsExpanded = false;
+        }
+        
+        /// <summary>
+        /// Reports the most severe kind present, ranked Danger, then MissingData, then Warning,
+        /// then Normal. Null anomalies and an empty list both give Normal.
+        /// </summary>
+        public AnomalySeverity CurrentHighestSererity
+        {
+            get
+            {
+                if (this.SystemAnomalies == null)
+                    return AnomalySeverity.Normal;
+                
+                // Distinct keeps each severity once, so the Any checks below scan at most one
+                // entry per kind.
+                IEnumerable<AnomalySeverity> severities = this.SystemAnomalies.Select(a => a.Severity).Distinct();
+                
+                if (severities.Any(a => a == AnomalySeverity.Danger)) 
+                    return AnomalySeverity.Danger;
+
+                if (severities.Any(a => a == AnomalySeverity.MissingData)) 
+                    return AnomalySeverity.MissingData;
+
+                if (severities.Any(a => a == AnomalySeverity.Warning)) 
+                    return AnomalySeverity.Warning;
+
+                return AnomalySeverity.Normal;
+            }
+        }
+
+
+        #region Events:
+        public event StatusSideViewInfoAction WeatherInfoClicked;
+        #endregion
+
+
+        #region Implementation of IStatusSideView:
+
+        public Conditions WeatherConditions
+        {
+            get
+            {
+                return weatherConditions;
+            }
+            set
+            {
+                weatherConditions = value;
+                Changed("WeatherConditions");
+            }
+        }
+
+        public IEnumerable<SystemAnomaly> SystemAnomalies
+        {
+            get
+            {
+                return systemAnomalies;
+                
+            }
+            // CurrentHighestSererity and ShowNoAnomaliesText depend on this list, so they are
+            // notified alongside it.
+            set
+            {
+                systemAnomalies = value;
+                Changed("SystemAnomalies");
+                Changed("CurrentHighestSererity");
+                Changed("ShowNoAnomaliesText");
+            }
+        }
+
+        /// <summary>
+        /// The first forecast is shown on its own; it is null when there are no forecasts or the
+        /// list is null.
+        /// </summary>
+        public ForecastData WeatherForecast
+        {
+            get
+            {
+                return weatherForecasts != null ? weatherForecasts.FirstOrDefault() : null;
+            }
+        }
+
+        public IEnumerable<ForecastData> WeatherForecasts
+        {
+            get
+            {
+                return weatherForecasts;
+            }
+            // WeatherForecast is derived from this list, so both names are notified.
+            set
+            {
+                weatherForecasts = value;
+                Changed("WeatherForecasts");
+                Changed("WeatherForecast");
+            }
+        }
+
+        #endregion
+
+        #region UI Actions Handlers:
+        private void Weather_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            // Clicking the weather area hands the address to the shell to open.
+            Process.Start("www.yr.no");
+        }
+
+        #endregion Actions
+    }
+}
