@@ -287,9 +287,9 @@ namespace I18n {
 
                     // Only confirmed translations are written. Updated or untranslated entries
                     // keep no "translated" attribute.
-                    if (p.Status == TranslationStatus.Translated) {
+                    if (this.Status(p.Path) == TranslationStatus.Translated) {
                         var attTranslated = doc.CreateAttribute("translated");
-                        attTranslated.Value = p.Text;
+                        attTranslated.Value = this[p.Path];
                         t.SetAttributeNode(attTranslated);
                     }
 

@@ -11,11 +11,16 @@ namespace I18n
     public partial class TranslationControl : UserControl,
                                               System.ComponentModel.INotifyPropertyChanged
     {
-        public List<TextCatalog> Catalogs { get; set; }
-        public TextCatalog       Catalog  { get; set; }
+        private List<TextCatalog> catalogs;
+        private TextCatalog       catalog;
+        private List<string>      languages;
+        private string            currentLanguage;
 
-        public List<string> Languages      { get; set; }
-        public string       CurrentLanguage { get; set; }
+        public List<TextCatalog> Catalogs { get { return catalogs; } set { catalogs = value; DoPropertyChanged( "Catalogs" ); } }
+        public TextCatalog       Catalog  { get { return catalog; }  set { catalog = value;  DoPropertyChanged( "Catalog" ); } }
+
+        public List<string> Languages      { get { return languages; }       set { languages = value;       DoPropertyChanged( "Languages" ); } }
+        public string       CurrentLanguage { get { return currentLanguage; } set { currentLanguage = value; DoPropertyChanged( "CurrentLanguage" ); } }
 
         public event Action                                   Closed;
         public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
@@ -89,11 +94,10 @@ namespace I18n
             if( ofd.ShowDialog() != true )
                 return;
 
-            var dialog = new InputDialog( "Imported Language Name", "What is the name of the imported language?", "" );
-            if( dialog.ShowDialog() != System.Windows.Forms.DialogResult.OK )
+            string name = "";
+            if( !AnimeoGUIControls.InputDialog.QueryInput( Window.GetWindow( this ), "Imported Language Name", "What is the name of the imported language?", ref name ) )
                 return;
 
-            string name = dialog.Input;
             if( string.IsNullOrEmpty( name ) )
                 return;
             // Normalises the casing so "fRENCH" becomes "French" before the case-sensitive
