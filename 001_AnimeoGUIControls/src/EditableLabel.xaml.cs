@@ -13,6 +13,11 @@ namespace AnimeoGUIControls
         TextBox textBox;
         ContentPresenter readOnlyContent;
 
+        static EditableLabel()
+        {
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(EditableLabel), new FrameworkPropertyMetadata(typeof(EditableLabel)));
+        }
+
         public EditableLabel()
         {
             this.CommandBindings.Add(new CommandBinding(Commands.CmdRename, Rename, CanRename));
@@ -26,6 +31,8 @@ namespace AnimeoGUIControls
             // Either lookup may give null, and StartEdit and StopEdit then do nothing.
             textBox = this.Template.FindName("EditBox", this) as TextBox;
             readOnlyContent = this.Template.FindName("ReadOnlyContent", this) as ContentPresenter;
+            if (textBox != null)
+                textBox.LostFocus += TextBox_LostFocus;
         }
 
         public static readonly DependencyProperty IsEditingProperty = DependencyProperty.Register("IsEditing", typeof(Boolean), typeof(EditableLabel), new UIPropertyMetadata(false, OnIsEditingChanged));

@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
-using ZalnoTo.Communication;
 using ZalnoTo.DomainModel;
 using System.Collections.ObjectModel;
 using System.ComponentModel;

@@ -117,13 +117,13 @@ namespace AnimeoGUIControls
 
                     case "Up":
                         // Up and Down differ only in the position argument, 0 versus 100.
-                        Controller.Block(ClientBlockType.EXTERNAL_AUTOMATIC, 0, -2, items);
+                        Controller.Block(ClientBlockType.ManualCommand, 0, -2, items);
                         break;
                     case "Down":
-                        Controller.Block(ClientBlockType.EXTERNAL_AUTOMATIC, 100, -2, items);
+                        Controller.Block(ClientBlockType.ManualCommand, 100, -2, items);
                         break;
                     case "My":
-                        Controller.Block(ClientBlockType.EXTERNAL_AUTOMATIC, -1, -1, items);
+                        Controller.Block(ClientBlockType.ManualCommand, -1, -1, items);
                         break;
                     case "Wink":
                         // Wink acts on the first selected item only. An empty selection does
@@ -139,22 +139,22 @@ namespace AnimeoGUIControls
                     case "GoToPos":
                         // The parameter must be a boxed double, and the cast truncates it, so 42.7
                         // becomes 42. Any other boxed type throws InvalidCastException.
-                        Controller.Block(ClientBlockType.EXTERNAL_AUTOMATIC, (int)(double)e.Parameter, -1, items);
+                        Controller.Block(ClientBlockType.ManualCommand, (int)(double)e.Parameter, -1, items);
                         break;
                     case "GoToAngle":
-                        Controller.Block(ClientBlockType.EXTERNAL_AUTOMATIC, -1, (int)(double)e.Parameter, items);
+                        Controller.Block(ClientBlockType.ManualCommand, -1, (int)(double)e.Parameter, items);
                         break;
                     case "Auto":
                         // An unchecked Auto toggle releases the automatic block, and a checked one
                         // places it.
                         if (!toggleCtrl)
                         {
-                            Controller.UnBlock(ClientBlockType.EXTERNAL_AUTOMATIC,
+                            Controller.UnBlock(ClientBlockType.ManualCommand,
                                 items, act);
                         }
                         else
                         {
-                            Controller.Block(ClientBlockType.EXTERNAL_AUTOMATIC, -1, -1,
+                            Controller.Block(ClientBlockType.ManualCommand, -1, -1,
                                 items, act);
                         }
                         break;
@@ -162,12 +162,12 @@ namespace AnimeoGUIControls
                         // Lock runs the other way round: a checked toggle releases the lock.
                         if (toggleCtrl)
                         {
-                            Controller.UnBlock(ClientBlockType.LOCK, items,
+                            Controller.UnBlock(ClientBlockType.SecurityBlock, items,
                                  act);
                         }
                         else
                         {
-                            Controller.Block(ClientBlockType.LOCK, -2, -2,
+                            Controller.Block(ClientBlockType.SecurityBlock, -2, -2,
                                 items, act);
                         }
                         break;

@@ -2,9 +2,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
-using ZalnoTo.Communication;
 using ZalnoTo.DomainModel;
 using System.Windows.Controls.Primitives;
+using System.Windows.Input;
 using Microsoft.Win32;
 using System.Windows.Resources;
 
@@ -50,5 +50,38 @@ namespace AnimeoGUIControls
         /// Carries which button was pressed, alongside the per-button events.
         /// </summary>
         public event ClickButtonDelegate Pressed;
+
+        private void UpButton_Click(object sender, RoutedEventArgs e)
+        {
+            if (UpClick != null)
+                UpClick(this);
+            OnPressed(Button.Up, ManualControlCommand.Up);
+        }
+
+        private void MyButton_Click(object sender, RoutedEventArgs e)
+        {
+            if (MyClick != null)
+                MyClick(this);
+            OnPressed(Button.My, ManualControlCommand.My);
+        }
+
+        private void DownButton_Click(object sender, RoutedEventArgs e)
+        {
+            if (DownClick != null)
+                DownClick(this);
+            OnPressed(Button.Down, ManualControlCommand.Down);
+        }
+
+        /// <summary>
+        /// Raises Pressed, then sends the manual command through the command bindings of the
+        /// hosting view, if it has one for it.
+        /// </summary>
+        private void OnPressed(Button button, RoutedCommand command)
+        {
+            if (Pressed != null)
+                Pressed(this, button);
+            if (command.CanExecute(null, this))
+                command.Execute(null, this);
+        }
     }
 }

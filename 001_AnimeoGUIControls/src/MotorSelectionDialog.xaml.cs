@@ -56,7 +56,7 @@ namespace AnimeoGUIControls
                 configuration = value;
                 Changed("Configuration");
                 ActuatorTree.BuCo = configuration.BuCo;
-                ActuatorTree.View = Configuration.Type == ConfigurationType.Zone ? AnimeoGUIControls.ActuatorTreeControl.ViewLevel.Zone : AnimeoGUIControls.ActuatorTreeControl.ViewLevel.MotorType; 
+                ActuatorTree.View = Configuration.Type == ConfigurationType.GroupBased ? AnimeoGUIControls.ActuatorTreeControl.ViewLevel.Group : AnimeoGUIControls.ActuatorTreeControl.ViewLevel.Facade; 
             }
         }
         public MotorSelectionDialog()
@@ -210,7 +210,7 @@ namespace AnimeoGUIControls
             }
             else
             {
-                ActuatorTree.View = Configuration.Type == ConfigurationType.Zone ? AnimeoGUIControls.ActuatorTreeControl.ViewLevel.Zone : AnimeoGUIControls.ActuatorTreeControl.ViewLevel.MotorType;
+                ActuatorTree.View = Configuration.Type == ConfigurationType.GroupBased ? AnimeoGUIControls.ActuatorTreeControl.ViewLevel.Group : AnimeoGUIControls.ActuatorTreeControl.ViewLevel.Facade;
             }
         }
 

@@ -2,12 +2,10 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
-using ZalnoTo.Communication;
 using ZalnoTo.DomainModel;
 using System.Windows.Controls.Primitives;
 using Microsoft.Win32;
 using System.Windows.Resources;
-using ZalnoTo.Algorithms;
 
 namespace AnimeoGUIControls
 {

@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 using System.Windows.Media.Animation;
 using System.Windows.Data;
 
@@ -26,6 +27,15 @@ namespace AnimeoGUIControls
         public SecZoneContainer() 
         {
 
+        }
+
+        public override void OnApplyTemplate()
+        {
+            base.OnApplyTemplate();
+            // The template's add button (Themes/Generic.xaml) asks for a new comfort zone here.
+            ButtonBase addButton = GetTemplateChild("PART_AddComfortZone") as ButtonBase;
+            if (addButton != null)
+                addButton.Click += AddComfortZone_Click;
         }
 
         /// <summary>

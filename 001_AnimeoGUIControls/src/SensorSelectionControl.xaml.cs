@@ -28,7 +28,7 @@ namespace AnimeoGUIControls
         /// </summary>
         public static readonly DependencyProperty SensorTypeProperty = DependencyProperty.Register("SensorType",
             typeof(SensorType), typeof(SensorSelectionControl),
-            new UIPropertyMetadata(null));
+            new UIPropertyMetadata(SensorType.Any));
 
         /// <summary>
         /// Identifies the Selected dependency property.
@@ -111,15 +111,13 @@ namespace AnimeoGUIControls
             List<Sensor> outsideList = new List<Sensor>();
             List<Sensor> insideList = new List<Sensor>();
             List<Sensor> localList = new List<Sensor>();
-            IEnumerable<Hardware> outsideSb = BuCo.Sensorboxes.Where(sb => sb.Type == HardwareType.SENSORBOX_WIRELESS ||
-                                                                            sb.Type == HardwareType.SENSORBOX_WIRED);
-            IEnumerable<Hardware> insideSb = BuCo.Sensorboxes.Where(sb => sb.Type == HardwareType.SBI_WIRELESS ||
-                                                                          sb.Type == HardwareType.SBI_WIRED);
+            IEnumerable<Hardware> outsideSb = BuCo.Sensorboxes.Where(sb => sb.IsOutsideSensorBox);
+            IEnumerable<Hardware> insideSb = BuCo.Sensorboxes.Where(sb => sb.IsInsideSensorBox);
             foreach ( Sensor s in BuCo.Sensors)
             {
-                // ALL_SENSORS matches every type; any other value keeps only sensors of exactly
+                // Any matches every type; any other value keeps only sensors of exactly
                 // that type.
-                if (SensorType == SensorType.ALL_SENSORS || s.Type == SensorType)
+                if (SensorType == SensorType.Any || s.Type == SensorType)
                 {
                     Hardware outside = outsideSb.FirstOrDefault(sb => sb.ID == s.HardwareID);
                     Hardware inside = insideSb.FirstOrDefault(sb => sb.ID == s.HardwareID);

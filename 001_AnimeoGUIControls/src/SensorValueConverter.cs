@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Data;
 using ZalnoTo.DomainModel;
 using Utilities;
-using Utilities.UnitsConverter;
+using static Utilities.UnitsConverter;
 
 namespace AnimeoGUIControls
 {
@@ -30,11 +30,11 @@ namespace AnimeoGUIControls
             {
                 switch (sensor.Type)
                 {
-                    case SensorType.Light:
+                    case SensorType.Sun:
                         return LightConverter.Convert(sensor.Status.Value, targetType, parameter, culture);
-                    case SensorType.Temperature:
+                    case SensorType.Temp:
                         return TempConverter.Convert(sensor.Status.Value, targetType, parameter, culture);
-                    case SensorType.Wind:
+                    case SensorType.WindSpeed:
                         return SpeedConverter.Convert(sensor.Status.Value, targetType, parameter, culture);
                     case SensorType.WindDir:
                         return DirectionConverter.Convert(sensor.Status.Value, targetType, parameter, culture);

@@ -52,19 +52,19 @@ namespace AnimeoGUIControls
 
             // sunsensitive template
             templates.Add(new KeyValuePair<DataTemplate, Predicate<object>>((DataTemplate)this.Resources["SunSensorTemplate"],
-                s => ((UISensor)s).Sensor.Type == ZalnoTo.DomainModel.SensorType.Light));
+                s => ((UISensor)s).Sensor.Type == ZalnoTo.DomainModel.SensorType.Sun));
 
             // temperature template
             templates.Add(new KeyValuePair<DataTemplate, Predicate<object>>((DataTemplate)this.Resources["TempSensorTemplate"],
-                s => ((UISensor)s).Sensor.Type == ZalnoTo.DomainModel.SensorType.Temperature));
+                s => ((UISensor)s).Sensor.Type == ZalnoTo.DomainModel.SensorType.Temp));
 
             // windsensor template
             templates.Add(new KeyValuePair<DataTemplate, Predicate<object>>((DataTemplate)this.Resources["WindSensorTemplate"],
-                s => ((UISensor)s).Sensor.Type == ZalnoTo.DomainModel.SensorType.Wind));
+                s => ((UISensor)s).Sensor.Type == ZalnoTo.DomainModel.SensorType.WindSpeed));
 
             // buttonsensor template
             templates.Add(new KeyValuePair<DataTemplate, Predicate<object>>((DataTemplate)this.Resources["ButtonSensorTemplate"],
-                s => ((UISensor)s).Sensor.Type == ZalnoTo.DomainModel.SensorType.Button));
+                s => ((UISensor)s).Sensor.Type == ZalnoTo.DomainModel.SensorType.Switch));
 
             // rainsensor template
             templates.Add(new KeyValuePair<DataTemplate, Predicate<object>>((DataTemplate)this.Resources["RainSensorTemplate"],
@@ -72,7 +72,7 @@ namespace AnimeoGUIControls
             
             // winddirsensor template
             templates.Add(new KeyValuePair<DataTemplate, Predicate<object>>((DataTemplate)this.Resources["WindDirSensorTemplate"],
-                s => ((UISensor)s).Sensor.Type == ZalnoTo.DomainModel.SensorType.WindDirection));
+                s => ((UISensor)s).Sensor.Type == ZalnoTo.DomainModel.SensorType.WindDir));
         }
         public SensorsControl()
         {

@@ -3,9 +3,6 @@ using System.Windows;
 using AnimeoGUIControls;
 using ZalnoTo;
 using ZalnoTo.DomainModel;
-using ZalnoTo.Xbus;
-using Utilities.Messages;
-using Utilities.UnitsConverter;
 
 namespace AnimeoGUIControls
 {

@@ -23,6 +23,11 @@ namespace AnimeoGUIControls {
         public static readonly DependencyProperty SelectedItemProperty = DependencyProperty.Register("SelectedItem", typeof(object), typeof(ToolBox), new UIPropertyMetadata());
         private SelectableListBox toolListBox;
 
+        static ToolBox()
+        {
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(ToolBox), new FrameworkPropertyMetadata(typeof(ToolBox)));
+        }
+
         public ToolBox() : base()
         {
             // Drag support is wired up only at runtime, not in the designer.

@@ -196,13 +196,13 @@ namespace AnimeoGUIControls
                 {
                     case SensorType.Humidity: // humidity
                         return 0;
-                    case SensorType.Temperature: // temperature
+                    case SensorType.Temp: // temperature
                         return -128;
                     case SensorType.Master: // master in/out
                         return 0;
                     case SensorType.Rain: // rain
                         return 0;
-                    case SensorType.WindDirection: // wind direction
+                    case SensorType.WindDir: // wind direction
                         return 0;
                     case SensorType.Twilight: // twilight
                         return 0;
@@ -223,13 +223,13 @@ namespace AnimeoGUIControls
                 {
                     case SensorType.Humidity: // humidity
                         return 65500;
-                    case SensorType.Temperature: // temperature
+                    case SensorType.Temp: // temperature
                         return 124;
                     case SensorType.Master: // master in/out
                         return 1;
                     case SensorType.Rain: // rain
                         return 60;
-                    case SensorType.WindDirection: // wind direction
+                    case SensorType.WindDir: // wind direction
                         return 359;
                     case SensorType.Twilight: // twilight
                         return 1;

@@ -5,7 +5,6 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.ComponentModel;
 using ZalnoTo.DomainModel;
-using UtilitiesBuCo;
 
 namespace AnimeoGUIControls {
     /// <summary>
@@ -105,7 +104,7 @@ namespace AnimeoGUIControls {
                 try {
                     // Only a move with a real direction restarts the animation. Any other status
                     // or direction stops the clock and snaps Height to the current position.
-                    if (actuator.State.Status == ActuatorStatus.Moving && actuator.State.MovingDirection != ZalnoTo.DomainModel.MovingDirection.Stop) {
+                    if (actuator.State.Status == ActuatorStatus.Moving && actuator.State.MovingDirection != ZalnoTo.DomainModel.MovingDirection.Stopped) {
                         MovingDirectionChanged();
                     } else {
                         if (animation.Dispatcher.CheckAccess()) {

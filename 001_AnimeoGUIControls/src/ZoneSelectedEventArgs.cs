@@ -1,7 +1,6 @@
 using ZalnoTo.DomainModel;
 using System.Windows;
 using System.Windows.Input;
-using UtilitiesBuCo;
 
 namespace AnimeoGUIControls
 {

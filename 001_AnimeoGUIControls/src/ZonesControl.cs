@@ -7,12 +7,10 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
-using UtilitiesBuCo;
 using System.ComponentModel;
 using System.Windows.Documents;
 using Utilities;
 using System.Windows.Media.Animation;
-using ZalnoTo.PlugIn;
 
 namespace AnimeoGUIControls
 {

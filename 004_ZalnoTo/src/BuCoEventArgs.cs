@@ -31,9 +31,9 @@ namespace ZalnoTo
 
     public enum BuCoSystemFunction { None, LocalControl }
 
-    public enum DeviceType { Unknown, IO, SDN }
+    public enum DeviceType { Unknown, IO, SDN, BC4A, XP }
 
-    public enum ConfigDatabase { Running, Commissioning, Temporary }
+    public enum ConfigDatabase { Running, Commissioning, Temporary, Configuration, Balance, Blocks, Device }
 
     /// <summary>
     /// Lower-case names match the device's table names and are likely used as text, so keep their
@@ -74,7 +74,7 @@ namespace ZalnoTo
     /// </summary>
     public enum ClearDataType { sensor_logs, client_files, packages, logs, coredumps }
 
-    public enum BuCoMaintenanceExitAction { None, Reboot, Restart }
+    public enum BuCoMaintenanceExitAction { None, Reboot, Restart, Reboot_BackupRestore, OpUnlocked }
 
     public delegate void BuCoStateMonitorMaintenanceModeEvent(IBuCoStateMonitor monitor, IBuCoController controller,
         bool mode, BuCoMaintenanceExitAction exitAction, string Message);

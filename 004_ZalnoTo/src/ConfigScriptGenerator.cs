@@ -261,7 +261,7 @@ namespace ZalnoTo
                                     // added.
                                     statements.Append("\t" + cmdTimers + "[4] = " + ((int)func.Priority * 1000) + "; // Prio\n");
 
-                                    if (ct.LocalAction == FunctionTimerLocalAction.Enable)
+                                    if (ct.LocalAction == FunctionTimerLocalAction.None)
                                     {
                                         // These values are not used for disable.
                                         int position = ct.Position;

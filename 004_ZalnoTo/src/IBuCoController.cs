@@ -81,7 +81,7 @@ namespace ZalnoTo
 
         bool GetRemoteEventList(out List<RemoteEvent> events);
 
-        BuCo Discover(BuCoControllerDiscoverEvent progress, string[] manualMotorIDs, IEnumerable<string> ignoreHardware);
+        BuCo Discover(BuCoControllerDiscoverEvent progress, string[] manualMotorIDs = null, IEnumerable<string> ignoreHardware = null);
         void AbortDiscover();
 
         string GenerateIOKey2w();
@@ -92,7 +92,7 @@ namespace ZalnoTo
         ActuatorState GetActivateState(Actuator act);
 
         bool Block(Actuator actuator, ClientBlockType type, int position, int angle);
-        bool Block(Group group, ClientBlockType type, int position, int angle);
+        bool Block(Group group, ClientBlockType type, int position = -2, int angle = -2);
         /// <summary>
         /// Takes actuator IDs rather than objects.
         /// </summary>
@@ -160,7 +160,7 @@ namespace ZalnoTo
         bool RemoteCommand(Remote remote, int position, int angle);
 
         //Sensor Logs
-        SensorLog ReadSensorLog(Sensor sensor, DateTime from, DateTime to, uint step);
+        SensorLog ReadSensorLog(Sensor sensor, DateTime from, DateTime to, uint step = 0);
         IEnumerable<SensorLogStatus> GetSensorLogInfo();
         /// <summary>
         /// The cookie is passed in and updated, so the next call can continue after the last line
@@ -181,7 +181,7 @@ namespace ZalnoTo
         bool FirmwareTriggerInstall();
 
         //Maintenance Mode
-        bool SetMaintenanceMode(bool modeOn, BuCoMaintenanceExitAction exitAction, string message);
+        bool SetMaintenanceMode(bool modeOn, BuCoMaintenanceExitAction exitAction, string message = null);
         /// <summary>
         /// Values are passed by ref and filled in only if the query succeeds, so callers should
         /// initialise them.

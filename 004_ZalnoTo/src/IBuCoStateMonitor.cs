@@ -46,7 +46,7 @@ namespace ZalnoTo
         /// <summary>
         /// wait controls whether to block until the threads have stopped.
         /// </summary>
-        void StopThreads(bool wait);
+        void StopThreads(bool wait = false);
 
         bool IsMonitoring { get; }
 
@@ -56,11 +56,11 @@ namespace ZalnoTo
         /// The cookie marks the log position so later reads continue from there; doneAction runs
         /// once the history is complete.
         /// </summary>
-        Log GetSynchedLogHistory(DateTime from, ref ulong cookie, Action<Log> doneAction);
+        Log GetSynchedLogHistory(DateTime from, ref ulong cookie, Action<Log> doneAction = null);
         /// <summary>
         /// Continues log polling from the given time and cookie.
         /// </summary>
-        void StartLogThreadFrom(DateTime from, ulong cookie, Action<Log> doneAction);
+        void StartLogThreadFrom(DateTime from, ulong cookie, Action<Log> doneAction = null);
 
         event BuCoStateMonitorEvent CommitNumberChanged;
         event BuCoStateMonitorEvent ConfigModeStringChanged;

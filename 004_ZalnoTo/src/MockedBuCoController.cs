@@ -6,7 +6,6 @@ using System.ComponentModel;
 using System.IO;
 using Format.Converters;
 using Format;
-using Utilities.Extensions;
 using log4net;
 using Microsoft.Win32.SafeHandles;
 using System.Windows;

@@ -10,5 +10,6 @@ namespace ZalnoTo
         Operator,
         Admin,
         Sydera = 4,
+        Clear,
     }
 }

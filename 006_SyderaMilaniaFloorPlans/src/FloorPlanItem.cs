@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
+using Utilities;
 using ZalnoTo.DomainModel;
 
 namespace Sydera.Milania.FloorPlans
@@ -313,6 +314,11 @@ namespace Sydera.Milania.FloorPlans
                 rot.CenterX = this.ActualWidth / 2;
                 rot.CenterY = this.ActualHeight / 2;
                 rot.Angle += 45;
+                IDrawingLocation loc = this.Content as IDrawingLocation;
+                if (loc != null)
+                {
+                    loc.Angle = rot.Angle;
+                }
             }
         }
 

@@ -3,7 +3,7 @@ using System.Globalization;
 
 namespace AnimeoGUIControls.ValidationRules
 {
-    internal class IntRangeValidationRule : IntValidationRule
+    public class IntRangeValidationRule : IntValidationRule
     {
         public int? Min
         {

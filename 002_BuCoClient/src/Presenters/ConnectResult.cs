@@ -18,8 +18,6 @@ using System.Windows;
 using System.Data.SqlClient;
 using System.Media;
 using System.Windows.Media.Animation;
-using Sydera.Milania.FloorPlans.Parts;
-using Sydera.Milania.FloorPlans.Parts.Behaviors;
 
 namespace BuCoClient.Presenters {
     /// <summary>

@@ -191,13 +191,13 @@ namespace BuCoClient.Presenters
 				// first.
 				if (View.AskSetTimeReboot())
 				{
-					Configuration.Controller.SetMaintenanceMode(true, ZalnoTo.BuCoMaintenanceExitAction.Reboot_Now, "Set time");
+					Configuration.Controller.SetMaintenanceMode(true, ZalnoTo.BuCoMaintenanceExitAction.Reboot, "Set time");
 					// With fromPc set, the PC's UTC time is sent instead of the entered time.
 					time_set = Configuration.Controller.SetTime(fromPc ? DateTime.UtcNow :(DateTime.Now + delta + tzOffset), View.TimeZone);
 					if (time_set)
 					{
 						View.BuCoTime = time;
-						Configuration.Controller.SetMaintenanceMode(false, ZalnoTo.BuCoMaintenanceExitAction.Reboot_Now); // Exit maintenance mode if time got saved
+						Configuration.Controller.SetMaintenanceMode(false, ZalnoTo.BuCoMaintenanceExitAction.Reboot); // Exit maintenance mode if time got saved
 					}
 					else
 					{

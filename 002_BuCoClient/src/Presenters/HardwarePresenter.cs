@@ -22,7 +22,7 @@ namespace BuCoClient.Presenters
         {
             // Hardware can only be assigned at Service user level; other levels ignore the
             // request.
-            if (SelectionEvents.UserLevel == ZalnoTo.UserLevel.Service)
+            if (SelectionEvents.UserLevel == ZalnoTo.UserLevel.Sydera)
             {
                 Actuator act = e.Object.Actuator;
                 Hardware hw = e.Object.Hardware;

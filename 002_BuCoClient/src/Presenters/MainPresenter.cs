@@ -405,7 +405,7 @@ namespace BuCoClient.Presenters
         {
             // Only a Specialized user is offered to force the other client's maintenance mode off,
             // and never while this client is upgrading firmware.
-            if (mode && !SelectionEvents.FirmwareUpgradeInProgress && SelectionEvents.UserLevel == UserLevel.Specialized)
+            if (mode && !SelectionEvents.FirmwareUpgradeInProgress && SelectionEvents.UserLevel == UserLevel.Sydera)
             {
                 View.Dispatch(() =>
                 {
@@ -851,11 +851,11 @@ namespace BuCoClient.Presenters
 
                     // The steps run in order: upload to the upload database, then floor plans,
                     // then commit; a failure at any step skips the rest and leaves success false.
-                    if (configuration.Controller.UploadConfig(configuration.BuCo, ConfigDatabase.BuCoUpload, true, true))
+                    if (configuration.Controller.UploadConfig(configuration.BuCo, ConfigDatabase.Temporary, true, true))
                     {
                         if (!saveFloorPlans || configuration.Controller.UploadFloorplans(configuration.BuCo))
                         {
-                            if (configuration.Controller.CommitConfig(ConfigDatabase.BuCoUpload, saveFloorPlans))
+                            if (configuration.Controller.CommitConfig(ConfigDatabase.Temporary, saveFloorPlans))
                             {
                                 // The local commit number is raised to follow the controller's own
                                 // increment on commit, so the next CommitNumberChanged event does
@@ -1190,8 +1190,8 @@ namespace BuCoClient.Presenters
             {
                 if (Controller != null)
                 {
-                    Controller.ClearConfig(ConfigDatabase.Current, true);
-                    Controller.ClearConfig(ConfigDatabase.BuCoUpload, true);
+                    Controller.ClearConfig(ConfigDatabase.Running, true);
+                    Controller.ClearConfig(ConfigDatabase.Temporary, true);
                 }
             }));
             return Disconnect();
@@ -1203,7 +1203,7 @@ namespace BuCoClient.Presenters
             if (!Configuration.IsConnected || Configuration.IsLocal || Configuration.Virgin)
                 return;
 
-            if (!ElevateUserLevel(UserLevel.Installer))
+            if (!ElevateUserLevel(UserLevel.Admin))
                 return;
 
             if (!ModifiedConfigurationAction(false))
@@ -1271,7 +1271,7 @@ namespace BuCoClient.Presenters
 
             try
             {
-                if (ElevateUserLevel(UserLevel.Installer))
+                if (ElevateUserLevel(UserLevel.Admin))
                 {
                     LocalController localController = new LocalController(path);
                     Controller.Monitor.PauseThreads();
@@ -1418,7 +1418,7 @@ namespace BuCoClient.Presenters
             }
             else if (mode == ApplicationMode.Configuration)
             {
-                if (Controller == null || !ElevateUserLevel(UserLevel.Installer))
+                if (Controller == null || !ElevateUserLevel(UserLevel.Admin))
                     return false;
 
                 // Another client holds config mode, so the user must confirm taking it over;
@@ -1735,7 +1735,7 @@ namespace BuCoClient.Presenters
 
         private bool SetConfigurationMode(bool setOnServer)
         {
-            if (Controller.UserLevel >= UserLevel.Installer)
+            if (Controller.UserLevel >= UserLevel.Admin)
             {
                 if (setOnServer)
                 {
@@ -1867,7 +1867,7 @@ namespace BuCoClient.Presenters
                         {
                             View.Dispatch(() =>
                             {
-                                bool success = ctrl.UserLevel == UserLevel.Specialized;
+                                bool success = ctrl.UserLevel == UserLevel.Sydera;
                                 if (View.NotifyUserNewBuCoVersion(newVersion, success))
                                 {
                                     if (success)
@@ -1893,7 +1893,7 @@ namespace BuCoClient.Presenters
         private void BuCoCrashReporting()
         {
             // Crash dumps are offered only to Specialized users connected to a real controller.
-            if (Controller.UserLevel == UserLevel.Specialized)
+            if (Controller.UserLevel == UserLevel.Sydera)
             {
                 BuCoController bucoCont = Controller as BuCoController;
                 if (bucoCont != null)

@@ -32,7 +32,7 @@ namespace BuCoClient.Presenters
             // Group-based properties appear only outside operation mode, for installer level or
             // higher, and on a Configuration-type setup.
             View.ShowGroupBasedProperties = (SelectionEvents.ApplicationMode != ApplicationMode.Operation) &&
-                                             (SelectionEvents.UserLevel >= UserLevel.Installer) &&
+                                             (SelectionEvents.UserLevel >= UserLevel.Admin) &&
                                              (Configuration.Type == ConfigurationType.Configuration);
         }
 

@@ -170,7 +170,7 @@ namespace BuCoClient.Presenters
 
 						InstallStage stage = InstallStage.Upload;
 
-						if (config.Controller.SetMaintenanceMode(true, ZalnoTo.BuCoMaintenanceExitAction.Reboot_Now, "System update!"))
+						if (config.Controller.SetMaintenanceMode(true, ZalnoTo.BuCoMaintenanceExitAction.Reboot, "System update!"))
 						{
 							stage = UpdateBuCo(config, updatePackage);
 							if (stage != InstallStage.Done)
@@ -185,7 +185,7 @@ namespace BuCoClient.Presenters
 						{
 							View.UpdateState = BuCoUpdateState.Reboot;
 
-							config.Controller.SetMaintenanceMode(false, ZalnoTo.BuCoMaintenanceExitAction.Reboot_Now);
+							config.Controller.SetMaintenanceMode(false, ZalnoTo.BuCoMaintenanceExitAction.Reboot);
 
 							View.UpdateProgress = 0;
 							// One progress step is added per second, so 260 caps the reboot wait

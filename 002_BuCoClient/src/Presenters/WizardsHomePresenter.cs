@@ -153,7 +153,7 @@ namespace BuCoClient.Presenters
         /// </summary>
         void View_ShowAddRemote(IWizardsHomeView view)
         {
-            if (!App.MainPresenter.ElevateUserLevel(UserLevel.Administrator))
+            if (!App.MainPresenter.ElevateUserLevel(UserLevel.Admin))
                 return;
             
             BuCoClient.Presenters.Wizard.RemoteWizardPresenter presenter = App.Container.Resolve<BuCoClient.Presenters.Wizard.RemoteWizardPresenter>();
@@ -170,7 +170,7 @@ namespace BuCoClient.Presenters
 
         void View_ShowReplaceRemote(IWizardsHomeView view)
         {
-            if (!App.MainPresenter.ElevateUserLevel(UserLevel.Administrator))
+            if (!App.MainPresenter.ElevateUserLevel(UserLevel.Admin))
                 return;
 
             BuCoClient.Presenters.Wizard.ReplaceWizardPresenter presenter = App.Container.Resolve<BuCoClient.Presenters.Wizard.ReplaceWizardPresenter>();

@@ -295,14 +295,14 @@ namespace BuCoClient.ViewModels
             var actstate = this.controller.GetActivateState(id, true);
             if (actstate.Status == ActuatorStatus.RetiredMotor)
             {
-                controller.BlockActuators(ClientBlockType.UpdateLimits, 0, 0, id);
+                controller.BlockActuators(ClientBlockType.WizardBlock, 0, 0, id);
             }
             // A true result means the limits were rewritten with the jog, so earlier IP positions
             // may no longer match.
             var notInSync = SetEndLimits(id, item, pulses);
             if (notInSync)
                 item.SetElementValue("Status", "Top limit manually adjusted (IP postions may not be valid)");
-            controller.BlockReset(null, ClientBlockType.UpdateLimits, false);
+            controller.BlockReset(null, ClientBlockType.WizardBlock, false);
         }
 
         /// <summary>
@@ -341,7 +341,7 @@ namespace BuCoClient.ViewModels
                 controller.DownloadConfig(ref ret, ConfigDatabase.Running);
             }
 
-            controller.BlockActuators(ClientBlockType.UpdateLimits,
+            controller.BlockActuators(ClientBlockType.WizardBlock,
                                         3,
                                         0,
                                         selectedMotors.Select(e => e.GetElementValue("id").Hexadecimal(6)).ToArray());
@@ -381,7 +381,7 @@ namespace BuCoClient.ViewModels
             {
                 if (DiscoverMotors(selectedMotors, ref ret))
                 {
-                    controller.BlockActuators(ClientBlockType.UpdateLimits,
+                    controller.BlockActuators(ClientBlockType.WizardBlock,
                                                0,
                                                0,
                                                selectedMotors.Select(e => e.GetElementValue("id").Hexadecimal(6)).ToArray());
@@ -396,7 +396,7 @@ namespace BuCoClient.ViewModels
                         succeeded += ProgramMotors(selectedMotors.Where(e => !(bool)e.Element("IsProgrammed")), ret);
                     }
 
-                    controller.BlockReset(null, ClientBlockType.UpdateLimits, false);
+                    controller.BlockReset(null, ClientBlockType.WizardBlock, false);
 
                     MessageBox.Show(String.Format("{0} Motors programmed successfully, {1} failed", succeeded, selectedItems.Count - succeeded),
                                         "Programming finished", MessageBoxButton.OK, MessageBoxImage.Information);

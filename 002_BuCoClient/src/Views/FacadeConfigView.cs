@@ -15,7 +15,6 @@ using Utilities;
 using Utilities.DnD;
 using Domain = ZalnoTo.DomainModel;
 using System.Collections;
-using Sydera.Milania.FloorPlans.Interfaces;
 using AnimeoGUIControls;
 using System.ComponentModel;
 using BuCoClient.ViewModel.OpenItems;

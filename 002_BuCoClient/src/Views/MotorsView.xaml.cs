@@ -37,7 +37,7 @@ namespace BuCoClient.Views
                     && Controller.Connected
                     && !Controller.Local
                     && !IsReadOnly
-                    && (UserLevel == ZalnoTo.UserLevel.SuperUser);
+                    && (UserLevel == ZalnoTo.UserLevel.Sydera);
             }
         }
 
@@ -145,7 +145,7 @@ namespace BuCoClient.Views
             // Does nothing when no motor is selected or no controller has been assigned yet.
             if (actuator != null && Controller != null)
             {
-                Controller.Block(actuator, ClientBlockType.Normal, 100, -2);
+                Controller.Block(actuator, ClientBlockType.ManualCommand, 100, -2);
             }
         }
 
@@ -155,7 +155,7 @@ namespace BuCoClient.Views
             actuator = this.MotorsList.SelectedItem as Actuator;
             if (actuator != null && Controller != null)
             {
-                Controller.Block(actuator, ClientBlockType.Normal, -1, -1);
+                Controller.Block(actuator, ClientBlockType.ManualCommand, -1, -1);
             }
         }
 
@@ -178,7 +178,7 @@ namespace BuCoClient.Views
             actuator = this.MotorsList.SelectedItem as Actuator;
             if (actuator != null && Controller != null)
             {
-                Controller.Block(actuator, ClientBlockType.Normal, 0, -2);
+                Controller.Block(actuator, ClientBlockType.ManualCommand, 0, -2);
             }
         }
 

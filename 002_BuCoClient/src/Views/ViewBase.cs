@@ -55,7 +55,7 @@ namespace BuCoClient.Views
 		{
 			// Read-only unless the mode is Commissioning and the user level, compared as its
 			// integer value, is at least Integrator.
-			get { return (ApplicationMode == ApplicationMode.Commissioning ? false : true) || ((int)UserLevel < (int)UserLevel.Integrator); }
+			get { return (ApplicationMode == ApplicationMode.Commissioning ? false : true) || ((int)UserLevel < (int)UserLevel.Admin); }
 		}
 
         public ApplicationMode ApplicationMode

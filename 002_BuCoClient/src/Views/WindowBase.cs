@@ -27,7 +27,7 @@ namespace BuCoClient.Views
         /// <summary>
         /// Read-only in Learning mode, or for any user level below Developer.
         /// </summary>
-        public virtual bool IsReadOnly { get { return ApplicationMode == ApplicationMode.Learning || UserLevel < UserLevel.Developer; } }
+        public virtual bool IsReadOnly { get { return ApplicationMode == ApplicationMode.Learning || UserLevel < UserLevel.Admin; } }
 
         #region IView Members
 

@@ -867,7 +867,7 @@ namespace ZalnoTo.DomainModel
         {
             get
             {
-                return (!Groups.Any(g => g.Type != GroupType.Building && g.Type != GroupType.Unassigned && g.Type != GroupType.Local));
+                return (!Groups.Any(g => g.Type != GroupType.Building && g.Type != GroupType.Hidden && g.Type != GroupType.Local));
             }
             set
             {

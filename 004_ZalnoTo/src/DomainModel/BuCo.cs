@@ -13,6 +13,7 @@ using System.ComponentModel;
 using log4net;
 
 using Utilities;
+using License = Utilities.License;
 using ZalnoTo.Formats;
 
 namespace ZalnoTo.DomainModel
@@ -368,11 +369,11 @@ namespace ZalnoTo.DomainModel
 
 		private void ActuatorHardware_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
 		{
-			foreach (ActuatorHardware ah in e.GetAdded())
+			foreach (ActuatorHardware ah in e.GetAdded<ActuatorHardware>())
 			{
 				this.ActuatorHardware_Added(ah);
 			}
-			foreach (ActuatorHardware ah in e.GetRemoved())
+			foreach (ActuatorHardware ah in e.GetRemoved<ActuatorHardware>())
 			{
 				this.ActuatorHardware_Removed(ah);
 			}
@@ -380,22 +381,22 @@ namespace ZalnoTo.DomainModel
 
 		private void Groups_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
 		{
-			foreach (Group g in e.GetAdded())
+			foreach (Group g in e.GetAdded<Group>())
 			{
 				this.Groups_Added(g);
 			}
-			foreach (Group g in e.GetRemoved(this.Groups))
+			foreach (Group g in e.GetRemoved<Group>(this.Groups))
 			{
 				this.Groups_Removed(g);
 			}
 		}
 		private void ActuatorGroups_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
 		{
-			foreach (ActuatorGroup ag in e.GetAdded())
+			foreach (ActuatorGroup ag in e.GetAdded<ActuatorGroup>())
 			{
 				this.ActuatorGroups_Added(ag);
 			}
-			foreach (ActuatorGroup ag in e.GetRemoved())
+			foreach (ActuatorGroup ag in e.GetRemoved<ActuatorGroup>())
 			{
 				this.ActuatorGroups_Removed(ag);
 			}
@@ -420,7 +421,7 @@ namespace ZalnoTo.DomainModel
 		/// </summary>
 		void FunctionsLibrary_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
 		{
-			foreach (Function func in e.GetAdded())
+			foreach (Function func in e.GetAdded<Function>())
 			{
 				if (func.AlwaysAssigned)
 				{
@@ -681,7 +682,7 @@ namespace ZalnoTo.DomainModel
 
 		private void Users_Removed(object sender, NotifyCollectionChangedEventArgs e)
 		{
-			IEnumerable<User> users = e.GetRemoved();
+			IEnumerable<User> users = e.GetRemoved<User>();
 			foreach (User user in users)
 			{
 				var remotesToRemove = from remote in this.UserRemotes where remote.UserID == user.ID select remote;

@@ -29,7 +29,7 @@ namespace ZalnoTo.DomainModel
         {
             // Compares through BuCoFormat using cloned objects, not through Equals. A null
             // configuration throws here.
-            BuCoFormat format = new BuCoFormat(useClonedObjects: true);
+            BuCoFormat format = new BuCoFormat(true);
             return format.Equals(config1.BuCo, config2.BuCo);
         }
 
@@ -703,7 +703,7 @@ namespace ZalnoTo.DomainModel
         ~Configuration()
         {
             Dispose(false);
-            log.Trace(string.Format("{0} ({1}) ({2}) Finalized", GetType().Name, BuildingName, GetHashCode()));
+            log.Debug(string.Format("{0} ({1}) ({2}) Finalized", GetType().Name, BuildingName, GetHashCode()));
         }
 
         public void SetParameter(string key, string value)
@@ -732,7 +732,7 @@ namespace ZalnoTo.DomainModel
         public void Save(string filename)
         {
             // CreateText creates or overwrites the file and writes UTF-8 text.
-            FileInfo fileInfo = new FileInfo(filename);
+            System.IO.FileInfo fileInfo = new System.IO.FileInfo(filename);
             StreamWriter writer = fileInfo.CreateText();
             writer.Write(this.buCo.GenerateXML());
             writer.Close();

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
-using ZalnoTo.Utilities;
+using Utilities;
 using log4net;
 
 namespace ZalnoTo.DomainModel

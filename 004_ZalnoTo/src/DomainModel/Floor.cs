@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Linq;
-using ZalnoTo.Utilities;
+using Utilities;
 
 namespace ZalnoTo.DomainModel
 {

@@ -12,6 +12,7 @@ namespace ZalnoTo.DomainModel
         AboveOrEqual,
         BelowOrEqual,
         ToleranceVal,
-        ToleranceDeg
+        ToleranceDeg,
+        None
     }
 }

@@ -6,7 +6,7 @@ using System.Globalization;
 using System.Linq;
 using System.Xml.Serialization;
 using System.Collections.ObjectModel;
-using ZalnoTo.Utilities;
+using Utilities;
 
 namespace ZalnoTo.DomainModel
 {

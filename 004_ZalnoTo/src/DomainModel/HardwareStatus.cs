@@ -1,4 +1,3 @@
-using ZalnoTo.IO;
 using System;
 using System.Diagnostics.Contracts;
 using System.Linq;

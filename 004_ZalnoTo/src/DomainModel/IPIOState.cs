@@ -9,6 +9,7 @@ namespace ZalnoTo.DomainModel
         Init = 1,
         FirmwareUpgrade = 2,
         Ok = 3,
-        Rebooting = 4
+        Rebooting = 4,
+        IOError = 5
     };
 }

@@ -1,4 +1,3 @@
-using ZalnoTo.IO;
 using System;
 
 namespace ZalnoTo.DomainModel

@@ -12,6 +12,9 @@ namespace ZalnoTo.DomainModel
         WindDir,
         Rain,
         Any,
-        None
+        None,
+        Humidity,
+        Master,
+        Twilight
     }
 }

@@ -199,38 +199,38 @@ namespace ZalnoTo.FormatHelpers
             double d = (Int32)obj;
             // North wraps around zero, e.g. 350 and 5 both give NORTH.
             if(d>348.25 || d<=11.25){
-                return (int)GroupDirection.NORTH;
+                return (int)GroupDirection.North;
             }else if(d>10.75 && d<=33.25){
-                return (int)GroupDirection.NORTH_NORTH_EAST;
+                return (int)GroupDirection.NorthNorthEast;
             }else if(d>33.75 && d<=56.25){
-                return (int)GroupDirection.NORTH_EAST;
+                return (int)GroupDirection.NorthEast;
             }else if(d>55.75 && d<=78.25){
-                return (int)GroupDirection.EAST_NORTH_EAST;
+                return (int)GroupDirection.EastNorthEast;
             }else if(d>78.75 && d<=101.25){
-                return (int)GroupDirection.EAST;
+                return (int)GroupDirection.East;
             }else if(d>100.75 && d<=123.25){
-                return (int)GroupDirection.EAST_SOUTH_EAST;
+                return (int)GroupDirection.EastSouthEast;
             }else if(d>123.75 && d<=146.25){
-                return (int)GroupDirection.SOUTH_EAST;
+                return (int)GroupDirection.SouthEast;
             }else if(d>145.75 && d<=168.25){
-                return (int)GroupDirection.SOUTH_SOUTH_EAST;
+                return (int)GroupDirection.SouthSouthEast;
             }else if(d>168.75 && d<=191.25){
-                return (int)GroupDirection.SOUTH;
+                return (int)GroupDirection.South;
             }else if(d>190.75 && d<=213.25){
-                return (int)GroupDirection.SOUTH_SOUTH_WEST;
+                return (int)GroupDirection.SouthSouthWest;
             }else if(d>213.75 && d<=236.25){
-                return (int)GroupDirection.SOUTH_WEST;
+                return (int)GroupDirection.SouthWest;
             }else if(d>235.75 && d<=258.25){
-                return (int)GroupDirection.WEST_SOUTH_WEST;
+                return (int)GroupDirection.WestSouthWest;
             }else if(d>258.75 && d<=281.25){
-                return (int)GroupDirection.WEST;
+                return (int)GroupDirection.West;
             }else if(d>280.75 && d<=303.25){
-                return (int)GroupDirection.WEST_NORTH_WEST;
+                return (int)GroupDirection.WestNorthWest;
             }else if(d>303.75 && d<=326.25){
-                return (int)GroupDirection.NORTH_WEST;
+                return (int)GroupDirection.NorthWest;
             }else if(d > 325.75 && d <= 348.25)
             {
-                return (int)GroupDirection.NORTH_NORTH_WEST;
+                return (int)GroupDirection.NorthNorthWest;
             }
             // Values matching no sector, such as negatives or 11.5 in a half-degree gap between
             // ranges, are returned unchanged.

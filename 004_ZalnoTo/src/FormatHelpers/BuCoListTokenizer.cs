@@ -80,7 +80,7 @@ namespace ZalnoTo.FormatHelpers
             {
                 throw new ArgumentException("Invalid format, contains no length.");
             }
-            int length = Int32.Parse(Converter.ConvertTo(tempLine.Substring(0, commaPos), FormatParameterType.Byte));
+            int length = Int32.Parse(Converter.ConvertTo(tempLine.Substring(0, commaPos), FormatParameterType.Word));
 
             //Get hash at the end
             int lastCommaPos = tempLine.LastIndexOf(',');
@@ -114,7 +114,7 @@ namespace ZalnoTo.FormatHelpers
             {   
                 // Declared length is 5 for "LLLL," plus the payload, 1 for the comma and 2 for the
                 // hash, e.g. a 3-character payload gives 11.
-                StringBuilder tempLine=new StringBuilder(Converter.ConvertFrom((5 + line.Length + 1 + 2).ToString(), FormatParameterType.Byte) + "," + line + ",");
+                StringBuilder tempLine=new StringBuilder(Converter.ConvertFrom((5 + line.Length + 1 + 2).ToString(), FormatParameterType.Word) + "," + line + ",");
                 sb.Append(tempLine);
                 byte hash = Hash.SensorboxCRC8(Encoding.UTF8.GetBytes(tempLine.ToString()), 0);
                 sb.Append(Converter.ConvertFrom(hash.ToString(), FormatParameterType.HexByte));

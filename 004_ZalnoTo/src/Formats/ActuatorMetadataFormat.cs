@@ -4,8 +4,6 @@ using Format;
 using Format.Parameters;
 using Format.Tokenizers;
 using ZalnoTo.DomainModel;
-using ZalnoTo.Format;
-using Logging = Utilities.Logging;
 
 namespace ZalnoTo.Formats
 {

@@ -3,8 +3,6 @@ using Format;
 using Format.Tokenizers;
 using Format.Parameters;
 using ZalnoTo.DomainModel;
-using ZalnoTo.Format;
-using Logging = Utilities.Logging;
 
 namespace ZalnoTo.Formats
 {

@@ -38,7 +38,7 @@ namespace ZalnoTo.Formats
             Parameters.Add(new Parameter<HardwareStatus>(type: FormatParameterType.Boolean, name: "hw_initiated", propertyName: "HardwareInitiated") { Default = "0", Required = false });
             Parameters.Add(new Parameter<HardwareStatus>(type: FormatParameterType.Word, name: "busy_time", propertyName: "BusyTime") { Default = "0", Required = false });
             Parameters.Add(new Parameter<HardwareStatus>(type: FormatParameterType.Word, name: "expected_busy_time", propertyName: "ExpectedBusyTime") { Default = "0", Required = false });
-            Parameters.Add(new Parameter<HardwareStatus>(type: FormatParameterType.Word, name: "error", propertyName: "Status", converter: BuCoErrorConverter) { Default = "0", Required = false });
+            Parameters.Add(new Parameter<HardwareStatus>(type: FormatParameterType.Integer, name: "error", propertyName: "Status", converter: BuCoErrorConverter) { Default = "0", Required = false });
         }
 
         /// <summary>

@@ -19,7 +19,7 @@ namespace ZalnoTo.Formats
             Parameters.Add(new Format.Parameters.Parameter<SensorStatus>(type: Format.Parameters.FormatParameterType.Name, name: "sensor_id", propertyName: "SensorID"));
             // A missing value defaults to -65535, so an absent reading stays distinguishable from
             // a real zero.
-            Parameters.Add(new Format.Parameters.Parameter<SensorStatus>(type: Format.Parameters.FormatParameterType.Word, name: "value", propertyName: "Value") { Default = "-65535", Required = false });
+            Parameters.Add(new Format.Parameters.Parameter<SensorStatus>(type: Format.Parameters.FormatParameterType.Integer, name: "value", propertyName: "Value") { Default = "-65535", Required = false });
             Parameters.Add(new Format.Parameters.Parameter<SensorStatus>(type: Format.Parameters.FormatParameterType.Word, name: "error", propertyName: "Error") { Default = "0", Required = false });
         }
 

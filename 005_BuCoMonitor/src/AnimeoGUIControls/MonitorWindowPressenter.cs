@@ -56,7 +56,7 @@ namespace AnimeoGUIControls
                 // Running actuators come first; commissioned ones are appended only when their ID
                 // is not already listed.
                 var buco = new BuCo(null);
-                Controller.DownloadConfig(ref buco, ConfigDatabase.Commissioned);
+                Controller.DownloadConfig(ref buco, ConfigDatabase.Commissioning);
 
                 foreach (var act in buco.Actuators)
                 {

@@ -56,7 +56,7 @@ namespace BuCoMonitor.Pressenters
 
             var buCo = Controller.RunningConfig;
             // Passed by ref, so the view gets whatever instance DownloadConfig leaves in buCo.
-            Controller.DownloadConfig(ref buCo, ConfigDatabase.Commissioned);
+            Controller.DownloadConfig(ref buCo, ConfigDatabase.Commissioning);
             View.BuCo = buCo;
 
             // Handlers are attached only after the initial configuration has reached the view.
@@ -85,7 +85,7 @@ namespace BuCoMonitor.Pressenters
 
             var buCo = Controller.RunningConfig;
 
-            Controller.DownloadConfig(ref buCo, ConfigDatabase.Commissioned);
+            Controller.DownloadConfig(ref buCo, ConfigDatabase.Commissioning);
             // An exception thrown while the view applies the new config is discarded here.
             View.Dispatch(() => { try { View.BuCo = buCo; } catch { } });
         }

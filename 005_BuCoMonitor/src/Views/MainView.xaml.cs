@@ -403,6 +403,11 @@ namespace BuCoMonitor.Views
 			Blocks = Controller.GetBlockList();
 		}
 
+		private void MonitorWindowButton_Click(object sender, System.Windows.RoutedEventArgs e)
+		{
+			new MonitorWindow(new MonitorWindowPressenter(Controller)) { Owner = this }.Show();
+		}
+
 		#region Log
 
 		private ObservableCollection<LogLine> logs = new ObservableCollection<LogLine>();
@@ -621,7 +626,7 @@ namespace BuCoMonitor.Views
 							// it.
 							lock (sw)
 							{
-								sw.WriteLine(newLine);
+								sw.WriteLine(line);
 							}
 							// A line is shown only when it contains every filter word; with no
 							// filter words every line is shown. It is still written to the file
@@ -727,7 +732,7 @@ namespace BuCoMonitor.Views
 						}
 						Thread.Sleep(500);
 					}
-					else if (s.Emulated && s.Sensor.Type == SensorType.Wind)
+					else if (s.Emulated && s.Sensor.Type == SensorType.WindSpeed)
 					{
 						this.Dispatcher.Invoke(() => { s.Value = windValues[windValuePos]; });
 						windValuePos++;

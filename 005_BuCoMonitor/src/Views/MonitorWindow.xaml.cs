@@ -91,7 +91,7 @@ namespace BuCoMonitor.Views
                 }
             }
 
-            Pressenter.Controller.GetActivateState(timerQueue.Current);
+            UpdateUIActuator(actuatorLookup[timerQueue.Current], Pressenter.Controller.GetActivateState(timerQueue.Current));
         }
 
         void RemoteControl_Pressed(ManualControl sender, ManualControl.Button button)
@@ -104,7 +104,7 @@ namespace BuCoMonitor.Views
                     level = 100;
                     break;
 
-                case ManualControl.Button.Stop:
+                case ManualControl.Button.My:
                     level = 50;
                     break;
 
@@ -124,7 +124,7 @@ namespace BuCoMonitor.Views
                 // Floor slots without an actuator are skipped.
                 if (actuator.Actuator != null)
                 {
-                    Pressenter.Controller.Block(actuator.Actuator, ClientBlockType.ManualOperation, level, -2);
+                    Pressenter.Controller.Block(actuator.Actuator, ClientBlockType.ManualCommand, level, -2);
                 }
             }
         }
@@ -199,7 +199,7 @@ namespace BuCoMonitor.Views
                 int floorLevel = floorSizes.Count();
                 foreach (var floorSize in floorSizes)
                 {
-                    var uiFloor = new UIFloor(--floorLevel, floorSize, UIActuatorDisplayMode.LabelRight);
+                    var uiFloor = new UIFloor(--floorLevel, floorSize, UIActuatorDisplayMode.State);
 
                     for (int i = 0; i < floorSize; ++i)
                     {

@@ -55,6 +55,11 @@ namespace Format.Parameters
         /// <summary>
         /// ignored
         /// </summary>
-        Ignore
+        Ignore,
+
+        // Other names the BuCo formats use for the types above
+        Bool = Boolean, Int = Integer, Int32 = Integer, Number = Integer, Numeric = Integer, Enumeration = Integer,
+        Int64 = LongWord, UnsignedInteger = LongWord, Time = LongWord, UnsignedShort = Word, HexInt = Byte, HexByte = Byte,
+        Float = Double, Decimal = Double, Name = String, Hex16 = String, Raw = BinaryString
     }
 }

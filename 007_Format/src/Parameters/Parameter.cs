@@ -73,11 +73,21 @@ namespace Format.Parameters
         /// Constructs a Parameter
         /// </summary>
         /// <param name="name">Name of parameter</param>
-        /// <param name="property">property name or blank</param>
+        /// <param name="propertyName">property name or blank</param>
         /// <param name="type">format parameter type</param>
-        public Parameter(string name, string property, FormatParameterType type) 
+        public Parameter(string name, string propertyName, FormatParameterType type) 
         {
-            Initialize(name, property, null, true, type, null);
+            Initialize(name, propertyName, null, true, type, null);
+        }
+
+        /// <summary>
+        /// Constructs a string Parameter
+        /// </summary>
+        /// <param name="name">Name of parameter</param>
+        /// <param name="propertyName">property name or blank</param>
+        public Parameter(string name, string propertyName)
+        {
+            Initialize(name, propertyName, null, true, FormatParameterType.String, null);
         }
 
         /// <summary>
@@ -107,12 +117,12 @@ namespace Format.Parameters
         /// Constructs a Parameter
         /// </summary>
         /// <param name="name">Name of parameter</param>
-        /// <param name="property">property name</param>
+        /// <param name="propertyName">property name</param>
         /// <param name="type">parameter type</param>
         /// <param name="converter">converts to type T</param>
-        public Parameter(string name, string property, FormatParameterType type, TypeConverter converter) 
+        public Parameter(string name, string propertyName, FormatParameterType type, TypeConverter converter) 
         {
-            Initialize(name, property, null, true, type, converter);
+            Initialize(name, propertyName, null, true, type, converter);
         }
 
         /// <summary>

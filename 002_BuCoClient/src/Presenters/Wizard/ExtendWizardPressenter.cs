@@ -751,7 +751,7 @@ namespace BuCoClient.Presenters.Wizard
                 {
                     BuCo discovered = NewConfiguration.Controller.Discover(RecoverDiscoverEvent);
                     if (discovered != null)
-                        RecoverDiscoverEvent(NewConfiguration.Controller, ZalnoTo.DiscoverProgress.Success, 1, 1);
+                        RecoverDiscoverEvent(NewConfiguration.Controller, ZalnoTo.DiscoverProgress.DiscoverSuccess, 1, 1);
                 }) { IsBackground = true }.Start();
         }
 
@@ -766,7 +766,7 @@ namespace BuCoClient.Presenters.Wizard
         {
             switch (progress)
             {
-                case ZalnoTo.DiscoverProgress.Error:
+                case ZalnoTo.DiscoverProgress.DiscoverFailed:
                     View.Dispatch(delegate
                     {
                         View.ShowRecoverFailed();
@@ -775,7 +775,7 @@ namespace BuCoClient.Presenters.Wizard
                     // on the dispatcher.
                     isRecoveringFromReboot = false;
                     break;
-                case ZalnoTo.DiscoverProgress.Success:
+                case ZalnoTo.DiscoverProgress.DiscoverSuccess:
                     View.Dispatch(delegate
                     {
                         View.ShowRecoverSuccessful();
@@ -806,8 +806,8 @@ namespace BuCoClient.Presenters.Wizard
                     {
                         // This uses the inherited Configuration's unassigned group, not
                         // NewConfiguration's.
-                        NewConfiguration.Controller.UnBlock(Configuration.BuCo.UnassingedGroup, ClientBlockType.Configuration);
-                        NewConfiguration.Controller.BlockReset(null, ClientBlockType.Configuration, true);
+                        NewConfiguration.Controller.UnBlock(Configuration.BuCo.UnassingedGroup, ClientBlockType.WizardBlock);
+                        NewConfiguration.Controller.BlockReset(null, ClientBlockType.WizardBlock, true);
                         NewConfiguration.Controller.ClearConfig(ConfigDatabase.Configuration, true);
                         NewConfiguration.Controller.ClearConfig(ConfigDatabase.Balance, true); 
                     });

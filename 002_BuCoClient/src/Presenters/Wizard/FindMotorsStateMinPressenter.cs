@@ -280,11 +280,11 @@ namespace BuCoClient.Presenters.Wizard
                     {
                     if (this.active == null || !this.active.Contains(actuator))
                         {
-                        Controller.Block(actuator, ClientBlockType.MotorsMinMax, -2, -2);
+                        Controller.Block(actuator, ClientBlockType.WizardBlock, -2, -2);
                         }
                     else
                         {
-                        Controller.Block(actuator, ClientBlockType.MotorsMinMax, 50, -2);
+                        Controller.Block(actuator, ClientBlockType.WizardBlock, 50, -2);
                         }
                     }
                 }
@@ -596,12 +596,12 @@ namespace BuCoClient.Presenters.Wizard
                     }
 
                 // -2 is passed as the second position for every group.
-                if (!Controller.Block(ClientBlockType.MotorsMinMax, activePosition, -2, activeActuators.Cast<IModelObject>()))
+                if (!Controller.Block(ClientBlockType.WizardBlock, activePosition, -2, activeActuators.Cast<IModelObject>()))
                     {
                     res = false;
                     return;
                     }
-                if (!Controller.Block(ClientBlockType.MotorsMinMax, inactivePosition, -2, actuators.Except(activeActuators).Cast<IModelObject>()))
+                if (!Controller.Block(ClientBlockType.WizardBlock, inactivePosition, -2, actuators.Except(activeActuators).Cast<IModelObject>()))
                     {
                     res = false;
                     return;

@@ -106,7 +106,7 @@ namespace BuCoClient.Presenters.Wizard
             Thread run = new Thread(new ThreadStart(() => {
                 // Runs on its own thread so the wizard moves on without waiting for the controller
                 // call.
-                Controller.Block(ClientBlockType.WIZARD, 0, -2, Discovered.Where( a => a.IsMotor).ToList(), null);
+                Controller.Block(ClientBlockType.WizardBlock, 0, -2, Discovered.Where( a => a.IsMotor).ToList(), null);
             }));
 
             run.Start();
@@ -194,7 +194,7 @@ namespace BuCoClient.Presenters.Wizard
             {
                 // A false result ends the test at once, but an exception is swallowed and the test
                 // still goes on to wait on the motors.
-                if (!Controller.Block(ClientBlockType.WIZARD, position, 0, actuators, null))
+                if (!Controller.Block(ClientBlockType.WizardBlock, position, 0, actuators, null))
                 {
                     return false;
                 }
@@ -253,7 +253,7 @@ namespace BuCoClient.Presenters.Wizard
         {
             foreach (Actuator act in actuators)
             {
-                if (!Controller.Block(act, ClientBlockType.WIZARD, position, -2))
+                if (!Controller.Block(act, ClientBlockType.WizardBlock, position, -2))
                 {
                     return false;
                 }

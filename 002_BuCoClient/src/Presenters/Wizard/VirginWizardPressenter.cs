@@ -941,7 +941,7 @@ namespace BuCoClient.Presenters.Wizard
                         // load-balanced.
                         if (dp.LoadBalanceIOMotors(discovered))
                         {
-                            this.RecoverDiscoverEvent(NewConfiguration.Controller, DiscoverProgress.DiscoveryDone, 1, 1);
+                            this.RecoverDiscoverEvent(NewConfiguration.Controller, DiscoverProgress.DiscoverSuccess, 1, 1);
                         }
                     }
                 })
@@ -959,7 +959,7 @@ namespace BuCoClient.Presenters.Wizard
         {
             switch (progress)
             {
-                case DiscoverProgress.DiscoveryDone:
+                case DiscoverProgress.DiscoverSuccess:
                     // Called from the recovery thread, so UI work goes through Dispatch. The flags
                     // are written on this thread.
                     View.Dispatch(delegate()
@@ -976,7 +976,7 @@ namespace BuCoClient.Presenters.Wizard
 
                     break;
 
-                case DiscoverProgress.Failed:
+                case DiscoverProgress.DiscoverFailed:
                     View.Dispatch(delegate()
                         {
                             View.ShowRecoverFailed();
@@ -1009,7 +1009,7 @@ namespace BuCoClient.Presenters.Wizard
             {
                 App.MainPresenter.ShowProgress(null, (ThreadStart)delegate
                     {
-                        NewConfiguration.Controller.BlockReset(null, ClientBlockType.Commissioning, true);
+                        NewConfiguration.Controller.BlockReset(null, ClientBlockType.WizardBlock, true);
 
                         NewConfiguration.Controller.ClearConfig(ConfigDatabase.Blocks, true);
 

@@ -5,7 +5,6 @@ using BuCoClient.EventHandlers;
 using ZalnoTo;
 using ZalnoTo.DomainModel;
 using ZalnoTo.SystemModel;
-using Sydera.Milania.FloorPlans.Parts;
 using Sydera.Milania.FloorPlans;
 
 namespace BuCoClient.Views.Interfaces {

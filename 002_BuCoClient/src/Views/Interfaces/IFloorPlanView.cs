@@ -5,7 +5,6 @@ using ZalnoTo;
 using ZalnoTo.DomainModel;
 using ZalnoTo.SystemModel;
 using Sydera.Milania.FloorPlans;
-using Sydera.Milania.FloorPlans.Parts;
 
 namespace BuCoClient.Views.Interfaces {
     /// <summary>

@@ -10,7 +10,6 @@ using BuCoClient.EventHandlers;
 using ZalnoTo.DomainModel;
 using ZalnoTo.SystemModel;
 using Utilities;
-using Sydera.Milania.FloorPlans.Navigation;
 
 namespace BuCoClient.Views.Interfaces {
     /// <summary>
