@@ -81,12 +81,13 @@ namespace ZalnoTo
         public bool DoesProtocolBreakCompatibility { get { return protocolVersion >= BuCoProtocol.OldestProtocolVersion && protocolVersion < BuCoProtocol.CurrentProtocolVersion; } }
 
         /// <summary>
-        /// reconnect drops the pooled sockets first, so the login goes out on a fresh connection.
-        /// A refused login keeps an earlier session; without one the controller is not connected.
+        /// reconnect, or other credentials, drop the pooled sockets first, so the login goes out on a
+        /// fresh connection and no socket keeps another user's session. A refused login keeps an
+        /// earlier session; without one the controller is not connected.
         /// </summary>
         public bool Login(string user, string password, bool reconnect)
         {
-            if (reconnect)
+            if (reconnect || user != this.username || password != this.password)
                 pool.Clear();
 
             bool refused;

@@ -22,7 +22,7 @@ namespace ZalnoTo
     ///
     ///   1 nop, 6 presence          ("" | "")                          → ok
     ///  133 login_plain             ("" | rec(user,password))          → AdminUserFormat record (user,user_level=(int)UserLevel); refused: 0
-    ///        (the wizard's "<default-user>"/"<default-password>" log in at UserLevel.Clear;
+    ///        (the wizard's "&lt;default-user&gt;"/"&lt;default-password&gt;" log in at UserLevel.Clear;
     ///        a session is per connection and the controller logs in again on every new connection)
     ///  136 logout                  ("" | "")                          → ok
     ///  162 get_buco_type           ("" | "")                          → DeviceType member name as text

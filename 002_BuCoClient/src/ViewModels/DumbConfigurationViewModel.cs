@@ -3,7 +3,6 @@ using AnimeoGUIControls.Properties;
 using BuCoClient.EventHandlers;
 using BuCoClient.ViewModels;
 using ZalnoTo;
-using ZalnoTo.ClientResponses;
 using ZalnoTo.DomainModel;
 using I18n;
 using Microsoft.Win32;

@@ -10,17 +10,6 @@ namespace ZalnoTo.DomainModel
     public class IModelObjectCollection<T> : BindingCollection<T>, ICollection<T> where T : class, IModelObject
     {
         /// <summary>
-        /// An object whose ID is already held is not added again. So a configuration parsed or
-        /// cloned into a BuCo, which starts with its Unassigned and Building groups, keeps one of
-        /// each, and parsing into a filled BuCo adds only what is new.
-        /// </summary>
-        public new void Add(T item)
-        {
-            if (!Contains(item.ID))
-                base.Add(item);
-        }
-
-        /// <summary>
         /// Returns the first object with this ID, or null when there is none.
         /// </summary>
         public T TryGet(string id)

@@ -182,8 +182,9 @@ namespace BuCo.Tests.Controller
         {
             using (var c = Connect())
             {
-                // larger than one chunk, so the upload goes in parts
-                byte[] data = Enumerable.Range(0, BuCoProtocol.ChunkSize + 1000).Select(i => (byte)i).ToArray();
+                // larger than one chunk, so the upload goes in parts; the last byte 0 must survive
+                byte[] data = Enumerable.Range(1, BuCoProtocol.ChunkSize + 1000).Select(i => (byte)i).ToArray();
+                data[data.Length - 1] = 0;
                 Assert.True(c.UploadFile("test.bin", new MemoryStream(data)));
 
                 bool exists;
