@@ -17,7 +17,7 @@ namespace BuCo.Tests.FloorPlans
         }
 
         [Fact]
-        public void Save_WritesTheDrawingsThatLoadReadsBack()
+        public void SaveWritesTheDrawingsThatLoadReadsBack()
         {
             var culture = Thread.CurrentThread.CurrentCulture;
             Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
@@ -45,7 +45,7 @@ namespace BuCo.Tests.FloorPlans
         }
 
         [Fact]
-        public void Save_WritesOnlyWhenChangedOrForced()
+        public void SaveWritesOnlyWhenChangedOrForced()
         {
             var store = new FloorPlanStore();
             var floorplans = new XElement("Floorplans", new XElement("Floorplan", new XAttribute("Name", "FromFile")));
@@ -66,7 +66,7 @@ namespace BuCo.Tests.FloorPlans
         }
 
         [Fact]
-        public void Read_TakesMissingValuesAsDefaults()
+        public void ReadTakesMissingValuesAsDefaults()
         {
             Assert.Empty(FloorPlanStore.Read(null));
 

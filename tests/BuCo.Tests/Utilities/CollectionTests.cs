@@ -69,7 +69,7 @@ namespace BuCo.Tests.Utilities
         }
 
         [Fact]
-        public void BindingCollection_announces_adds_and_removes()
+        public void BindingCollectionAnnouncesAddsAndRemoves()
         {
             var items = new BindingCollection<Item>();
             var log = Log(items);
@@ -96,7 +96,7 @@ namespace BuCo.Tests.Utilities
         }
 
         [Fact]
-        public void BindingCollection_clear_removes_each_item_with_its_notifications()
+        public void BindingCollectionClearRemovesEachItemWithItsNotifications()
         {
             var items = new BindingCollection<Item> { I("a"), I("web1"), I("b"), I("web2") };
             var log = Log(items);
@@ -112,7 +112,7 @@ namespace BuCo.Tests.Utilities
         }
 
         [Fact]
-        public void BindingCollection_update_data_updates_matches_and_adds_the_rest()
+        public void BindingCollectionUpdateDataUpdatesMatchesAndAddsTheRest()
         {
             Item a = I("a", ordinal: 1);
             var items = new BindingCollection<Item> { a };
@@ -126,7 +126,7 @@ namespace BuCo.Tests.Utilities
         }
 
         [Fact]
-        public void BindingCollection_survives_xml_serialization_and_refills_through_add()
+        public void BindingCollectionSurvivesXmlSerializationAndRefillsThroughAdd()
         {
             var holder = new Holder();
             holder.Items.Add(I("a", "p", 2));
@@ -144,7 +144,7 @@ namespace BuCo.Tests.Utilities
         }
 
         [Fact]
-        public void Sortable_collection_sorts_in_place_by_moves()
+        public void SortableCollectionSortsInPlaceByMoves()
         {
             Item c = I("c"), a1 = I("a", ordinal: 1), b = I("b"), a2 = I("a", ordinal: 2);
             var items = new SortableObservableCollection<Item> { c, a1, b, a2 };
@@ -168,7 +168,7 @@ namespace BuCo.Tests.Utilities
         }
 
         [Fact]
-        public void Wrapped_collection_follows_its_source()
+        public void WrappedCollectionFollowsItsSource()
         {
             var source = new ObservableCollection<string> { "a", "c" };
             var wrapped = new WrapObservableCollection<string, Wrapper, ObservableCollection<string>>(
@@ -190,7 +190,7 @@ namespace BuCo.Tests.Utilities
         }
 
         [Fact]
-        public void Flat_tree_keeps_items_in_depth_first_order()
+        public void FlatTreeKeepsItemsInDepthFirstOrder()
         {
             var tree = new FlatTree<Item>();
             var log = new List<string>();
@@ -234,7 +234,7 @@ namespace BuCo.Tests.Utilities
         [InlineData("", "", "ID can not be null or empty.")]
         [InlineData("a", "", "Item with id: \"a\" already exists in the list.")]
         [InlineData("n", "missing", "Parent with id \"missing\" does not exist.")]
-        public void Flat_tree_refuses_bad_items(string id, string parent, string message)
+        public void FlatTreeRefusesBadItems(string id, string parent, string message)
         {
             var tree = new FlatTree<Item> { I("a") };
             var e = Assert.Throws<ArgumentException>(() => tree.Add(I(id, parent)));
@@ -243,7 +243,7 @@ namespace BuCo.Tests.Utilities
         }
 
         [Fact]
-        public void Flat_tree_refuses_a_new_id_of_an_item()
+        public void FlatTreeRefusesANewIdOfAnItem()
         {
             var a = I("a");
             var tree = new FlatTree<Item> { a };

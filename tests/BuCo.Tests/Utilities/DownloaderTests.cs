@@ -64,7 +64,7 @@ namespace BuCo.Tests.Utilities
         }
 
         [Fact]
-        public void A_file_is_downloaded_in_blocks_with_progress()
+        public void AFileIsDownloadedInBlocksWithProgress()
         {
             var target = Path.Combine(dir, "sub", "big.bin");
             var progress = new List<Tuple<int, int, long>>();
@@ -80,7 +80,7 @@ namespace BuCo.Tests.Utilities
         }
 
         [Fact]
-        public void A_download_replaces_an_existing_file()
+        public void ADownloadReplacesAnExistingFile()
         {
             var target = Path.Combine(dir, "text.txt");
             Directory.CreateDirectory(dir);
@@ -94,13 +94,13 @@ namespace BuCo.Tests.Utilities
         }
 
         [Fact]
-        public void A_web_request_returns_the_text()
+        public void AWebRequestReturnsTheText()
         {
             Assert.Equal("hello from the test server", new Downloader().MakeWebRequest(baseUrl + "text"));
         }
 
         [Fact]
-        public void A_missing_file_throws_and_leaves_the_target_alone()
+        public void AMissingFileThrowsAndLeavesTheTargetAlone()
         {
             var target = Path.Combine(dir, "missing.bin");
             var e = Assert.Throws<WebException>(() => new Downloader().DownloadFile(baseUrl + "missing.bin", target));

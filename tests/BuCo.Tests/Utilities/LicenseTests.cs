@@ -23,7 +23,7 @@ namespace BuCo.Tests.Utilities
         }
 
         [Fact]
-        public void Licence_is_read_from_xml_and_from_a_file_and_its_keys_are_checked()
+        public void LicenceIsReadFromXmlAndFromAFileAndItsKeysAreChecked()
         {
             var xml = Xml("00:11:22:aa:bb:cc", DateTime.Today.AddDays(10));
             var fromXml = License.FromXml(xml);
@@ -60,7 +60,7 @@ namespace BuCo.Tests.Utilities
         [InlineData("abcd-efgh-ijkl-mnop-qrst-uvwx-ya")]
         [InlineData("ABCDEFGHIJKLMNOPQRSTUVWXYA")]
         [InlineData("ABCD:EFGH:IJKL:MNOP:QRST:UVWX:YA")]
-        public void A_key_is_read_whatever_its_case_and_separators(string written)
+        public void AKeyIsReadWhateverItsCaseAndSeparators(string written)
         {
             var license = License.FromXml(Xml("AABBCC", DateTime.Today, written));
             Assert.Equal(WrongKey, license["Logging"].KeyString);
@@ -68,13 +68,13 @@ namespace BuCo.Tests.Utilities
         }
 
         [Fact]
-        public void A_key_with_a_character_outside_base32_is_refused()
+        public void AKeyWithACharacterOutsideBase32IsRefused()
         {
             Assert.ThrowsAny<Exception>(() => License.FromXml(Xml("AABBCC", DateTime.Today, "ABCD-1BCD")));
         }
 
         [Fact]
-        public void A_licence_of_another_BuCo_is_refused()
+        public void ALicenceOfAnotherBuCoIsRefused()
         {
             var license = License.FromXml(Xml("11-22-33-44-55-66", DateTime.Today.AddYears(1)));
             Assert.False(license.ValidateBuCoID("00:11:22:AA:BB:CC"));
@@ -82,7 +82,7 @@ namespace BuCo.Tests.Utilities
         }
 
         [Fact]
-        public void A_missing_service_is_refused()
+        public void AMissingServiceIsRefused()
         {
             var license = License.FromXml(Xml("AABBCC", DateTime.Today.AddYears(1)));
             Assert.Null(license["Weather"]);
@@ -92,7 +92,7 @@ namespace BuCo.Tests.Utilities
         }
 
         [Fact]
-        public void Expired_and_soon_expiring_keys_are_reported()
+        public void ExpiredAndSoonExpiringKeysAreReported()
         {
             var license = License.FromXml(Xml("AABBCC", DateTime.Today.AddDays(10)));
 
@@ -111,7 +111,7 @@ namespace BuCo.Tests.Utilities
         }
 
         [Fact]
-        public void Replacing_a_key_keeps_its_place_and_a_new_service_is_added()
+        public void ReplacingAKeyKeepsItsPlaceAndANewServiceIsAdded()
         {
             var license = License.FromXml(Xml("AABBCC", DateTime.Today.AddDays(10)));
             var replacement = new LicenseKey("AAAA-AAAA") { ServiceName = "VirtualRemote" };

@@ -14,7 +14,7 @@ namespace BuCo.Tests.Utilities
         [InlineData(StateDeterminationType.ContainedObjects, "a1,a2,a3,a4")]
         [InlineData(StateDeterminationType.DominateObjects, "a5,a3,a7,a1,a6,a2,a4")]
         [InlineData(StateDeterminationType.ContainedObjects, "a5,a3,a7,a1,a6,a2,a4")]
-        public void Wizard_rounds_find_the_actuator_of_every_opening(StateDeterminationType type, string actuatorOfOpening)
+        public void WizardRoundsFindTheActuatorOfEveryOpening(StateDeterminationType type, string actuatorOfOpening)
         {
             // Opening i is driven by the i-th actuator of the list.
             var truth = actuatorOfOpening.Split(',').Select((a, i) => new { Opening = "o" + (i + 1), Actuator = a }).ToList();
@@ -46,7 +46,7 @@ namespace BuCo.Tests.Utilities
         }
 
         [Fact]
-        public void Reset_state_gives_the_opening_all_actuators_again()
+        public void ResetStateGivesTheOpeningAllActuatorsAgain()
         {
             var finder = new ObjectStateFinder<string, string>(
                 new List<string> { "o1", "o2" }, new List<string> { "a1", "a2" }, StateDeterminationType.DominateObjects);

@@ -15,7 +15,7 @@ namespace BuCo.Tests.Utilities
         }
 
         [Fact]
-        public void Pool_lends_objects_and_takes_them_back_on_dispose()
+        public void PoolLendsObjectsAndTakesThemBackOnDispose()
         {
             int made = 0;
             var pool = new ObjectPool<Pooled>(() => { made++; return new Pooled(); }, 1);
@@ -47,7 +47,7 @@ namespace BuCo.Tests.Utilities
         }
 
         [Fact]
-        public void Pool_ignores_objects_it_did_not_lend_or_after_clear()
+        public void PoolIgnoresObjectsItDidNotLendOrAfterClear()
         {
             int made = 0;
             var pool = new ObjectPool<Pooled>(() => { made++; return new Pooled(); }, 5);
@@ -71,7 +71,7 @@ namespace BuCo.Tests.Utilities
         }
 
         [Fact]
-        public void Wizard_flow_builds_pages_once_and_follows_its_conditions()
+        public void WizardFlowBuildsPagesOnceAndFollowsItsConditions()
         {
             int built = 0;
             bool skipOptional = false;
@@ -109,7 +109,7 @@ namespace BuCo.Tests.Utilities
         [InlineData("<r><v>4x</v></r>", "4x", 0)]
         [InlineData("<r><v>99999999999</v></r>", "99999999999", 0)]
         [InlineData("<r><w>42</w></r>", "", 0)]
-        public void Xml_values_are_read_with_empty_and_zero_for_missing_or_bad_ones(string xml, string text, int number)
+        public void XmlValuesAreReadWithEmptyAndZeroForMissingOrBadOnes(string xml, string text, int number)
         {
             var doc = new XmlDocument();
             doc.LoadXml(xml);

@@ -28,7 +28,7 @@ namespace BuCo.Tests.Utilities
         }
 
         [Fact]
-        public void Stored_values_are_shown_in_the_chosen_unit_and_read_back()
+        public void StoredValuesAreShownInTheChosenUnitAndReadBack()
         {
             // Convert: stored Celsius shown in Fahrenheit.
             Assert.Equal("68 °F", fahrenheit.GetUnitValueString(celsius.ConvertValueTo(fahrenheit, 20), true));
@@ -49,7 +49,7 @@ namespace BuCo.Tests.Utilities
         }
 
         [Fact]
-        public void A_unit_declared_in_xaml_converts_like_one_made_in_code()
+        public void AUnitDeclaredInXamlConvertsLikeOneMadeInCode()
         {
             var declared = new Unit { Name = "Fahrenheit", Abbreviation = "°F", Multiplier = 9, Divisor = 5, Offset = 32 };
             Assert.Equal("21.5 °C", celsius.GetUnitValueString(declared.ConvertValueTo(celsius, 70.7), true));
@@ -62,7 +62,7 @@ namespace BuCo.Tests.Utilities
         [InlineData("warm")]
         [InlineData("")]
         [InlineData("°F 68")]
-        public void Text_that_is_no_number_is_refused(string text)
+        public void TextThatIsNoNumberIsRefused(string text)
         {
             Assert.Throws<FormatException>(() => celsius.GetUnitValueFromString(text));
         }

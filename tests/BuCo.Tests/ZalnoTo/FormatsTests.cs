@@ -65,7 +65,7 @@ namespace BuCo.Tests.ZalnoTo
             "<ScriptMetadata /></Metadata></BuCo>";
 
         [Fact]
-        public void Groups_AreReadIntoTheirTypesAndLinked()
+        public void GroupsAreReadIntoTheirTypesAndLinked()
         {
             var buco = new Config(null);
             buco.ParseXML(Configuration);
@@ -98,7 +98,7 @@ namespace BuCo.Tests.ZalnoTo
         }
 
         [Fact]
-        public void Configuration_IsReadAndWrittenBackInTheFileAndTheBuCoForm()
+        public void ConfigurationIsReadAndWrittenBackInTheFileAndTheBuCoForm()
         {
             var buco = new Config(null);
             buco.ParseXML(Configuration);
@@ -119,7 +119,7 @@ namespace BuCo.Tests.ZalnoTo
         }
 
         [Fact]
-        public void Actuator_StateCharacteristicsAndMetadata_ReadAndWriteBack()
+        public void ActuatorStateCharacteristicsAndMetadataReadAndWriteBack()
         {
             var buco = new Config(null);
             const string payload = "actuator_id=A1,actuator_name=Kitchen\\2C left,hardware_id=HW1,secure_position=100," +
@@ -156,7 +156,7 @@ namespace BuCo.Tests.ZalnoTo
         }
 
         [Fact]
-        public void Sensor_ValuesLogsAndLogStatus_ReadAndWriteBack()
+        public void SensorValuesLogsAndLogStatusReadAndWriteBack()
         {
             var buco = new Config(null);
             const string payload = "sensor_id=S1,sensor_name=Wind 1,sensor_ndx=2,sensor_type=3,oActuatorInfo=\\01\\A0,hardware_id=HW1,emulated=1,use_sensor=0,subtype=17";
@@ -200,7 +200,7 @@ namespace BuCo.Tests.ZalnoTo
         }
 
         [Fact]
-        public void Remote_ReadAndWriteBack()
+        public void RemoteReadAndWriteBack()
         {
             var buco = new Config(null);
             const string payload = "remote_id=R1,remote_name=Door,hardware_id=HW1,script_id=remote_3btn,group_id=Door_local," +
@@ -238,7 +238,7 @@ namespace BuCo.Tests.ZalnoTo
         }
 
         [Fact]
-        public void Metadata_TimePeriodsAndPositions_ReadAndWriteBack()
+        public void MetadataTimePeriodsAndPositionsReadAndWriteBack()
         {
             var buco = new Config(null);
             string metadata = Xml("<Metadata><TimePeriods>" +
@@ -267,7 +267,7 @@ namespace BuCo.Tests.ZalnoTo
         [InlineData("<timeperiod Name=\"Night\" TypeString=\"Daily\" YearlyTypeString=\"EveryDay\" DayOfWeekString=\"Sunday\" DayOfWeekNum=\"0\" />")]
         [InlineData("<position Name=\"Night\" Position=\"100\" Angle=\"0\" />")]
         [InlineData("<suntrackpositions Name=\"Night\" MaximumPosition=\"1\" MaximumAngle=\"2\" MinimumPositionMove=\"3\" MinimumAngleMove=\"4\" UnsupportedPosition=\"5\" UnsupportedAngle=\"6\" />")]
-        public void PeriodsAndPositions_WithoutID_TakeTheirNameAsID(string item)
+        public void PeriodsAndPositionsWithoutIDTakeTheirNameAsID(string item)
         {
             string id;
             if (item.StartsWith("<timeperiod"))
@@ -280,7 +280,7 @@ namespace BuCo.Tests.ZalnoTo
         }
 
         [Fact]
-        public void HardwareAndIPIOStatus_ReadAndWriteBack()
+        public void HardwareAndIPIOStatusReadAndWriteBack()
         {
             var buco = new Config(null);
             var hardware = new Hardware(buco) { ID = "HW1" };
@@ -303,7 +303,7 @@ namespace BuCo.Tests.ZalnoTo
         }
 
         [Fact]
-        public void UsersAndBlocks_ReadAndWriteBack()
+        public void UsersAndBlocksReadAndWriteBack()
         {
             var buco = new Config(null);
             const string user = "user_id=ann,realname=Ann Smith,password=secret,user_type=1";
@@ -327,7 +327,7 @@ namespace BuCo.Tests.ZalnoTo
         }
 
         [Fact]
-        public void Function_CommandsConditionsTimersExecuteAndParameters_ReadAndWriteBack()
+        public void FunctionCommandsConditionsTimersExecuteAndParametersReadAndWriteBack()
         {
             string xml = Xml("<function Name=\"Sun\" Enabled=\"True\" Priority=\"200\" Type=\"0\" Alias=\"\" ID=\"Sun\" Parent=\"\" Ordinal=\"100\" " +
                 "AlwaysAssigned=\"False\" MultipleAllowed=\"False\" MaxAllowed=\"1\" Replaces=\"\" CanDisable=\"False\" Version=\"0\">" +
@@ -360,7 +360,7 @@ namespace BuCo.Tests.ZalnoTo
         }
 
         [Fact]
-        public void FilesAndPackages_ReadAndWriteBack()
+        public void FilesAndPackagesReadAndWriteBack()
         {
             const string file = "error=0,size=2048,version=3,mtime=86400,file=core.1234";
             var fileFormat = new FileInfoFormat();
