@@ -50,7 +50,8 @@ namespace ZalnoTo
     ///  68 block  ("" | "") → lines of BlockFormat (the block list)
     ///            (source id | BlockFormat record) → ok (block_id = owner; BlockType.System blocks: ID = BuCoSystemFunction name)
     ///  56 block_reset (source id or "" | rec(block_id,priority,single)) → ok; removes the blocks whose
-    ///            Source = path (unless ""), ID = block_id (if given) and Priority = priority (if given)
+    ///            Source = path (unless ""), ID = block_id (if given) and Priority = priority (if given);
+    ///            single=0 also removes every priority above it
     ///  30 wink_actuator (actuator id | "") → ok
     ///  101 detect_hardware ("" | "") → ok;  103 discover (hardware id | "") → decimal count of devices found
     ///  104 discover_actuator (actuator id | "") → ok;  110 detect_remote ("" | "") → ok

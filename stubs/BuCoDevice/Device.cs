@@ -179,7 +179,7 @@ namespace BuCoDevice
 
                     case T.msg_generate_2w_key:
                         state.Key2w = new Random().Next(0x10000).ToString("X4");
-                        foreach (var store in new[] { state.Running, state.Temporary, state.Commissioning })
+                        foreach (var store in state.Stores)
                             store.SetParameter("ioKey2w", state.Key2w);
                         return Reply.Text(state.Key2w);
                     case T.msg_share_2w_key:
@@ -642,7 +642,7 @@ namespace BuCoDevice
             if (!remove)
                 return Reply.Done();
             bool found = false;
-            foreach (var store in new[] { state.Running, state.Temporary, state.Commissioning })
+            foreach (var store in state.Stores)
                 found |= store.Table("ipio").RemoveAll(r => r.Get("ipio_id") == ipioID) > 0;
             return Reply.If(found, "no such ipio");
         }
@@ -650,7 +650,7 @@ namespace BuCoDevice
         private Reply ReplaceRecord(string table, string idField, string id, Record record)
         {
             bool found = false;
-            foreach (var store in new[] { state.Running, state.Temporary, state.Commissioning })
+            foreach (var store in state.Stores)
             {
                 var list = store.Table(table);
                 int index = list.FindIndex(r => r.Get(idField) == id);
@@ -700,41 +700,35 @@ namespace BuCoDevice
         {
             if (!values.ContainsKey(key))
                 return Reply.Error("no " + key);
-            bool found = false;
-            foreach (var store in new[] { state.Running, state.Temporary, state.Commissioning })
-            {
-                var record = store.Find("actuator", "actuator_id", actuatorID);
-                if (record != null)
-                {
-                    record.Set(field, values[key]);
-                    found = true;
-                }
-            }
-            return Reply.If(found, "no such actuator");
+            return Reply.If(ChangeActuator(actuatorID, r => r.Set(field, values[key])), "no such actuator");
         }
 
         private Reply SetIpPositions(string actuatorID, Dictionary<string, string> values)
         {
-            string list = Value(values, "ip_positions") ?? "";
-            var bytes = P.IpPositionList.Tokenize(list).Select(p => ((byte)int.Parse(p)).ToString("X2"));
+            var bytes = P.IpPositionList.Tokenize(Value(values, "ip_positions") ?? "").Select(p => ((byte)int.Parse(p)).ToString("X2"));
             string escaped = new Format.Tokenizers.HexEscapeValueTokenizer().UnTokenize(bytes);
+            return Reply.If(ChangeActuator(actuatorID, r => r.SetRaw("ip_positions", escaped)), "no such actuator");
+        }
+
+        private bool ChangeActuator(string actuatorID, Action<Record> change)
+        {
             bool found = false;
-            foreach (var store in new[] { state.Running, state.Temporary, state.Commissioning })
+            foreach (var store in state.Stores)
             {
                 var record = store.Find("actuator", "actuator_id", actuatorID);
                 if (record != null)
                 {
-                    record.SetRaw("ip_positions", escaped);
+                    change(record);
                     found = true;
                 }
             }
-            return Reply.If(found, "no such actuator");
+            return found;
         }
 
         private Reply UpdateActuatorGroups(string actuatorID, string text)
         {
             var links = P.FromLines(text).Select(l => P.ActuatorGroup.Parse(l)).ToList();
-            foreach (var store in new[] { state.Running, state.Temporary, state.Commissioning })
+            foreach (var store in state.Stores)
             {
                 if (store.Find("actuator", "actuator_id", actuatorID) == null)
                     continue;

@@ -274,6 +274,8 @@ namespace BuCoDevice
             Seed();
         }
 
+        public ConfigStore[] Stores { get { return new[] { Running, Temporary, Commissioning }; } }
+
         public DateTime UtcNow { get { return DateTime.UtcNow + ClockOffset; } }
 
         public static long Unix(DateTime utc)

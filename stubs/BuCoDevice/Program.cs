@@ -73,9 +73,6 @@ namespace BuCoDevice
                             reply = Reply.Error(ex.Message);
                         }
 
-                        if (reply.Close)
-                            break;
-
                         try
                         {
                             byte[] frame = BuildReply(reply.Ok ? (int)type : (int)RequestPacketType.msg_error, reply);
@@ -195,7 +192,6 @@ namespace BuCoDevice
         public bool Ok;
         public byte[] Payload;
         public int Offset;
-        public bool Close;
 
         public static Reply Done() { return new Reply { Ok = true }; }
         public static Reply Text(string text) { return new Reply { Ok = true, Payload = Encoding.UTF8.GetBytes(text ?? "") }; }
