@@ -310,9 +310,13 @@ namespace ZalnoTo
             } while (true);
         }
 
-        private static List<T> ParseLines<T>(string text, Func<string, T> parse)
+        /// <summary>
+        /// The records of a list reply, parsed a line each; null on failure.
+        /// </summary>
+        private List<T> ReadList<T>(RequestPacketType type, string path, Func<string, T> parse)
         {
-            return BuCoProtocol.FromLines(text).Select(parse).Where(o => o != null).ToList();
+            string text = Text(type, path);
+            return text != null ? BuCoProtocol.FromLines(text).Select(parse).Where(o => o != null).ToList() : null;
         }
 
         private void SetConnected(bool value)
@@ -419,18 +423,8 @@ namespace ZalnoTo
         {
             get
             {
-                string text;
-                if (!ReadConfig(ConfigDatabaseList.parameter, ConfigDatabase.Running, out text))
-                    return null;
                 int value;
-                var format = new ParameterFormat(false);
-                foreach (var line in BuCoProtocol.FromLines(text))
-                {
-                    var p = format.Parse(line, new Parameter());
-                    if (p.Key == BuCoProtocol.CommitNumberParameter && int.TryParse(p.Value, out value))
-                        return value;
-                }
-                return null;
+                return int.TryParse(GetParameter(BuCoProtocol.CommitNumberParameter), out value) ? value : (int?)null;
             }
         }
 
@@ -962,35 +956,20 @@ namespace ZalnoTo
 
         public bool UpdateCommandState(IBuCoStateMonitor monitor)
         {
-            string text = Text(RequestPacketType.msg_command_list, "");
-            if (text == null)
-                return false;
             var format = new CommandStateFormat { Monitor = monitor };
-            foreach (var line in BuCoProtocol.FromLines(text))
-                format.Parse(line, null);
-            return true;
+            return ReadList(RequestPacketType.msg_command_list, "", l => format.Parse(l, null)) != null;
         }
 
         public bool UpdateHardwareState(BuCo buCo)
         {
-            string text = Text(RequestPacketType.msg_hardware_status, "");
-            if (text == null)
-                return false;
             var format = new HardwareStatusFormat();
-            foreach (var line in BuCoProtocol.FromLines(text))
-                format.Parse(line, null, buCo);
-            return true;
+            return ReadList(RequestPacketType.msg_hardware_status, "", l => format.Parse(l, null, buCo)) != null;
         }
 
         public bool UpdateSensorState(BuCo buCo)
         {
-            string text = Text(RequestPacketType.msg_all_sensor_values, "");
-            if (text == null)
-                return false;
             var format = new SensorValueFormat { Monitor = buCo.Monitor ?? monitor };
-            foreach (var line in BuCoProtocol.FromLines(text))
-                format.Parse(line, null);
-            return true;
+            return ReadList(RequestPacketType.msg_all_sensor_values, "", l => format.Parse(l, null)) != null;
         }
 
         public bool SetEmulatedSensorValue(Sensor sensor, int value)
@@ -1004,13 +983,9 @@ namespace ZalnoTo
 
         public bool GetRemoteEventList(out List<RemoteEvent> events)
         {
-            events = null;
-            string text = Text(RequestPacketType.msg_show_remote_list, "");
-            if (text == null)
-                return false;
             var format = new RemoteEventFormat();
-            events = ParseLines(text, l => format.Parse(l, new RemoteEvent()));
-            return true;
+            events = ReadList(RequestPacketType.msg_show_remote_list, "", l => format.Parse(l, new RemoteEvent()));
+            return events != null;
         }
 
         public bool RemoteCommand(Remote remote, RemoteEventType eventType, RemoteCommandButtonType button)
@@ -1207,11 +1182,8 @@ namespace ZalnoTo
         /// </summary>
         public IEnumerable<Block> GetBlockList()
         {
-            string text = Text(RequestPacketType.msg_block, "");
-            if (text == null)
-                return null;
             var format = new BlockFormat();
-            return ParseLines(text, l => format.Parse(l, new Block()));
+            return ReadList(RequestPacketType.msg_block, "", l => format.Parse(l, new Block()));
         }
 
         public bool RemoveBlock(Block block)
@@ -1264,11 +1236,8 @@ namespace ZalnoTo
 
         private IEnumerable<DomainModel.FileInfo> ReadDirectory(string directory)
         {
-            string text = Text(RequestPacketType.msg_opkg_file_dir, directory);
-            if (text == null)
-                return null;
             // A new format each line: FileInfoFormat sets the entry type only on its first entry.
-            return ParseLines(text, l => new FileInfoFormat().Parse(l, new DomainModel.FileInfo()));
+            return ReadList(RequestPacketType.msg_opkg_file_dir, directory, l => new FileInfoFormat().Parse(l, new DomainModel.FileInfo()));
         }
 
         public IEnumerable<DomainModel.FileInfo> GetPackageFilesInfo()
@@ -1298,11 +1267,8 @@ namespace ZalnoTo
 
         public IEnumerable<PackageInfo> GetInstalledPackagesInfo()
         {
-            string text = Text(RequestPacketType.msg_opkg_list_installed, "");
-            if (text == null)
-                return null;
             var format = new PackageInfoFormat(false);
-            return ParseLines(text, l => format.Parse(l, new PackageInfo()));
+            return ReadList(RequestPacketType.msg_opkg_list_installed, "", l => format.Parse(l, new PackageInfo()));
         }
 
         public bool PackageUpload(string filename, Stream data)
@@ -1433,13 +1399,9 @@ namespace ZalnoTo
 
         public bool ListAdminUsers(out IEnumerable<AdminUser> users)
         {
-            users = null;
-            string text = Text(RequestPacketType.msg_admin_user_list, "");
-            if (text == null)
-                return false;
             var format = new AdminUserFormat();
-            users = ParseLines(text, l => format.Parse(l, new AdminUser()));
-            return true;
+            users = ReadList(RequestPacketType.msg_admin_user_list, "", l => format.Parse(l, new AdminUser()));
+            return users != null;
         }
 
         public bool SetMaintenanceMode(bool modeOn, BuCoMaintenanceExitAction exitAction, string message = null)
@@ -1487,11 +1449,8 @@ namespace ZalnoTo
 
         public IEnumerable<SensorLogStatus> GetSensorLogInfo()
         {
-            string text = Text(RequestPacketType.msg_sensor_log_info, "");
-            if (text == null)
-                return null;
             var format = new SensorLogStatusFormat();
-            return ParseLines(text, l => format.Parse(l, new SensorLogStatus()));
+            return ReadList(RequestPacketType.msg_sensor_log_info, "", l => format.Parse(l, new SensorLogStatus()));
         }
 
         public Log GetApplicationLog(DateTime from, DateTime to, ref ulong cookie)
@@ -1510,7 +1469,7 @@ namespace ZalnoTo
             if (!Ok(r))
                 return null;
             cookie = (ulong)r.Offset;
-            var lines = r.PayloadAsString.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries)
+            var lines = r.PayloadAsString.Split(new[] { BuCoProtocol.LogLineSeparator }, StringSplitOptions.RemoveEmptyEntries)
                 .Where(l => l.Trim().Length > 0)
                 .Select(l => new LogLine(l.TrimEnd('\r')));
             return new Log(lines.ToList(), RunningConfig);

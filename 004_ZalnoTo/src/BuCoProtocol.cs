@@ -76,7 +76,7 @@ namespace ZalnoTo
     ///  148 actuator_label (actuator id | rec(actuator_name)) → the name as stored (text), or empty
     ///  149 actuator_ip (actuator id | rec(ip_positions="p;p;p")) → ok
     ///  150 log_read ("" | rec(from,to) unix, to 0 = now; request Offset = cookie)
-    ///            → LogLine text lines joined by "\n" after the cookie; reply Offset = new cookie (unchanged when none)
+    ///            → LogLine text lines joined by LogLineSeparator after the cookie; reply Offset = new cookie (unchanged when none)
     ///  151 sensor_log_read (sensor id | rec(from_time,to_time,step)) → SensorLogFormat record
     ///  152 sensor_log_info ("" | "") → lines of SensorLogStatusFormat
     ///  190 get_maintanence_mode ("" | "") → rec(mode,exit_action,message)
@@ -108,6 +108,7 @@ namespace ZalnoTo
         public const string PackagesInfo = "packages.info";
         public const string ConfigScriptName = "ConfigScript";
         public const string CommitNumberParameter = "COMMIT_NR";
+        public const string LogLineSeparator = "\n";
 
         public static RecordFormat Login { get { return new RecordFormat("user", "password"); } }
         public static AdminUserFormat LoginReply { get { return new AdminUserFormat(); } }

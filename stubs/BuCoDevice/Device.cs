@@ -119,7 +119,7 @@ namespace BuCoDevice
                         return SetTime(P.SetTime.Parse(text));
 
                     case T.msg_admin_user_list:
-                        return Reply.Text(P.ToLines(state.Users.Select(u => new Record("user", u.Name, "user_level", u.Level).ToString())));
+                        return Reply.Text(P.ToLines(state.Users.Select(u => UserRecord(u.Name, u.Level))));
                     case T.msg_admin_user_add:
                         return AddUser(P.AddUser.Parse(text), path);
                     case T.msg_admin_user_del:
@@ -205,7 +205,9 @@ namespace BuCoDevice
                     case T.msg_update_actuator_groups:
                         return UpdateActuatorGroups(path, text);
                     case T.msg_actuator_virgin:
-                        return Reply.If(state.Actuators.Any(a => a.ID == path), "no such actuator");
+                        // a virgin motor forgets what was programmed into it: its groups and end limit
+                        UpdateActuatorGroups(path, "");
+                        return Reply.If(ChangeActuator(path, r => r.Set("down_limit", "0")), "no such actuator");
                     case T.msg_set_actuator_turn_direction:
                         return SetActuatorField(path, "direction", P.TurnDirection.Parse(text), "direction");
                     case T.msg_actuator_endlimits:
@@ -230,7 +232,7 @@ namespace BuCoDevice
                             "exists", s.Log.Count > 0 ? 1 : 0, "error", 0).ToString())));
 
                     case T.msg_get_maintanence_mode:
-                        return Reply.Text(new Record("mode", state.Maintenance ? 1 : 0, "exit_action", state.MaintenanceExitAction, "message", state.MaintenanceMessage).ToString());
+                        return Reply.Text(P.Maintenance.Generate("mode", state.Maintenance, "exit_action", state.MaintenanceExitAction, "message", state.MaintenanceMessage));
                     case T.msg_set_maintanence_mode:
                         var mode = P.Maintenance.Parse(text);
                         state.Maintenance = Flag(mode, "mode", false);
@@ -290,7 +292,12 @@ namespace BuCoDevice
             session.User = user;
             session.Level = level;
             state.AddLog("CLIENT_CONNECTED", "user=" + user + ";");
-            return Reply.Text(new Record("user", user, "user_level", level).ToString());
+            return Reply.Text(UserRecord(user, level));
+        }
+
+        private static string UserRecord(string name, int level)
+        {
+            return P.LoginReply.Generate(new AdminUser { Username = name, Level = (UserLevel)level });
         }
 
         private Reply Download(ConfigStore store, bool running, string path)
@@ -428,7 +435,7 @@ namespace BuCoDevice
             catch (Exception)
             {
             }
-            return Reply.Text(new Record("utc", DeviceState.Unix(utc), "local", DeviceState.Unix(utc + zone), "timezone", state.TimeZone, "location", state.Location).ToString());
+            return Reply.Text(P.Time.Generate("utc", DeviceState.Unix(utc), "local", DeviceState.Unix(utc + zone), "timezone", state.TimeZone, "location", state.Location));
         }
 
         private Reply SetTime(Dictionary<string, string> time)
@@ -763,7 +770,7 @@ namespace BuCoDevice
                 if (time >= from && time <= to)
                     lines.Add(line);
             }
-            return new Reply { Ok = true, Payload = Encoding.UTF8.GetBytes(string.Join("\n", lines)), Offset = state.Log.Count };
+            return new Reply { Ok = true, Payload = Encoding.UTF8.GetBytes(string.Join(P.LogLineSeparator, lines)), Offset = state.Log.Count };
         }
 
         private Reply ReadSensorLog(string sensorID, Dictionary<string, string> range)

@@ -313,10 +313,10 @@ namespace BuCoDevice
         public void Commit(ConfigStore source)
         {
             int number;
-            if (!int.TryParse(source.GetParameter("COMMIT_NR") ?? Running.GetParameter("COMMIT_NR"), out number))
+            if (!int.TryParse(source.GetParameter(BuCoProtocol.CommitNumberParameter) ?? Running.GetParameter(BuCoProtocol.CommitNumberParameter), out number))
                 number = 0;
             source.CopyTo(Running);
-            Running.SetParameter("COMMIT_NR", (number + 1).ToString());
+            Running.SetParameter(BuCoProtocol.CommitNumberParameter, (number + 1).ToString());
             SyncDevices();
             AddLog("CONFIG_COMMIT_DONE", "commit_nr=" + (number + 1) + ";");
         }
@@ -349,7 +349,7 @@ namespace BuCoDevice
         private void Seed()
         {
             Running.SetParameter("BUCO_MACADDRESS", "00:11:22:33:44:55");
-            Running.SetParameter("COMMIT_NR", "1");
+            Running.SetParameter(BuCoProtocol.CommitNumberParameter, "1");
             Running.SetParameter("Configuration.ModelVersion", "11");
             Running.SetParameter("BuCoVersion", "3");
             Running.SetParameter("Configuration.Tool", "BuCoClient");

@@ -66,20 +66,6 @@ namespace BuCo.Tests.Controller
         }
 
         [Fact]
-        public void NoDeviceIsNotALoginFailure()
-        {
-            int port;
-            using (var own = new DeviceFixture())
-                port = own.Port;
-            using (var c = Connect(port))
-            {
-                Assert.False(c.Connected);
-                Assert.False(c.LoginFailed);
-                Assert.NotNull(c.Monitor);
-            }
-        }
-
-        [Fact]
         public void DownloadsTheConfigurationAndUploadsItBack()
         {
             using (var c = Connect())
@@ -532,6 +518,14 @@ namespace BuCo.Tests.Controller
                 Assert.False(c.Connected);
                 Assert.False(c.LoginFailed);
                 Assert.Null(c.GetBlockList());
+
+                // no device at construction is not a login failure either
+                using (var none = Connect(own.Port))
+                {
+                    Assert.False(none.Connected);
+                    Assert.False(none.LoginFailed);
+                    Assert.NotNull(none.Monitor);
+                }
 
                 // back after a reboot: the next request connects and logs in again
                 own.Start();
