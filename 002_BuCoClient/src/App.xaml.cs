@@ -15,7 +15,7 @@ using log4net;
 using log4net.Config;
 using log4net.Core;
 using log4net.Repository;
-using Microsoft.Practices.Unity;
+using Unity;
 using BuCoClient.EventHandlers;
 using BuCoClient.Presenters;
 using BuCoClient.Views;

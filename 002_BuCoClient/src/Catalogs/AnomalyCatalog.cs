@@ -7,7 +7,7 @@ using BuCoClient.Controls;
 using BuCoClient.Views.Interfaces;
 using I18n;
 using ZalnoTo.DomainModel;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace BuCoClient.Catalogs
 {

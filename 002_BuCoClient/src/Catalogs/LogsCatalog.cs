@@ -3,7 +3,7 @@ using System.Windows.Controls;
 using BuCoClient.Controls;
 using BuCoClient.Views.Interfaces;
 using I18n;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace BuCoClient.Catalogs
 {

@@ -33,17 +33,17 @@ namespace BuCoClient.Controls
 
             switch (sensorType)
             {
-                case SensorType.Light:
+                case SensorType.Sun:
                     // Integer division drops the remainder: 45999 shows "45 klux", and anything
                     // under 1000 shows "0 klux".
                     return (val / 1000) + " klux";
-                case SensorType.Temperature:
+                case SensorType.Temp:
                     return val + " °C";
-                case SensorType.Power:
+                case SensorType.Switch:
                     return val <= 0 ? "Off" : "On";
-                case SensorType.Wind:
+                case SensorType.WindSpeed:
                     return val + " m/s";
-                case SensorType.Azimuth:
+                case SensorType.WindDir:
                     return val + " °";
                 case SensorType.Rain:
                     return val == 1 ? "Rain" : "No rain";

@@ -257,7 +257,7 @@ namespace BuCoClient.Data
         {
             get
             {
-                var type = LogLineType.Info;
+                var type = LogLineType.System;
 
                 var variantString = Variant;
                 if (!string.IsNullOrEmpty(variantString))
@@ -270,14 +270,14 @@ namespace BuCoClient.Data
                     if (LogLine.LogTypes.TryGetValue(id, out type))
                         return type;
                     else
-                        return LogLineType.Info;
+                        return LogLineType.System;
                 }
                 else
                 {
                     if (LogLine.LogTypes.TryGetValue(ID, out type))
                         return type;
                     else
-                        return LogLineType.Info;
+                        return LogLineType.System;
                 }
             }
         }

@@ -7,7 +7,7 @@ using System.Windows;
 using BuCoClient.Properties;
 using AnimeoGUIControls;
 using BuCoClient.Views.Interfaces;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace BuCoClient.EventHandlers
 {
@@ -23,7 +23,7 @@ namespace BuCoClient.EventHandlers
         {
             // Structural changes are allowed only on a production configuration while config mode
             // is on.
-            get { return Configuration.Type != ConfigurationType.Production || IsReadOnly; }
+            get { return Configuration.Type != ConfigurationType.GroupBased || IsReadOnly; }
         }
 
         public bool IsReadOnly
@@ -64,12 +64,12 @@ namespace BuCoClient.EventHandlers
                     var functionSource = source as Function;
                     if (functionSource != null)
                     {
-                        if ((targetGroup.Type == GroupType.ComfortGroup && functionSource.Type == FunctionType.Comfort) ||
-                            (targetGroup.Type == GroupType.SecurityGroup && functionSource.Type == FunctionType.Security))
+                        if ((targetGroup.Type == GroupType.Comfort && functionSource.Type == FunctionType.Comfort) ||
+                            (targetGroup.Type == GroupType.Security && functionSource.Type == FunctionType.Security))
                             return DragDropEffects.Copy;
                     }
                     var comfortSource = source as ComfortGroup;
-                    if (comfortSource != null && !IsConfigurationDisabled && targetGroup.Type == GroupType.SecurityGroup)
+                    if (comfortSource != null && !IsConfigurationDisabled && targetGroup.Type == GroupType.Security)
                         return DragDropEffects.Move;
                     var remoteSource = source as Remote;
                     if (remoteSource != null)
@@ -122,7 +122,7 @@ namespace BuCoClient.EventHandlers
                     var comfortSource = source as ComfortGroup;
                     // A comfort zone is only moved to a different security zone; dropping it on
                     // its own parent does nothing.
-                    if (comfortSource != null && !IsConfigurationDisabled && target != null && targetGroup.Type == GroupType.SecurityGroup && comfortSource.Parent != target)
+                    if (comfortSource != null && !IsConfigurationDisabled && target != null && targetGroup.Type == GroupType.Security && comfortSource.Parent != target)
                     {
                         if (MessageBox.Show(String.Format(Resources.strConfirmMoveActuator2Group, comfortSource.Name, comfortSource.Parent.Name, target.Name), Resources.strConfirmMoveTitle, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
                         {
@@ -243,7 +243,7 @@ namespace BuCoClient.EventHandlers
             if (sgName != null)
             {
                 // New security zones always go under the building group.
-                securityGroup = Configuration.BuCo.CreateGroup(sgName, GroupType.SecurityGroup, Configuration.BuCo.BuildingGroup) as SecurityGroup;
+                securityGroup = Configuration.BuCo.CreateGroup(sgName, GroupType.Security, Configuration.BuCo.BuildingGroup) as SecurityGroup;
             }
             return securityGroup;
         }
@@ -254,7 +254,7 @@ namespace BuCoClient.EventHandlers
             var cgName = AskComfortZoneName(Configuration.BuCo.GenerateGroupID(Resources.strDefaultComfortZoneName));
             if (cgName != null)
             {
-                comfortGroup = Configuration.BuCo.CreateGroup(cgName, GroupType.ComfortGroup, parent) as ComfortGroup;
+                comfortGroup = Configuration.BuCo.CreateGroup(cgName, GroupType.Comfort, parent) as ComfortGroup;
             }
             return comfortGroup;
         }
@@ -324,8 +324,8 @@ namespace BuCoClient.EventHandlers
         {
             // Security zones accept both comfort and security functions; comfort zones accept only
             // comfort functions.
-            if ((group.Type == GroupType.ComfortGroup && function.Type == FunctionType.Comfort) ||
-                (group.Type == GroupType.SecurityGroup && (function.Type == FunctionType.Comfort || function.Type == FunctionType.Security)))
+            if ((group.Type == GroupType.Comfort && function.Type == FunctionType.Comfort) ||
+                (group.Type == GroupType.Security && (function.Type == FunctionType.Comfort || function.Type == FunctionType.Security)))
             {
                 // The user is asked only when the function already belongs to a group; otherwise
                 // it is copied without a prompt.

@@ -4,7 +4,6 @@ using BuCoClient.Views.Interfaces;
 using ZalnoTo.DomainModel;
 using Utilities;
 using ZalnoTo;
-using BuCoClient.Observer;
 
 namespace BuCoClient.EventHandlers
 {

@@ -5,7 +5,7 @@ using BuCoClient.Views;
 using BuCoClient.Views.Interfaces;
 using ZalnoTo;
 using ZalnoTo.DomainModel;
-using Microsoft.Practices.Unity;
+using Unity;
 using Utilities;
 
 namespace BuCoClient.Presenters

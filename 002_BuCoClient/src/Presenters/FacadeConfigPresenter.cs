@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using BuCoClient.Views.Interfaces;
 using ZalnoTo.DomainModel;
-using Microsoft.Practices.Unity;
+using Unity;
 using Utilities;
 using BuCoClient.Properties;
 
@@ -100,7 +100,7 @@ namespace BuCoClient.Presenters
                     else                                                                            // (2) Actuator IS NO LINKED OPENING
                     {
                         var memberOf = from gr in opening.Actuator.Groups
-                                       where gr.Type == GroupType.ComfortZone || gr.Type == GroupType.SecurityZone
+                                       where gr.Type == GroupType.Comfort || gr.Type == GroupType.Security
                                        select gr;
                         // ToList takes a snapshot because RemoveActuator changes the actuator's
                         // Groups while it is being looped over.
@@ -157,7 +157,7 @@ namespace BuCoClient.Presenters
                     {
                         // 2.1 Remove it from its zones and the facade
                         var oldGroups = from gr in occupant.Groups
-                                        where gr.Type == GroupType.ComfortZone || gr.Type == GroupType.SecurityZone
+                                        where gr.Type == GroupType.Comfort || gr.Type == GroupType.Security
                                         select gr;
                         foreach (var gr in oldGroups.ToList())
                             gr.RemoveActuator(occupant, true);
@@ -296,7 +296,7 @@ namespace BuCoClient.Presenters
                 if (secZone == null) return;
             }
 
-            string name = GetZoneName(GroupType.SecurityZone, secZone.Name);
+            string name = GetZoneName(GroupType.Security, secZone.Name);
             if (name == null) return;
             secZone.Name = name;
 
@@ -334,10 +334,10 @@ namespace BuCoClient.Presenters
 
             // Both names are asked for before anything is created, so cancelling either dialog
             // leaves the model unchanged.
-            string name = GetZoneName(GroupType.SecurityZone);
+            string name = GetZoneName(GroupType.Security);
             if (name == null) return null;
 
-            string comfZoneName = GetZoneName(GroupType.ComfortZone);
+            string comfZoneName = GetZoneName(GroupType.Comfort);
             if (comfZoneName == null)
                 return null;
             Group secZone = Facade.CreateSecurityZone(selectedOpenings, name);
@@ -462,7 +462,7 @@ namespace BuCoClient.Presenters
                 if (comfZone == null) return;
             }
 
-            string name = GetZoneName(GroupType.ComfortZone, comfZone.Name);
+            string name = GetZoneName(GroupType.Comfort, comfZone.Name);
             if (name == null) return;
             comfZone.Name = name;
 
@@ -508,7 +508,7 @@ namespace BuCoClient.Presenters
                 return;
             }
 
-            string comfZoneName = GetZoneName(GroupType.ComfortZone);
+            string comfZoneName = GetZoneName(GroupType.Comfort);
             if (comfZoneName == null) return;
             Facade.CreateComfortZone(secZone, actuators, comfZoneName);
 
@@ -634,7 +634,7 @@ namespace BuCoClient.Presenters
             foreach (var actuator in actuators)
             {
                 Facade.RemoveActuator(actuator, true);
-                var memberOf = actuator.Groups.Where(gr => gr.Type == GroupType.ComfortZone || gr.Type == GroupType.SecurityZone).ToList();
+                var memberOf = actuator.Groups.Where(gr => gr.Type == GroupType.Comfort || gr.Type == GroupType.Security).ToList();
                 foreach (var gr in memberOf)
                 {
                     gr.RemoveActuator(actuator, true);
@@ -705,7 +705,7 @@ namespace BuCoClient.Presenters
             if (secZone == null)
                 return null;
 
-            if (secZone.Type != GroupType.SecurityZone)
+            if (secZone.Type != GroupType.Security)
                 return null;
 
             Group comfZone = null;
@@ -714,7 +714,7 @@ namespace BuCoClient.Presenters
             {
                 // A single child that is not a comfort zone leads to a new comfort zone being
                 // created.
-                comfZone = secZone.ChildGroups.FirstOrDefault(g => g.Type == GroupType.ComfortZone);
+                comfZone = secZone.ChildGroups.FirstOrDefault(g => g.Type == GroupType.Comfort);
             }
             else if (count > 1)
             {
@@ -724,10 +724,10 @@ namespace BuCoClient.Presenters
 
             if (comfZone == null)
             {
-                string name = GetZoneName(GroupType.ComfortZone);
+                string name = GetZoneName(GroupType.Comfort);
                 if (name == null) return null;
                 
-                comfZone = Facade.BuCo.CreateGroup(name, GroupType.ComfortZone, secZone);
+                comfZone = Facade.BuCo.CreateGroup(name, GroupType.Comfort, secZone);
             }
             return comfZone;
         }
@@ -743,18 +743,18 @@ namespace BuCoClient.Presenters
         {
             switch (type)
             {
-                case GroupType.SecurityZone:
-                case GroupType.ComfortZone:
+                case GroupType.Security:
+                case GroupType.Comfort:
                     string zoneName = null;
                     IEnumerable<Group> existingGroups = null;
                     do
                     {
-                        if (type == GroupType.ComfortZone)
+                        if (type == GroupType.Comfort)
                         {
                             zoneName = View.AskComfortZoneName(Facade.BuCo.GenerateGroupID(defaultName ?? Resources.strDefaultComfortZoneName));
                             existingGroups = Facade.BuCo.ComfortGroups;
                         }
-                        else if (type == GroupType.SecurityZone)
+                        else if (type == GroupType.Security)
                         {
                             zoneName = View.AskSecurityZoneName(Facade.BuCo.GenerateGroupID(defaultName ?? Resources.strDefaultSecurityZoneName));
                             existingGroups = Facade.BuCo.SecurityGroups;

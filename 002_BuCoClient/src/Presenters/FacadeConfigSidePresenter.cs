@@ -1,11 +1,9 @@
 using System.Linq;
 using System.Windows;
-using AnimeoGUIControls.DragNDrop;
 using BuCoClient.Views;
 using BuCoClient.Views.Interfaces;
 using ZalnoTo.DomainModel;
-using ZalnoTo.Events;
-using Microsoft.Practices.Unity;
+using Unity;
 using BuCoClient.EventHandlers;
 
 namespace BuCoClient.Presenters

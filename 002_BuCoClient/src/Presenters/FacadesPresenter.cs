@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using BuCoClient.EventHandlers;
-using BuCoClient.Resources.Language.ControlsText;
-using BuCoClient.Views.Dialogs;
 using BuCoClient.Views.Interfaces;
 using ZalnoTo.DomainModel;
-using ZalnoTo.Events;
 using Utilities;
 
 namespace BuCoClient.Presenters

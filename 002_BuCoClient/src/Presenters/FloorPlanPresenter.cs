@@ -1,4 +1,5 @@
 using System;
+using Unity;
 using System.Linq;
 using System.Xml.Linq;
 using BuCoClient.EventHandlers;

@@ -1,4 +1,5 @@
 using System;
+using Unity;
 using BuCoClient.Views.Interfaces;
 using Utilities;
 using Utilities.Locations;

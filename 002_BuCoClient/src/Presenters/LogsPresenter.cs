@@ -11,7 +11,7 @@ using BuCoClient.Data;
 using I18n;
 using AnimeoGUIControls;
 using System.Windows;
-using Microsoft.Practices.Unity;
+using Unity;
 
 
 namespace BuCoClient.Presenters

@@ -13,8 +13,6 @@ using BuCoClient.AnimeoServiceReference;
 using BuCoClient.Data;
 using BuCoClient.Presenters.Wizard;
 using BuCoClient.Properties;
-using BuCoClient.Tasks;
-using BuCoClient.Utility;
 using BuCoClient.Views;
 using BuCoClient.Views.Interfaces;
 using ZalnoTo;
@@ -24,10 +22,11 @@ using Format;
 using Format.Tokenizers;
 using Ionic.Zip;
 using log4net;
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Win32;
 using Sydera.Milania.FloorPlans;
 using FileInfo = ZalnoTo.DomainModel.FileInfo;
+using BuCo = ZalnoTo.DomainModel.BuCo;
 
 namespace BuCoClient.Presenters
 {
@@ -688,7 +687,7 @@ namespace BuCoClient.Presenters
             View.BeginDispatch(() =>
             {
                 this.MainViews.Clear();
-                if (Configuration.Type == ConfigurationType.Facade)
+                if (Configuration.Type == ConfigurationType.FacadeBased)
                     ShowFacades();
                 ShowZones();
                 ShowFloorplans();
@@ -1583,7 +1582,7 @@ namespace BuCoClient.Presenters
 
         public void PreLayoutFacade(Configuration conf)
         {
-            if (Configuration.Type == ConfigurationType.Facade)
+            if (Configuration.Type == ConfigurationType.FacadeBased)
             {
                 Configuration config = new Configuration(new BuCo(null), null);
                 foreach (Facade f in conf.BuCo.Facades)
@@ -1711,7 +1710,7 @@ namespace BuCoClient.Presenters
                     App.Current.Shutdown(-1);
                 }
             }
-            if (!buCo.Scripts.Any(s => s.ScriptType != ScriptType.Web))
+            if (!buCo.Scripts.Any(s => s.ScriptType != ScriptType.WebRemote))
             {
                 ReloadRemoteScripts(buCo);
             }
@@ -1720,7 +1719,7 @@ namespace BuCoClient.Presenters
         public static void ReloadRemoteScripts(BuCo buCo)
         {
             // Only non-web scripts are replaced; web scripts are kept.
-            buCo.Scripts.Clear(s => s.ScriptType != ScriptType.Web);
+            buCo.Scripts.Clear(s => s.ScriptType != ScriptType.WebRemote);
             ScriptMetadataFormat format = new ScriptMetadataFormat();
             String xml = File.ReadAllText(App.startupPath + "\\Data\\RemoteScripts.xml");
             XmlTokenizer tok = new XmlTokenizer("Scripts");

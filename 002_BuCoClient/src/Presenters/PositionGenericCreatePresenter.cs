@@ -4,7 +4,7 @@ using System.Linq;
 using ZalnoTo.DomainModel;
 using BuCoClient.Views;
 using BuCoClient.Views.Interfaces;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace BuCoClient.Presenters
 {

@@ -3,9 +3,8 @@ using System.ComponentModel;
 using System.Linq;
 using BuCoClient.Views.Interfaces;
 using ZalnoTo.DomainModel;
-using BuCoClient.Presenters.Interfaces;
 using BuCoClient.EventHandlers;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace BuCoClient.Presenters
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ZalnoTo.DomainModel;
-using Microsoft.Practices.Unity;
+using Unity;
 using Utilities;
 using BuCoClient.Views.Interfaces;
 using BuCoClient.Presenters.Wizard;

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using ZalnoTo.DomainModel;
-using Microsoft.Practices.Unity;
+using Unity;
 using Utilities;
 using BuCoClient.Views.Interfaces;
 using BuCoClient.Presenters.Wizard;

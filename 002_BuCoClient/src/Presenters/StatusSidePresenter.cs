@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using BuCoClient.Presenters;
+using BuCoClient.ViewModel;
 using BuCoClient.Views.Interfaces;
 using ZalnoTo.DomainModel;
 using Utilities.Weather;
@@ -95,7 +96,7 @@ namespace BuCoClient.Presenters
         private SensorStatus MaxTemp(bool isOutside)
         {
             IEnumerable<Sensor> sensors = Configuration.Controller.RunningConfig.Sensors
-                .Where(s => s.Status != null && s.Use && s.Type == SensorType.Temperature && s.Hardware.IsOutsideSensorBox == isOutside)
+                .Where(s => s.Status != null && s.Use && s.Type == SensorType.Temp && s.Hardware.IsOutsideSensorBox == isOutside)
                 .ToList();
             if (sensors.Count() > 0)
                 return sensors.Max(s => s.Status);
@@ -105,7 +106,7 @@ namespace BuCoClient.Presenters
         private SensorStatus MaxWindSpeed()
         {
             IEnumerable<Sensor> sensors = Configuration.Controller.RunningConfig.Sensors
-                .Where(s => s.Status != null && s.Use && s.Type == SensorType.Wind)
+                .Where(s => s.Status != null && s.Use && s.Type == SensorType.WindSpeed)
                 .ToList();
 
             if (sensors.Count() > 0)
@@ -120,7 +121,7 @@ namespace BuCoClient.Presenters
         private int? WindDir()
         {
             IEnumerable<Sensor> sensors = Configuration.Controller.RunningConfig.Sensors
-                .Where(s => s.Status != null && s.Use && s.Type == SensorType.WindDirection);
+                .Where(s => s.Status != null && s.Use && s.Type == SensorType.WindDir);
 
             if (sensors.Count() > 0)
             {
@@ -138,7 +139,7 @@ namespace BuCoClient.Presenters
         private bool? Percipitation()
         {
             IEnumerable<Sensor> sensors = Configuration.Controller.RunningConfig.Sensors
-                .Where(s => s.Status != null && s.Use && s.Type == SensorType.Precipitation);
+                .Where(s => s.Status != null && s.Use && s.Type == SensorType.Rain);
             if (sensors.Count() > 0)
             {
                 return sensors.Any(s => s.Status.Value == 1);
@@ -149,7 +150,7 @@ namespace BuCoClient.Presenters
         private SensorStatus SolarRadiation()
         {
             IEnumerable<Sensor> sensors = Configuration.Controller.RunningConfig.Sensors
-                .Where(s => s.Status != null && s.Use && s.Type == SensorType.SolarRadiation)
+                .Where(s => s.Status != null && s.Use && s.Type == SensorType.Sun)
                 .ToList();
 
             if (sensors.Count() > 0)

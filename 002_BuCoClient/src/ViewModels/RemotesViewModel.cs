@@ -9,7 +9,7 @@ using BuCoClient.ViewModels;
 using BuCoClient.Presenters.Wizard;
 using BuCoClient.Presenters;
 using BuCoClient;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace BuCoClient.ViewModels
 {

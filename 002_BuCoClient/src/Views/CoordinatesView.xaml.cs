@@ -1,7 +1,6 @@
 using System;
 using BuCoClient;
 using ZalnoTo.DomainModel;
-using ViewModel;
 using BuCoClient.Presenters;
 using System.Windows;
 using BuCoClient.Views.Interfaces;

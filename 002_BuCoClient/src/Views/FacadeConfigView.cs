@@ -17,10 +17,8 @@ using Domain = ZalnoTo.DomainModel;
 using System.Collections;
 using AnimeoGUIControls;
 using System.ComponentModel;
-using BuCoClient.ViewModel.OpenItems;
 using System.Windows.Threading;
 using DisplayInActuatorView = ZalnoTo.DomainModel.Actuator;
-using CellBackgroundType = AnimeoGUIControls.OpeningCellType;
 using Cell = AnimeoGUIControls.Cell;
 
 namespace BuCoClient.Views
@@ -427,7 +425,7 @@ namespace BuCoClient.Views
             bool shiftPressed = (ViewCZ.IsChecked == true);
 
             // The two booleans come from the zone radio buttons, not from the keyboard.
-            UIOpening.Select(targetOpening, openings, ctrlPressed, shiftPressed, false);
+            UIOpening.Select(targetOpening, openings, ctrlPressed, shiftPressed, false, false);
 
             if (ActuatorSelected != null)
                 ActuatorSelected(this, targetOpening.Opening, false, false);

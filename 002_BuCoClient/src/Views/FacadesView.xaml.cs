@@ -23,7 +23,7 @@ namespace BuCoClient.Views
     /// <summary>
     /// Interaction logic for FacadesView.xaml
     /// </summary>
-    public partial class FacadesView : ViewBase, IFacadesView, IZoomableWorkArea, IDropObjectProvider, IDesignView
+    public partial class FacadesView : ViewBase, IFacadesView, IZoomableWorkArea, IDropObjectProvider, IDesignView, ISelection
     {
         ZoomManager zoomManager;
         bool isLayoutMode = false;
@@ -172,21 +172,21 @@ namespace BuCoClient.Views
             switch(contentAlignment)
             {
                 case System.Drawing.ContentAlignment.TopLeft:
-                    return MergeAlignment.TopLeftCorner;
+                    return MergeAlignment.LeftTop;
                 case System.Drawing.ContentAlignment.TopCenter:
-                    return MergeAlignment.TopCenter;
+                    return MergeAlignment.Top;
                 case System.Drawing.ContentAlignment.TopRight:
-                    return MergeAlignment.TopRightCorner;
+                    return MergeAlignment.RightTop;
                 case System.Drawing.ContentAlignment.BottomCenter:
-                    return MergeAlignment.BottomCenter;
+                    return MergeAlignment.Bottom;
                 case System.Drawing.ContentAlignment.BottomRight:
                 case System.Drawing.ContentAlignment.MiddleRight:
-                    return MergeAlignment.BottomRightCorner;
+                    return MergeAlignment.RightBottom;
                 case System.Drawing.ContentAlignment.BottomLeft:
                 case System.Drawing.ContentAlignment.MiddleLeft:
-                    return MergeAlignment.BottomLeftCorner;
+                    return MergeAlignment.LeftBottom;
                 default:
-                return MergeAlignment.TopRightCorner;
+                return MergeAlignment.RightTop;
             }
         }
 
@@ -343,11 +343,11 @@ namespace BuCoClient.Views
                 // Setup highlighting for Visual State
                 String highlightSide = "";
                 MergeAlignment cursorAlignment = Convert(e.alignment);
-                if (cursorAlignment == MergeAlignment.TopCenter)
+                if (cursorAlignment == MergeAlignment.Top)
                 {
                     highlightSide = "TopSide";
                 }
-                else if (cursorAlignment == MergeAlignment.BottomCenter)
+                else if (cursorAlignment == MergeAlignment.Bottom)
                 {
                     highlightSide = "BottomSide";
                 }
@@ -360,12 +360,12 @@ namespace BuCoClient.Views
                     {
                         switch (cursorAlignment)
                         {
-                            case MergeAlignment.TopRightCorner:
-                            case MergeAlignment.BottomRightCorner:
+                            case MergeAlignment.RightTop:
+                            case MergeAlignment.RightBottom:
                                 highlightSide = "RightSide";
                                 break;
-                            case MergeAlignment.TopLeftCorner:
-                            case MergeAlignment.BottomLeftCorner:
+                            case MergeAlignment.LeftTop:
+                            case MergeAlignment.LeftBottom:
                                 highlightSide = "LeftSide";
                                 break;
                         }
@@ -374,16 +374,16 @@ namespace BuCoClient.Views
                     {
                         switch (cursorAlignment)
                         {
-                            case MergeAlignment.BottomRightCorner:
+                            case MergeAlignment.RightBottom:
                                 highlightSide = "BottomRightConer";
                                 break;
-                            case MergeAlignment.TopRightCorner:
+                            case MergeAlignment.RightTop:
                                 highlightSide = "TopRightConer";
                                 break;
-                            case MergeAlignment.BottomLeftCorner:
+                            case MergeAlignment.LeftBottom:
                                 highlightSide = "BottomLeftConer";
                                 break;
-                            case MergeAlignment.TopLeftCorner:
+                            case MergeAlignment.LeftTop:
                                 highlightSide = "TopLeftConer";
                                 break;
                         }

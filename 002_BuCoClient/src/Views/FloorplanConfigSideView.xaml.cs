@@ -1,6 +1,7 @@
 namespace BuCoClient.Views
 {
     using System;
+    using Unity;
     using System.Collections.Generic;
     using System.Linq;
     using System.Windows;
@@ -85,9 +86,9 @@ namespace BuCoClient.Views
 
             
                 // Hook up to the various events we will need to refresh on
-                BuCoClient.EventHandlers.SelectionEvents.RemoteSelected += SelectionEvents_RemoteSelected;
-                BuCoClient.EventHandlers.SelectionEvents.ActuatorSelected += SelectionEvents_ActuatorSelected;
-                BuCoClient.EventHandlers.SelectionEvents.ActuatorRemovedFromFloorPlan += SelectionEvents_ActuatorRemovedFromFloorPlan;
+                SelectionEvents.RemoteSelected += SelectionEvents_RemoteSelected;
+                SelectionEvents.ActuatorSelected += SelectionEvents_ActuatorSelected;
+                SelectionEvents.ActuatorRemovedFromFloorPlan += SelectionEvents_ActuatorRemovedFromFloorPlan;
 
                 DragSource dragActuatorSource = new DragSource(this.ActuatorsToolBox, this);
                 DragSource dragRemotesources = new DragSource(this.RemotesToolBox, this);
@@ -117,9 +118,9 @@ namespace BuCoClient.Views
         /// </summary>
         ~FloorplanConfigSideView()
         {
-            BuCoClient.EventHandlers.SelectionEvents.RemoteSelected -= SelectionEvents_RemoteSelected;
-            BuCoClient.EventHandlers.SelectionEvents.ActuatorSelected -= SelectionEvents_ActuatorSelected;
-            BuCoClient.EventHandlers.SelectionEvents.ActuatorRemovedFromFloorPlan -= SelectionEvents_ActuatorRemovedFromFloorPlan;
+            SelectionEvents.RemoteSelected -= SelectionEvents_RemoteSelected;
+            SelectionEvents.ActuatorSelected -= SelectionEvents_ActuatorSelected;
+            SelectionEvents.ActuatorRemovedFromFloorPlan -= SelectionEvents_ActuatorRemovedFromFloorPlan;
         }
 
         #endregion
@@ -310,7 +311,7 @@ namespace BuCoClient.Views
                 var moveObject = e.Obj.Object as IModelObject;
                 // The remote panel is only shown when the association succeeded; a failed one
                 // reports None so the drag source sees no link.
-                if (App.MainPresenter.RemotesPresenter.RemoteAssociated(remote, moveObject))
+                if (App.MainPresenter.RemotesPresenter.RemoteAssociated(remote, moveObject, false))
                 {
                     App.MainPresenter.RemotesPresenter.Show(App.MainPresenter.View,remote);
                     return DragDropEffects.Link;
@@ -340,7 +341,7 @@ namespace BuCoClient.Views
             {
                 var dropRemote = e.Obj.Object as Remote;
                 if (dropRemote != null)
-                    if (App.MainPresenter.RemotesPresenter.RemoteAssociated(dropRemote, remote))
+                    if (App.MainPresenter.RemotesPresenter.RemoteAssociated(dropRemote, remote, false))
                     {
                         App.MainPresenter.RemotesPresenter.Show(App.MainPresenter.View,dropRemote);
                         return DragDropEffects.Link;

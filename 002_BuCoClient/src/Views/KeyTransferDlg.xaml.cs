@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Media.Animation;
 using ZalnoTo.DomainModel;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace BuCoClient.Views
 {

@@ -3,7 +3,6 @@ using System.Windows.Data;
 using System.Windows;
 using Microsoft.Win32;
 using BuCoClient.Views.Interfaces;
-using BuCoClient.Views.Templates;
 using BuCoClient.Properties;
 using Utilities;
 
@@ -68,7 +67,7 @@ namespace BuCoClient.Views
         /// </summary>
         public void ShowLoadFileFailedError()
         {
-            MessageBox.Show(Resources.strFailed2LoadLicenseFile, Resources.strLicenseErrorTitle, MessageBoxButton.OK, MessageBoxImage.Error);
+            MessageBox.Show(Properties.Resources.strFailed2LoadLicenseFile, Properties.Resources.strLicenseErrorTitle, MessageBoxButton.OK, MessageBoxImage.Error);
         }
         #endregion
 

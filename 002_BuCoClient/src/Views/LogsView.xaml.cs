@@ -13,6 +13,8 @@ using Microsoft.Win32;
 using AmCharts.Windows.Stock;
 using AnimeoGUIControls;
 using BuCoClient.Data;
+using BuCo = ZalnoTo.DomainModel.BuCo;
+using SensorLog = BuCoClient.Data.SensorLog;
 using BuCoClient.Views.Interfaces;
 using ZalnoTo.DomainModel;
 using I18n;

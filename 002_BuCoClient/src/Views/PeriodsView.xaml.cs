@@ -36,7 +36,7 @@ namespace BuCoClient.Views
 			// Syncs the yearly radio buttons to the new period before notifying, and re-raises
 			// every index property because each one reads through the selected period; with no
 			// period the radios are left untouched.
-			set { this.timePeriod = value; this.SetYearlyType(this.timePeriod != null ? this.timePeriod.YearlyType : TimePeriodYearlyType.Daily); Changed("TimePeriod"); Changed("TypeIndex"); Changed("YearlyWeekDayNumIndex"); Changed("YearlyWeekDayIndex"); Changed("YearlyDayIndex"); }
+			set { this.timePeriod = value; this.SetYearlyType(this.timePeriod != null ? this.timePeriod.YearlyType : TimePeriodYearlyType.EveryDay); Changed("TimePeriod"); Changed("TypeIndex"); Changed("YearlyWeekDayNumIndex"); Changed("YearlyWeekDayIndex"); Changed("YearlyDayIndex"); }
 		}
 		private TimePeriod timePeriod;
 
@@ -77,12 +77,12 @@ namespace BuCoClient.Views
 		#region Event handlers
 		private void SpecificWeekdayRadio_Checked(object sender, RoutedEventArgs e)
 		{
-			this.SetYearlyType(TimePeriodYearlyType.SpecificWeekday);
+			this.SetYearlyType(TimePeriodYearlyType.SpecificDay);
 		}
 
 		private void EveryDayRadio_Checked(object sender, RoutedEventArgs e)
 		{
-			this.SetYearlyType(TimePeriodYearlyType.Daily);
+			this.SetYearlyType(TimePeriodYearlyType.EveryDay);
 		}
 
 		private void SpecificDateRadio_Checked(object sender, RoutedEventArgs e)
@@ -143,12 +143,12 @@ namespace BuCoClient.Views
 
 			switch (type)
 			{
-			case TimePeriodYearlyType.Daily:
+			case TimePeriodYearlyType.EveryDay:
 				this.EveryDayRadio.IsChecked = true;
 				this.SpecificWeekdayRadio.IsChecked = false;
 				this.SpecificDateRadio.IsChecked = false;
 				break;
-			case TimePeriodYearlyType.SpecificWeekday:
+			case TimePeriodYearlyType.SpecificDay:
 				this.EveryDayRadio.IsChecked = false;
 				this.SpecificWeekdayRadio.IsChecked = true;
 				this.SpecificDateRadio.IsChecked = false;

@@ -106,8 +106,8 @@ namespace BuCoClient.Views
 
         private void AddButton_Click(object sender, RoutedEventArgs e)
         {
-            string newName = Resources.strDefaultPositionName;
-            if (NamePositionDialog(this, Resources.strInputPositionNameTitle, Resources.strInputPositionName, ref newName, true))
+            string newName = Properties.Resources.strDefaultPositionName;
+            if (NamePositionDialog(this, Properties.Resources.strInputPositionNameTitle, Properties.Resources.strInputPositionName, ref newName, true))
             {
                 GenericPosition newPos = new GenericPosition(newName);
                 // Positions must be a modifiable collection; the ComboBox only refreshes on Add if
@@ -141,7 +141,7 @@ namespace BuCoClient.Views
                 if (Positions.Any(p => p.Name.Equals(newName, StringComparison.CurrentCultureIgnoreCase) && 
                     (newPos || p != Position)))
                 {
-                    MessageBox.Show(Resources.strNameAlreadyExist, title);
+                    MessageBox.Show(Properties.Resources.strNameAlreadyExist, title);
                 }
                 else
                 {
@@ -162,7 +162,7 @@ namespace BuCoClient.Views
                 if (SuntrackPositions.Any(p => p.Name.Equals(newName, StringComparison.CurrentCultureIgnoreCase) &&
                     (newPos || p != SuntrackPosition)))
                 {
-                    MessageBox.Show(Resources.strNameAlreadyExist, title);
+                    MessageBox.Show(Properties.Resources.strNameAlreadyExist, title);
                 }
                 else
                 {
@@ -178,7 +178,7 @@ namespace BuCoClient.Views
             if (position != null)
             {
                 string newName = Position.Name;
-                if (NamePositionDialog(this, Resources.strInputPositionNameTitle, Resources.strInputNewPositionName, ref newName, false))
+                if (NamePositionDialog(this, Properties.Resources.strInputPositionNameTitle, Properties.Resources.strInputNewPositionName, ref newName, false))
                 {
                     Position.Name = newName;
                 }
@@ -187,8 +187,8 @@ namespace BuCoClient.Views
 
         private void AddSuntrackButton_Click(object sender, RoutedEventArgs e)
         {
-            string newName = Resources.strDefaultSuntrackPositionName;
-            if (NameSunTrackPositionDialog(this, Resources.strInputSuntrackPositionNameTitle, Resources.strInputSuntrackPositionName, ref newName, true))
+            string newName = Properties.Resources.strDefaultSuntrackPositionName;
+            if (NameSunTrackPositionDialog(this, Properties.Resources.strInputSuntrackPositionNameTitle, Properties.Resources.strInputSuntrackPositionName, ref newName, true))
             {
                 SuntrackPosition newPos = new SuntrackPosition(newName);
                 SuntrackPositions.Add(newPos);
@@ -211,7 +211,7 @@ namespace BuCoClient.Views
             if (SuntrackPosition != null)
             {
                 string newName = SuntrackPosition.Name;
-                if (NameSunTrackPositionDialog(this, Resources.strInputSuntrackPositionNameTitle, Resources.strInputNewSuntrackPositionName, ref newName, false))
+                if (NameSunTrackPositionDialog(this, Properties.Resources.strInputSuntrackPositionNameTitle, Properties.Resources.strInputNewSuntrackPositionName, ref newName, false))
                 {
                     SuntrackPosition.Name = newName;
                 }
@@ -262,11 +262,11 @@ namespace BuCoClient.Views
         {
             TypeTab.SelectedIndex = 0;
             Owner = (Window)owner;
-            string newName = Resources.strDefaultPositionName;
+            string newName = Properties.Resources.strDefaultPositionName;
             // The name prompt runs before the window is shown, so it is parented to Owner rather
             // than this still-hidden window. Cancelling returns null without ever showing the
             // dialog.
-            if (NamePositionDialog(Owner, Resources.strInputPositionNameTitle, Resources.strInputPositionName, ref newName, true))
+            if (NamePositionDialog(Owner, Properties.Resources.strInputPositionNameTitle, Properties.Resources.strInputPositionName, ref newName, true))
             {
                 GenericPosition newPos = new GenericPosition(newName);
                 Positions.Add(newPos);
@@ -283,8 +283,8 @@ namespace BuCoClient.Views
         {
             TypeTab.SelectedIndex = 1;
             Owner = (Window)owner;
-            string newName = Resources.strDefaultSuntrackPositionName;
-            if (NameSunTrackPositionDialog(Owner, Resources.strInputSuntrackPositionNameTitle, Resources.strInputSuntrackPositionName, ref newName, true))
+            string newName = Properties.Resources.strDefaultSuntrackPositionName;
+            if (NameSunTrackPositionDialog(Owner, Properties.Resources.strInputSuntrackPositionNameTitle, Properties.Resources.strInputSuntrackPositionName, ref newName, true))
             {
                 SuntrackPosition newPos = new SuntrackPosition(newName);
                 SuntrackPositions.Add(newPos);
@@ -304,7 +304,7 @@ namespace BuCoClient.Views
                 // functions the confirmation text receives an empty list.
                 affected += string.Format("{0}->{1}\n", function.OwnerGroup.Name, function.FullName);
             }
-            return MessageBox.Show(string.Format(Resources.strConfirmDeletePosition, affected), Resources.strConfirmDeleteTitle, MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes;
+            return MessageBox.Show(string.Format(Properties.Resources.strConfirmDeletePosition, affected), Properties.Resources.strConfirmDeleteTitle, MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes;
         }
 
         /// <summary>

@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Documents;
 using System.Data.Entity;
-using ZalnoTo.DataAccess;
 using ZalnoTo.DomainModel;
 using BuCoClient.Properties;
 using System.Windows.Xps;

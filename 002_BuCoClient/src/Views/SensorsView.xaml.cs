@@ -206,9 +206,9 @@ namespace BuCoClient.Views
         {
             SunSensors = new BindableQueryCollection<Sensor>(Sensors, s => s.Type == SensorType.Sun);
             Changed("SunSensors");
-            WindSensors = new BindableQueryCollection<Sensor>(Sensors, s => s.Type == SensorType.Anemometer || s.Type == SensorType.Wind);
+            WindSensors = new BindableQueryCollection<Sensor>(Sensors, s => s.Type == SensorType.Anemometer || s.Type == SensorType.WindSpeed);
             Changed("WindSensors");
-            TempratureSensors = new BindableQueryCollection<Sensor>(Sensors, s => s.Type == SensorType.Temperature);
+            TempratureSensors = new BindableQueryCollection<Sensor>(Sensors, s => s.Type == SensorType.Temp);
             Changed("TempratureSensors");
             SwitchSensors = new BindableQueryCollection<Sensor>(Sensors, s => s.Type == SensorType.Switch);
             Changed("SwitchSensors");

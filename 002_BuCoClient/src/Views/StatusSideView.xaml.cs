@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using BuCoClient.Views.Interfaces;
+using BuCoClient.ViewModel;
 using ZalnoTo.DomainModel;
 using System.Diagnostics;
 using Utilities.Weather;

@@ -5,7 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using BuCoClient.EventHandlers;
 using ZalnoTo;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace BuCoClient.Views
 {
@@ -55,7 +55,7 @@ namespace BuCoClient.Views
 		{
 			// Read-only unless the mode is Commissioning and the user level, compared as its
 			// integer value, is at least Integrator.
-			get { return (ApplicationMode == ApplicationMode.Commissioning ? false : true) || ((int)UserLevel < (int)UserLevel.Admin); }
+			get { return (ApplicationMode == ApplicationMode.Configuration ? false : true) || ((int)UserLevel < (int)UserLevel.Admin); }
 		}
 
         public ApplicationMode ApplicationMode

@@ -7,7 +7,7 @@ using AnimeoGUIControls.CustomControls;
 using BuCoClient.EventHandlers;
 using BuCoClient.Views.Interfaces;
 using ZalnoTo;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace BuCoClient.Views
 {
@@ -27,7 +27,7 @@ namespace BuCoClient.Views
         /// <summary>
         /// Read-only in Learning mode, or for any user level below Developer.
         /// </summary>
-        public virtual bool IsReadOnly { get { return ApplicationMode == ApplicationMode.Learning || UserLevel < UserLevel.Admin; } }
+        public virtual bool IsReadOnly { get { return ApplicationMode == ApplicationMode.Operation || UserLevel < UserLevel.Admin; } }
 
         #region IView Members
 

@@ -3,7 +3,7 @@ using System;
 using BuCoClient.Views.Interfaces;
 using BuCoClient.Presenters;
 using I18n;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace BuCoClient.Views
 {

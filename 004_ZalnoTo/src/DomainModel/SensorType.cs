@@ -15,6 +15,7 @@ namespace ZalnoTo.DomainModel
         None,
         Humidity,
         Master,
-        Twilight
+        Twilight,
+        PIR
     }
 }

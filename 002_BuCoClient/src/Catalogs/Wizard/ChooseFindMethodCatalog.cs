@@ -2,7 +2,7 @@ using System.Linq;
 using I18n;
 using BuCoClient.Controls;
 using BuCoClient.Views.Wizard.Interfaces;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace BuCoClient.Catalogs.Wizard
 {

@@ -2,7 +2,7 @@ using System;
 using BuCoClient.Controls;
 using BuCoClient.Views.Wizard.Interfaces;
 using I18n;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace BuCoClient.Catalogs.Wizard
 {

@@ -1,4 +1,4 @@
-using Microsoft.Practices.Unity;
+using Unity;
 using BuCoClient.Views.Wizard.Interfaces;
 using BuCoClient.Controls;
 

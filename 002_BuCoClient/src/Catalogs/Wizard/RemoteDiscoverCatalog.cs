@@ -1,7 +1,7 @@
 using I18n;
 using BuCoClient.Controls;
 using BuCoClient.Views.Wizard.Interfaces;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace BuCoClient.Catalogs.Wizard
 {

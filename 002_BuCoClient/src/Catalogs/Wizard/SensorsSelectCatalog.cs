@@ -1,7 +1,7 @@
 using BuCoClient.Controls;
 using BuCoClient.Views.Interfaces;
 using I18n;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace BuCoClient.Catalogs.Wizard
 {

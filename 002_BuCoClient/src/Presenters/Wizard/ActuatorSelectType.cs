@@ -1,7 +1,6 @@
 using BuCoClient.Views.Wizard;
 using ZalnoTo;
 using ZalnoTo.DomainModel;
-using ZalnoTo.SystemModel;
 
 
 namespace BuCoClient.Presenters.Wizard {

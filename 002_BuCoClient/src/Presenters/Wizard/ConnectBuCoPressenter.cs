@@ -1,8 +1,6 @@
 using System;
 using System.Windows;
 using AnimeoGUIControls;
-using BuCoClient.Model;
-using BuCoClient.Presenters.App;
 using BuCoClient.Views.Wizard.Interfaces;
 using ZalnoTo;
 using ZalnoTo.DomainModel;

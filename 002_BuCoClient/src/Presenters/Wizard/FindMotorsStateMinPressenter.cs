@@ -696,7 +696,7 @@ namespace BuCoClient.Presenters.Wizard
 
             // A new finder means all earlier search results are discarded every time the grid is
             // rebuilt.
-            finder = new ObjectStateFinder<UIOpening, Actuator>(storedOpenings, storedActuators, StateDeterminationType.PositionState);
+            finder = new ObjectStateFinder<UIOpening, Actuator>(storedOpenings, storedActuators, StateDeterminationType.DominateObjects);
             this.openings = storedOpenings;
 
             return floors;

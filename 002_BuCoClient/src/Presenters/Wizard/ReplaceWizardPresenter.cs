@@ -1,4 +1,5 @@
 using System;
+using Unity;
 using System.Linq;
 using ZalnoTo;
 using ZalnoTo.DomainModel;

@@ -3,7 +3,7 @@ using BuCoClient.Views.Interfaces;
 using BuCoClient.Views.Wizard.Interfaces;
 using ZalnoTo;
 using ZalnoTo.DomainModel;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -438,7 +438,7 @@ namespace BuCoClient.Presenters.Wizard
             ConfigType.SetPrevNext(() => TestActuators, delegate
             {
                 this.NewConfiguration.Type = ConfigTypeP.ConfigType;
-                if (this.NewConfiguration.Type == ConfigurationType.Facade)
+                if (this.NewConfiguration.Type == ConfigurationType.FacadeBased)
                 {
                     return CreateFacadeInfo;
                 }
@@ -575,10 +575,10 @@ namespace BuCoClient.Presenters.Wizard
 
             // Previous and Next both return to FacadeAction for facade projects. Other types
             // return to ConfigType, or move on to the sensorboxes.
-            MotorsMetadata.SetPrevNext(() => this.NewConfiguration.Type == ConfigurationType.Facade ? FacadeAction : ConfigType,
+            MotorsMetadata.SetPrevNext(() => this.NewConfiguration.Type == ConfigurationType.FacadeBased ? FacadeAction : ConfigType,
                 delegate
                 {
-                    if (this.NewConfiguration.Type == ConfigurationType.Facade)
+                    if (this.NewConfiguration.Type == ConfigurationType.FacadeBased)
                     {
                         return FacadeAction;
                     }
@@ -591,7 +591,7 @@ namespace BuCoClient.Presenters.Wizard
                 });
 
             SensorboxWelcome.SetPrevNext(
-                () => this.NewConfiguration.Type != ConfigurationType.Facade ? MotorsMetadata : FacadeAction,
+                () => this.NewConfiguration.Type != ConfigurationType.FacadeBased ? MotorsMetadata : FacadeAction,
                 delegate
                 {
                     // Kept so a later Previous on RemoteConfigSkip returns to the welcome page

@@ -1,10 +1,6 @@
 using System.ComponentModel;
-using static Utilities.Validation;
-using static Utilities.Validation.ValidationRules;
 using Utilities;
-using I18n = BuCoClient.Properties.Language;
 using static System.Net.IPAddress;
-using static Utilities.Validation.ValidationRules.RuleSetterDelegates;
 
 namespace BuCoClient.Views.Interfaces {
     /// <summary>

@@ -21,7 +21,7 @@ namespace BuCoClient.Views.Interfaces {
     /// <summary>
     /// Facade editor for binding actuators to openings and defining comfort and security zones.
     /// </summary>
-    public interface IFacadeConfigView : IView {
+    public interface IFacadeConfigView : IHeaderedView {
 
         Facade Facade { get; set; }
         IBuCoController Controller { get; set; }

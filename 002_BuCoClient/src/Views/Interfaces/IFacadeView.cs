@@ -4,7 +4,6 @@ using System.Windows;
 using BuCoClient.EventHandlers;
 using ZalnoTo;
 using ZalnoTo.DomainModel;
-using ZalnoTo.SystemModel;
 using Sydera.Milania.FloorPlans;
 
 namespace BuCoClient.Views.Interfaces {

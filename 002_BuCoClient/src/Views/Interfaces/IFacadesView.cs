@@ -15,7 +15,7 @@ namespace BuCoClient.Views.Interfaces {
 	/// <summary>
 	/// Overview of all facades; the user can open, merge or delete a facade.
 	/// </summary>
-	public interface IFacadesView : IView {
+	public interface IFacadesView : IHeaderedView {
         IEnumerable<Facade> Facades { get; set; }
         event FacadesViewFacadeAction FacadeClicked;
         /// <summary>

@@ -3,7 +3,6 @@ using BuCoClient.EventHandlers;
 using BuCoClient.ViewModel;
 using ZalnoTo;
 using ZalnoTo.DomainModel;
-using ZalnoTo.SystemModel;
 using Sydera.Milania.FloorPlans;
 
 namespace BuCoClient.Views.Interfaces {

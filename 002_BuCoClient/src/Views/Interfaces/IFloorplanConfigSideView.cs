@@ -1,6 +1,5 @@
 using ZalnoTo;
 using ZalnoTo.DomainModel;
-using ZalnoTo.SystemModel;
 using System.Collections.Generic;
 
 namespace BuCoClient.Views.Interfaces {

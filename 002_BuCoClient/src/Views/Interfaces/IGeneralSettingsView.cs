@@ -6,9 +6,6 @@ using System.Net;
 using Utilities;
 using Utilities.Locations;
 using System.Diagnostics.Contracts;
-using static Utilities.Validation;
-using static Utilities.Validation.ValidationRules;
-using static Utilities.Validation.ValidationRules.RuleSetterDelegates;
 using static System.Net.IPAddress;
 
 namespace BuCoClient.Views.Interfaces {

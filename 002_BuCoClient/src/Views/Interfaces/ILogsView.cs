@@ -4,6 +4,8 @@ using System.ComponentModel;
 using ZalnoTo;
 using ZalnoTo.DomainModel;
 using BuCoClient.Data;
+using BuCo = ZalnoTo.DomainModel.BuCo;
+using SensorLog = BuCoClient.Data.SensorLog;
 
 namespace BuCoClient.Views.Interfaces {
     /// <summary>

@@ -3,12 +3,9 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Threading;
 using System.Windows.Controls;
-using BuCoClient.UserModes;
 using BuCoClient.AnimeoServiceReference;
-using Microsoft.WindowsAPICodePack.Dialogs;
 using BuCoClient.EventHandlers;
 using ZalnoTo.DomainModel;
-using ZalnoTo.SystemModel;
 using Utilities;
 
 namespace BuCoClient.Views.Interfaces {

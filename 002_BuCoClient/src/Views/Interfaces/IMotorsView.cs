@@ -6,7 +6,6 @@ using BuCoClient.EventHandlers;
 using BuCoClient.ViewModel;
 using ZalnoTo;
 using ZalnoTo.DomainModel;
-using ZalnoTo.SystemModel;
 
 namespace BuCoClient.Views.Interfaces {
     /// <summary>

@@ -1,6 +1,3 @@
-using static Utilities.Validation;
-using static Utilities.Validation.ValidationRules;
-using static Utilities.Validation.ValidationRules.RuleSetterDelegates;
 
 namespace BuCoClient.Views.Interfaces {
     /// <summary>

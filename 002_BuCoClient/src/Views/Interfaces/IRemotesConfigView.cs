@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Windows;
 using BuCoClient.EventHandlers;
-using BuCoClient.Plugins;
 using ZalnoTo;
 using ZalnoTo.DomainModel;
 

@@ -1,6 +1,5 @@
 using ZalnoTo;
 using ZalnoTo.DomainModel;
-using ZalnoTo.SystemModel;
 
 namespace BuCoClient.Views.Interfaces {
     /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using ZalnoTo;
 using ZalnoTo.DomainModel;
-using ZalnoTo.SystemModel;
 
 namespace BuCoClient.Views.Interfaces {
     /// <summary>

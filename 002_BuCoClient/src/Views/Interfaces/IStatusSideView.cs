@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Windows.Controls;
-using BuCoClient.Plugins;
 using BuCoClient.ViewModel;
 using ZalnoTo;
 using ZalnoTo.DomainModel;

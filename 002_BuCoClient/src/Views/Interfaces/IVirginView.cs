@@ -7,7 +7,7 @@ namespace BuCoClient.Views.Interfaces
     /// <summary>
     /// Screen shown while the controller holds no configuration yet.
     /// </summary>
-    public interface IVirginView : IView
+    public interface IVirginView : IHeaderedView
     {
         /// <summary>
         /// Raised when the user asks to open the wizards home screen.

@@ -25,7 +25,7 @@ namespace BuCoClient.Views.Wizard
 	    /// </summary>
 	    private void FacadeRadio_Checked(object sender, RoutedEventArgs e)
 	    {
-	        ConfigType = ConfigurationType.Facade;
+	        ConfigType = ConfigurationType.FacadeBased;
 	    }
 
 	    private void ZoneRadio_Checked(object sender, RoutedEventArgs e)
@@ -89,7 +89,7 @@ namespace BuCoClient.Views.Wizard
 	            configType = value;
 
 	            // Any value other than Facade checks ZoneRadio.
-	            if (configType == ConfigurationType.Facade)
+	            if (configType == ConfigurationType.FacadeBased)
 	            {
 	                FacadeRadio.IsChecked = true;
 	            }

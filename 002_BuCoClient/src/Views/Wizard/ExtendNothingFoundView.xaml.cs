@@ -1,6 +1,5 @@
 using System.Windows.Controls;
 using BuCoClient.Views.Wizard.Interfaces;
-using BuCoClient.Presentation.Models.Interfaces;
 using System.Windows;
 
 namespace BuCoClient.Views.Wizard

@@ -10,10 +10,6 @@ using System.Windows.Media;
 using BuCoClient.Views;
 using BuCoClient.Views.Wizard.Interfaces;
 using ZalnoTo.DomainModel;
-using ZalnoTo.Storage;
-using ZalnoTo.Storage.TableModel;
-using ZalnoTo.Storage.TableStorage;
-using ZalnoTo.config;
 using System.Windows.Data;
 
 namespace BuCoClient.Views.Wizard

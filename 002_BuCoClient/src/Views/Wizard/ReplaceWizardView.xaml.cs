@@ -7,7 +7,6 @@ using System.ComponentModel;
 using BuCoClient.Views.Interfaces;
 using BuCoClient.Views.Wizard.Interfaces;
 using BuCoClient.Controls;
-using BuCoClient.MVC;
 using BuCoClient.Properties;
 
 namespace BuCoClient.Views.Wizard

@@ -5,7 +5,6 @@ using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using I18n;
 using BuCoClient.Views.Wizard.Interfaces;
-using BuCoClient.ViewModels.Wizard.BU02;
 
 namespace BuCoClient.Views.Wizard
 {

@@ -5,20 +5,8 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using BuCoClient.Controls;
 using BuCoClient.Data;
-using BuCoClient.Data.Utility;
-using BuCoClient.Data.Utility.CCF;
-using BuCoClient.Model;
-using BuCoClient.Model.Entities;
-using BuCoClient.Model.Entities.CCF;
-using BuCoClient.Service;
-using BuCoClient.Views.Controller;
-using BuCoClient.Views.Controller.Interfaces;
 using BuCoClient.Views.Wizard.Interfaces;
-using ZalnoTo.Model;
 using I18n;
-using Animeo.Utility;
-using BuCoClient.Views.Floorplans;
-using BuCoClient.Views.Filters;
 using System.ServiceModel;
 
 namespace BuCoClient.Views.Wizard

@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using I18n;
 using ZalnoTo.DomainModel;
-using BuCoClient.GUI;
 using BuCoClient.Views.Wizard.Interfaces;
 
 namespace BuCoClient.Views.Wizard

@@ -1,5 +1,4 @@
 using System;
-using BuCoClient.Wizards;
 
 namespace BuCoClient.Views.Wizard.Interfaces
 {

@@ -1,4 +1,3 @@
-using BuCoClient.Presenters.Wizards;
 using BuCoClient.Views.Interfaces;
 
 namespace BuCoClient.Views.Wizard.Interfaces

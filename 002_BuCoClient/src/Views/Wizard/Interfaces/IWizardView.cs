@@ -1,5 +1,4 @@
 using BuCoClient.Views.Interfaces;
-using BuCoClient.Wizards;
 using System;
 
 namespace BuCoClient.Views.Wizard.Interfaces
