@@ -16,6 +16,7 @@ using log4net.Config;
 using log4net.Core;
 using log4net.Repository;
 using Unity;
+using Unity.Lifetime;
 using BuCoClient.EventHandlers;
 using BuCoClient.Presenters;
 using BuCoClient.Views;
@@ -191,7 +192,7 @@ namespace BuCoClient
                 // Each log4net file appender's current file is attached to the Windows Error
                 // Reporting report for this crash, so the log written up to the failure travels
                 // with it.
-                WER.WerRegisterFile(appender.File, WER_REGISTER_FILE_TYPE.wer_file_anonymous_data, 3);
+                WER.WerRegisterFile(appender.File, WER_REGISTER_FILE_TYPE.WerRegFileTypeOther, 3);
             }
 
             // Leaving Handled false lets the exception keep propagating and end the process once

@@ -189,6 +189,7 @@ namespace BuCoClient.Presenters
 
             View.OpenHardwareView += View_OpenHardwareView;
             View.RecoverConfiguration += View_RecoverConfiguration;
+            View.OpenCoordinatesView += View_OpenCoordinatsView;
             View.ItemProperties += View_ItemProperties;
             View.ShowBuCoUpdates += View_ShowBuCoUpdates;
             View.DisconnectBuco += View_DisconnectBuco;
@@ -1028,7 +1029,7 @@ namespace BuCoClient.Presenters
             // build bucos webremote list
             // create list of webremotes
             var remotes2 = new List<RemoteInfo>();
-            foreach (Remote rem in config.BuCo.Remotes.Where(r => r.RemoteType == RemoteType.WebRemote))
+            foreach (Remote rem in config.BuCo.Remotes.Where(r => r.RemoteType == RemoteType.Virtual))
             {
                 var remInfo = new RemoteInfo();
                 remInfo.ID = rem.ID;
@@ -1633,7 +1634,7 @@ namespace BuCoClient.Presenters
                 foreach (var remote in config.BuCo.Remotes)
                 {
                     if (remote.RemoteType == RemoteType.Unknown)
-                        remote.RemoteType = RemoteType.WebRemote;
+                        remote.RemoteType = RemoteType.Virtual;
                     if (string.IsNullOrEmpty(remote.ScriptID))
                     {
                         var script = config.BuCo.GetDefaultRemoteScript(remote);

@@ -10,6 +10,7 @@ namespace ZalnoTo.DomainModel
         Facade,
         Security,
         Local,
-        Comfort
+        Comfort,
+        SceneEnergySave
     }
 }

@@ -11,6 +11,7 @@ namespace ZalnoTo.DomainModel
         SmartSwitch6,
         ISBRemote,
         ISBKeySwitch,
-        SmartSwitch3RTS
+        SmartSwitch3RTS,
+        Unknown
     }
 }

@@ -59,6 +59,7 @@ namespace BuCoClient.Views.Interfaces {
         event EventHandler<IModelObject> OpenHardwareView;
         event MainViewAction ShowBuCoUpdates;
         event MainViewAction RecoverConfiguration;
+        event MainViewAction OpenCoordinatesView;
         event MainViewAppModeAction SetApplicationMode;
         event EventHandler<GenericEventArgs<IModelObject>> ItemProperties;
 
