@@ -192,7 +192,7 @@ namespace BuCoClient.Views
 					System.Windows.MessageBox.Show(this, Properties.Resources.strSelectMin1Weekday, this.Title, MessageBoxButton.OK, MessageBoxImage.Exclamation);
 					return false;
 				}
-				if (period.Type == TimePeriodType.Monthly && string.IsNullOrEmpty(period.Months))
+				if (period.Type == TimePeriodType.Yearly && string.IsNullOrEmpty(period.Months))
 				{
 					System.Windows.MessageBox.Show(this, Properties.Resources.strSelectMin1Month, this.Title, MessageBoxButton.OK, MessageBoxImage.Exclamation);
 					return false;
