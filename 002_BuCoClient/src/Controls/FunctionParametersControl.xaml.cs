@@ -230,9 +230,9 @@ namespace BuCoClient.Controls
             var par = fe.Tag as FunctionParameter;
             if (par.Max >= 0 && par.Function.CommandTimers.Count < par.Max)
             {
-                // A local timer always starts with the Activate action and is bound to this
+                // A local timer always starts with no local action (None, which activates) and is bound to this
                 // parameter's ID.
-                par.Function.CommandTimers.Add(new FunctionCommandTimer { TimerID = par.ID, LocalAction = FunctionTimerLocalAction.Activate });
+                par.Function.CommandTimers.Add(new FunctionCommandTimer { TimerID = par.ID, LocalAction = FunctionTimerLocalAction.None });
 
             }
             else if (par.Max >= 0)
@@ -278,7 +278,7 @@ namespace BuCoClient.Controls
                 p => ((FunctionParameter)p).Type == FunctionParameterType.ReadonlyText)
             , new KeyValuePair<DataTemplate, Predicate<object>>( 
                 (DataTemplate)this.Resources["BoolParameterTemplate"], 
-                p => ((FunctionParameter)p).Type == FunctionParameterType.Bool)
+                p => ((FunctionParameter)p).Type == FunctionParameterType.Boolean)
             , new KeyValuePair<DataTemplate, Predicate<object>>( 
                 (DataTemplate)this.Resources["HiddenParameterTemplate"], 
                 p => ((FunctionParameter)p).Type == FunctionParameterType.Hidden)
@@ -305,22 +305,22 @@ namespace BuCoClient.Controls
                 p => ((FunctionParameter)p).Type == FunctionParameterType.Position2D)
             , new KeyValuePair<DataTemplate, Predicate<object>>( 
                 (DataTemplate)this.Resources["SensorsParameterTemplate"], 
-                p => ((FunctionParameter)p).Type == FunctionParameterType.WindSensor)
+                p => ((FunctionParameter)p).Type == FunctionParameterType.WindSpeedSensors)
             , new KeyValuePair<DataTemplate, Predicate<object>>( 
                 (DataTemplate)this.Resources["SensorsParameterTemplate"], 
-                p => ((FunctionParameter)p).Type == FunctionParameterType.Sensor)
+                p => ((FunctionParameter)p).Type == FunctionParameterType.Sensors)
             , new KeyValuePair<DataTemplate, Predicate<object>>( 
                 (DataTemplate)this.Resources["SensorsParameterTemplate"], 
-                p => ((FunctionParameter)p).Type == FunctionParameterType.SunPositionSensor)
+                p => ((FunctionParameter)p).Type == FunctionParameterType.SunSensors)
             , new KeyValuePair<DataTemplate, Predicate<object>>( 
                 (DataTemplate)this.Resources["SensorsParameterTemplate"], 
-                p => ((FunctionParameter)p).Type == FunctionParameterType.SensorList)
+                p => ((FunctionParameter)p).IsSensorList)
             , new KeyValuePair<DataTemplate, Predicate<object>>( 
                 (DataTemplate)this.Resources["SpeedParameterTemplate"], 
-                p => ((FunctionParameter)p).Type == FunctionParameterType.Speed)
+                p => ((FunctionParameter)p).Type == FunctionParameterType.WindSpeed)
             , new KeyValuePair<DataTemplate, Predicate<object>>( 
                 (DataTemplate)this.Resources["LightParameterTemplate"], 
-                p => ((FunctionParameter)p).Type == FunctionParameterType.Light)
+                p => ((FunctionParameter)p).Type == FunctionParameterType.LightLevel)
             , new KeyValuePair<DataTemplate, Predicate<object>>( 
                 (DataTemplate)this.Resources["TempratureParameterTemplate"], 
                 p => ((FunctionParameter)p).Type == FunctionParameterType.Temperature)
@@ -332,7 +332,7 @@ namespace BuCoClient.Controls
                 p => ((FunctionParameter)p).Type == FunctionParameterType.LocalTimers)
             , new KeyValuePair<DataTemplate, Predicate<object>>( 
                 (DataTemplate)this.Resources["WindDirRangeAngleParameterTemplate"], 
-                p => ((FunctionParameter)p).Type == FunctionParameterType.WindDirRangeAngle)
+                p => ((FunctionParameter)p).Type == FunctionParameterType.DirectionSpan)
             , new KeyValuePair<DataTemplate, Predicate<object>>( 
                 (DataTemplate)this.Resources["TextParameterTemplate"], 
                 p => true)

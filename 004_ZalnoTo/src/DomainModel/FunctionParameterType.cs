@@ -47,9 +47,11 @@ namespace ZalnoTo.DomainModel
         Boolean,
 
         /// <summary>
-        /// Hidden is the last member; new parameter kinds should go before it only if no stored
-        /// value depends on its number.
+        /// Hidden keeps its number; new parameter kinds go after it.
         /// </summary>
-        Hidden
+        Hidden,
+
+        ValueDevice,
+        Position2D
     }
 }

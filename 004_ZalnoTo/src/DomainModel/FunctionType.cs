@@ -9,6 +9,7 @@ namespace ZalnoTo.DomainModel
         Comfort,
         Security,
         BuildingSecurity,
-        BuildingComfort
+        BuildingComfort,
+        Timer
     }
 }
