@@ -33,7 +33,7 @@ namespace BuCoClient.Presenters
             // higher, and on a Configuration-type setup.
             View.ShowGroupBasedProperties = (SelectionEvents.ApplicationMode != ApplicationMode.Operation) &&
                                              (SelectionEvents.UserLevel >= UserLevel.Admin) &&
-                                             (Configuration.Type == ConfigurationType.Configuration);
+                                             (Configuration.Type == ConfigurationType.GroupBased);
         }
 
         void SelectionEvents_ApplicationModeChanged(ApplicationMode mode)
