@@ -199,20 +199,19 @@ namespace BuCoClient.Views
 
         /// <summary>
         /// Rebuilds each group as a new filtered collection and notifies its name, so bindings pick
-        /// up the replacement. Wind covers both Anemometer and Wind types; rain uses
-        /// RainThermometer.
+        /// up the replacement. Wind lists the wind speed (anemometer) sensors.
         /// </summary>
         private void UpdateSensors()
         {
             SunSensors = new BindableQueryCollection<Sensor>(Sensors, s => s.Type == SensorType.Sun);
             Changed("SunSensors");
-            WindSensors = new BindableQueryCollection<Sensor>(Sensors, s => s.Type == SensorType.Anemometer || s.Type == SensorType.WindSpeed);
+            WindSensors = new BindableQueryCollection<Sensor>(Sensors, s => s.Type == SensorType.WindSpeed);
             Changed("WindSensors");
             TempratureSensors = new BindableQueryCollection<Sensor>(Sensors, s => s.Type == SensorType.Temp);
             Changed("TempratureSensors");
             SwitchSensors = new BindableQueryCollection<Sensor>(Sensors, s => s.Type == SensorType.Switch);
             Changed("SwitchSensors");
-            RainSensors = new BindableQueryCollection<Sensor>(Sensors, s => s.Type == SensorType.RainThermometer);
+            RainSensors = new BindableQueryCollection<Sensor>(Sensors, s => s.Type == SensorType.Rain);
             Changed("RainSensors");
         }
 
