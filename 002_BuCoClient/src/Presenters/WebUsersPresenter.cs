@@ -55,7 +55,7 @@ namespace BuCoClient.Presenters
 								// Columns are always read in the order id, password, name; a line
 								// with fewer than three fields fails and is skipped without
 								// notice.
-								User newUser = new User(buCo) { UserType = UserType.WebUser };
+								User newUser = new User(buCo) { UserType = UserType.Normal };
 								newUser.ID = cols[0];
 								newUser.Password = cols[1];
 								newUser.Name = cols[2];
@@ -75,7 +75,7 @@ namespace BuCoClient.Presenters
 			string baseName = "WebUser";
 			// Tries WebUser1, WebUser2, ... until an ID is free for this controller.
 			for (int i = 1; !e.user.ChangeID(baseName + i, buCo); ++i);
-			e.user.UserType = UserType.WebUser;
+			e.user.UserType = UserType.Normal;
 			e.user.buco = buCo;
 		}
 
