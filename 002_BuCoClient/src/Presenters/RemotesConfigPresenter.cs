@@ -24,6 +24,7 @@ namespace BuCoClient.Presenters
             View.AddWebClicked += new EventHandler(View_AddWebClicked);
             View.RemoveClicked += new EventHandler(View_RemoveClicked);
             View.RenameClicked += new EventHandler(View_RenameClicked);
+            View.ReplaceClicked += new EventHandler(View_ReplaceClicked);
             View.EditWebUsers += new EventHandler(View_EditWebUsers);
             View.RemoveWebClicked += new EventHandler(View_RemoveWebClicked);
             // A delegate rather than an event, so the view can ask whether a drop was accepted and
@@ -55,6 +56,16 @@ namespace BuCoClient.Presenters
             string newName = View.AskForNewName(remote);
             if (newName != null)
                 remote.Name = newName;
+        }
+
+        void View_ReplaceClicked(object sender, EventArgs e)
+        {
+            Remote remote = View.Remote;
+            if (remote == null) return;
+            // The replace wizard returns the new remote, or null when nothing was replaced.
+            Remote newRemote = App.Container.Resolve<ReplaceWizardPresenter>().ShowDialogReplaceRemote(View, remote);
+            if (newRemote != null)
+                View.Remote = newRemote;
         }
 
         void View_RemoveClicked(object sender, EventArgs e)
@@ -109,7 +120,7 @@ namespace BuCoClient.Presenters
             remote.Name = buCo.Remotes.GetUniqueID(
                 delegate(int i) { return string.Format(Properties.Resources.strDefaultWebRemoteName, i); },
                 delegate(Remote r, string d) { return r.Name == d; });
-            remote.RemoteType = RemoteType.RemoteWebTablet;
+            remote.RemoteType = RemoteType.Virtual;
             // Emulated is what separates web remotes from physical ones in SetRemotes, so it must
             // be set before the remote is added.
             remote.Emulated = true;
@@ -123,6 +134,9 @@ namespace BuCoClient.Presenters
         public void ShowDialog(IView owner)
         {
             SetRemotes();
+            // The sections are enabled as in Show; web remotes still need the licence.
+            View.WebRemotesEnabled = buCo.License.IsServiceLicenseValid("Web-switches");
+            View.PhysRemotesEnabled = true;
             View.ShowDialog(owner);
         }
 
@@ -244,6 +258,7 @@ namespace BuCoClient.Presenters
             View.AddWebClicked -= new EventHandler(View_AddWebClicked);
             View.RemoveClicked -= new EventHandler(View_RemoveClicked);
             View.RenameClicked -= new EventHandler(View_RenameClicked);
+            View.ReplaceClicked -= new EventHandler(View_ReplaceClicked);
             View.EditWebUsers -= new EventHandler(View_EditWebUsers);
             View.RemoveWebClicked -= new EventHandler(View_RemoveWebClicked);
             View.RemoteAssociation = null;

@@ -21,18 +21,18 @@ namespace BuCoClient.ViewModels
 
     public ICommand AddCommand
     {
-      get { return addCommand ?? (addCommand = new RelayCommand(p => Add(), p => CanAdd())); }
+      get { return addCommand ?? (addCommand = new RelayCommand<object>(p => Add(), p => CanAdd())); }
     }
 
     public ICommand RemoveCommand
     {
-      get { return removeCommand ?? (removeCommand = new RelayCommand(p => Remove(), p => CanRemove())); }
+      get { return removeCommand ?? (removeCommand = new RelayCommand<object>(p => Remove(), p => CanRemove())); }
     }
 
     public ICommand ReplaceCommand
     {
       // Replace is enabled by the same rule as Remove: a remote must be selected.
-      get { return replaceCommand ?? (replaceCommand = new RelayCommand(p => Replace(), p => CanRemove()));}
+      get { return replaceCommand ?? (replaceCommand = new RelayCommand<object>(p => Replace(), p => CanRemove()));}
     }
 
     public RemotesViewModel(Configuration configuration, bool isWeb)
@@ -100,7 +100,7 @@ namespace BuCoClient.ViewModels
                     // The name comes from the resource format with the first index that no
                     // existing remote already uses.
                     remote.Name = Configuration.BuCo.Remotes.GetUniqueID(i => String.Format(BuCoClient.Properties.Resources.strDefaultWebRemoteName, i), (r, d) => r.Name == d);
-                    remote.RemoteType = RemoteType.EnOcean;
+                    remote.RemoteType = RemoteType.Virtual;
                     remote.Emulated = true;
                 }
                 else
