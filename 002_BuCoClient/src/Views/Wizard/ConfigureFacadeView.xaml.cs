@@ -29,7 +29,7 @@ namespace BuCoClient.Views.Wizard
             }
         }
 
-        private GroupDirection direction = GroupDirection.Static;
+        private GroupDirection direction = GroupDirection.North;
 
         private string facadeName;
 
