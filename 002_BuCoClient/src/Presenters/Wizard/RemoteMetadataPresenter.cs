@@ -24,7 +24,7 @@ namespace BuCoClient.Presenters.Wizard
             // The remote is not in the BuCo yet while it is new, so the BuCo is read through it.
             BuCo buco = Remote.BuCo;
             var facadeFloors = buco.Facades.SelectMany(f => f.Floors)
-                .Select(fl => string.IsNullOrEmpty(fl.Name) ? string.Format(View.FloorFormat, fl.Number) : fl.Name);
+                .Select(fl => string.IsNullOrEmpty(fl.Name) ? string.Format(View.FloorFormat, fl.Number + 1) : fl.Name);
             var remoteFloors = buco.Remotes.Where(r => r != Remote).Select(r => r.Floor);
             View.ExistingFloorNames = facadeFloors.Concat(remoteFloors)
                 .Where(n => !string.IsNullOrEmpty(n)).Distinct().OrderBy(n => n).ToList();

@@ -6,7 +6,7 @@ using System.ComponentModel;
 
 namespace BuCoClient.Views.Wizard
 {
-	public partial class FacadeCreatedConfirmView : UserControl, IFacadeCreatedConfirmView
+	public partial class FacadeCreatedConfirmView : UserControl, IFacadeCreatedConfirmView, INotifyPropertyChanged
 	{
 	    public FacadeCreatedConfirmView()
 	    {

@@ -8,7 +8,7 @@ using BuCoClient.Views.Wizard.Interfaces;
 
 namespace BuCoClient.Views.Wizard
 {
-    public partial class SensorboxEnableView : UserControl, ISensorboxEnableView 
+    public partial class SensorboxEnableView : UserControl, ISensorboxEnableView, INotifyPropertyChanged
     {
         IEnumerable<IPIOSensorboxes> ipios;
 

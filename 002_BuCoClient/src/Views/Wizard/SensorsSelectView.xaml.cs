@@ -14,7 +14,7 @@ namespace BuCoClient.Views.Wizard
 	/// <summary>
 	/// Interaction logic for SensorsSelectView.xaml
 	/// </summary>
-	public partial class SensorsSelectView : UserControl , ISensorsSelectView
+	public partial class SensorsSelectView : UserControl , ISensorsSelectView, INotifyPropertyChanged
 	{
 		TextCatalog Catalog;
 		bool editSensorboxName = false;
