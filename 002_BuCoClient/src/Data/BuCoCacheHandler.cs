@@ -92,16 +92,16 @@ namespace BuCoClient.Data
             try
             {
                 if (!CheckDataBase())
-                    cacheDB.Database.Delete();
+                    DbUtils.Delete(cacheDB.Database);
 
-                cacheDB.Database.CreateIfNotExists();
+                DbUtils.CreateIfNotExists(cacheDB.Database);
                 cacheDB.SaveChanges();
             }
             catch { log.Error("Failed to create cache log/sensor database"); }
         }
 
         /// <summary>
-        /// Returns true only if all of these hold: the file is SQL CE 3.5, it matches the model, it
+        /// Returns true only if all of these hold: the file is SQLite 3, it matches the model, it
         /// is under 40 MB, and the first BuCo row has SUPPORTED_DB_VERSION. Any exception counts as
         /// false, which makes the constructor delete the whole cache file.
         /// </summary>
@@ -110,8 +110,8 @@ namespace BuCoClient.Data
             if (cacheDB != null)
                 try
                 {
-                    string path = DbUtils.ExpandDatabasePath(cacheDB.Database.Connection.Database);
-                    if (DbUtils.DetermineVersion(path) == DbUtils.SQLCEVersion.SQLCE35 && cacheDB.Database.CompatibleWithModel(false))
+                    string path = DbUtils.ExpandDatabasePath(cacheDB.Database.Connection.ConnectionString);
+                    if (DbUtils.DetermineVersion(path) == DbUtils.SQLCEVersion.SQLite3 && cacheDB.Database.CompatibleWithModel(false))
                     {
                         System.IO.FileInfo file = new System.IO.FileInfo(path);
                         // 40 << 20 is 41,943,040 bytes.
