@@ -286,7 +286,7 @@ namespace BuCoClient.Presenters
             switch (line.Type)
             {
                 case LogLineType.System: return View.ShowSystemLogs;
-                case LogLineType.Warning: return View.ShowErrorLogs;
+                case LogLineType.ErrorReset: return View.ShowErrorLogs;
                 case LogLineType.Error: return View.ShowErrorLogs;
                 case LogLineType.Function: return View.ShowFunctionLogs;
                 case LogLineType.Actuator: return View.ShowActuatorLogs;
@@ -398,7 +398,7 @@ namespace BuCoClient.Presenters
             View.SelectedSensor = e.Sensor;
             View.ShowSensorLogTab();
 
-            ObservableCollection<SensorLogLine> lines = View.SensorLog;
+            IEnumerable<SensorLogLine> lines = View.SensorLog;
 
         }
 

@@ -502,7 +502,7 @@ namespace BuCoClient.ViewModels
                     // The motor never reached its top. Existing limits are deleted and set again
                     // with a default jog of 10 pulses, and the row is flagged as auto-adjusted.
                     // Any other final state returns false.
-                    if (st.Status == ActuatorStatus.Uncalibrated || st.Status == ActuatorStatus.NotFound)
+                    if (st.Status == ActuatorStatus.ActuatorNotConfigured || st.Status == ActuatorStatus.ActuatorNoResult)
                     {
                         act.SetElementValue("Status", "Motor cannot reach top limit!");
                         controller.DeleteEndLimits(id);

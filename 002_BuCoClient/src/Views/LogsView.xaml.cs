@@ -600,7 +600,7 @@ namespace BuCoClient.Views
                 if ( buCo != value )
                 {
                     buCo = value;
-                    this.GroupTree.View = ( ( App.MainPresenter.Configuration.Type == ConfigurationType.Full ) ? FacadesTreeControl.ViewLevel.FacadesGroupsSecurityGroups : FacadesTreeControl.ViewLevel.FacadesGroups );
+                    this.GroupTree.View = ( ( App.MainPresenter.Configuration.Type == ConfigurationType.GroupBased ) ? FacadesTreeControl.ViewLevel.Group : FacadesTreeControl.ViewLevel.Facade );
                     this.Changed( "BuCo" );
                 }
             }

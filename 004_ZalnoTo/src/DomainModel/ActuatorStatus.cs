@@ -81,6 +81,11 @@ namespace ZalnoTo.DomainModel
         /// <summary>
         /// No encoder feedback
         /// </summary>
-        ActuatorEncoderError = 14
+        ActuatorEncoderError = 14,
+
+        /// <summary>
+        /// Motor is retired to its top limit (commissioning end-limit update)
+        /// </summary>
+        RetiredMotor = 15
     }
 }
