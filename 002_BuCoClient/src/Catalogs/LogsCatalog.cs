@@ -110,8 +110,8 @@ namespace BuCoClient.Catalogs
         /// </summary>
         public override void Show()
         {
-            // Showing this catalog opens the logs view in a wrapper window.
-            UserControlWrapperWindow.Show((UserControl)App.Container.Resolve<ILogsView>());
+            // Showing this catalog opens the logs view, which is a window of its own.
+            App.Container.Resolve<ILogsView>().Visible = true;
         }
 
         #endregion

@@ -27,8 +27,8 @@ namespace BuCoClient.Views
         public GeneralSettingsView()
         {
             InitializeComponent();
-            // Bindings in the XAML (unit lists, UseDHCP, BuCoTimeString and the rest) resolve
-            // against this window's own properties.
+            // Bindings in the XAML (UseDHCP, BuCoTimeString and the rest) resolve against this
+            // window's own properties; the unit lists are the application's resources.
             this.DataContext = this;
 
             timer = new System.Windows.Threading.DispatcherTimer();
