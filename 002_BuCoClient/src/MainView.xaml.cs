@@ -9,6 +9,7 @@ using System.Windows.Input;
 using AnimeoGUIControls;
 using BuCoClient.AnimeoServiceReference;
 using BuCoClient.Presenters;
+using BuCoClient.ViewModels;
 using BuCoClient.Views;
 using BuCoClient.Views.Interfaces;
 using Microsoft.Win32;
@@ -457,7 +458,8 @@ namespace BuCoClient
 
         private void ImportMotorList_Click(object sender, RoutedEventArgs e)
         {
-            new ImportDumbConfigurationView { Owner = this }.ShowDialog();
+            using (var model = new DumbConfigurationViewModel { Controller = Configuration.Controller })
+                new ImportDumbConfigurationView { Owner = this, DataContext = model }.ShowDialog();
         }
 
         #endregion
