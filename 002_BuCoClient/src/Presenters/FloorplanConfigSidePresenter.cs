@@ -62,7 +62,7 @@ namespace BuCoClient.Presenters
         void buco_ActuatorGroupChange(object sender, ActuatorGroupEventArg e)
         {
             // Only shading group changes refresh the filter.
-            if (e.Group.Type == GroupType.Shading)
+            if (e.Group.Type == GroupType.Local)
                 View.UpdateFilter();
         }
     }

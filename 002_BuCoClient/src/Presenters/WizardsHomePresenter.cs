@@ -244,7 +244,7 @@ namespace BuCoClient.Presenters
                     // expired ones are reported by IsServiceAlreadyExpired.
                     View.IsServiceExpire = Configuration.BuCo.License.ExpiresAnySoon(TimeSpan.FromDays(30)) && !Configuration.BuCo.License.ExpiredAny();
                     View.IsNoSensors = !Configuration.BuCo.Sensors.Any();
-                    View.IsUnassignedMotors = Configuration.Type == ConfigurationType.ManualControl && Configuration.BuCo.UnassingedGroup.Actuators.Any();
+                    View.IsUnassignedMotors = Configuration.Type == ConfigurationType.FacadeBased && Configuration.BuCo.UnassingedGroup.Actuators.Any();
                     View.IsNoGroups = Configuration.Type == ConfigurationType.GroupBased && !Configuration.BuCo.SecurityGroups.Any();
                     View.IsUnassignedMotorsGroupBased = Configuration.Type == ConfigurationType.GroupBased && (Configuration.BuCo.UnassingedGroup.Actuators.Any());
                     View.IsNoRemotes = !Configuration.BuCo.Remotes.Any();

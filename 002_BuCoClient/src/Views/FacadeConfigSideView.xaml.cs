@@ -73,7 +73,7 @@ namespace BuCoClient.Views
             dropTargetRemotesToolBoxWEB.Drop = RemotesToolboxDrop;
 
             // The actuators toolbox reuses the facades tree's accept rules. Within those rules it
-            // only takes actuator collections in a predefined configuration.
+            // only takes actuator collections in a group-based configuration.
             var dropTargetActToolBox = new DropTarget(ActuatorsToolBox);
             dropTargetActToolBox.Accepts = FacadesCtrlAccepts;
             dropTargetActToolBox.Drop = ActToolBoxDrop;
@@ -153,10 +153,10 @@ namespace BuCoClient.Views
                     if (g != null)
                     {
                         FacadesCtrl.Expand(g);
-                        // Light-control functions only go to individual-control groups, and
-                        // motor-control functions only to motor-control groups.
-                        if ((f.Type == FunctionType.LightControl && g.Type == GroupType.IndividualControl)
-                         || (f.Type == FunctionType.MotorControl && g.Type == GroupType.MotorControl))
+                        // Comfort functions only go to comfort zones, and security functions
+                        // only to security zones.
+                        if ((f.Type == FunctionType.Comfort && g.Type == GroupType.Comfort)
+                         || (f.Type == FunctionType.Security && g.Type == GroupType.Security))
                             return DragDropEffects.Copy;
                     }
                     return DragDropEffects.None;
@@ -187,11 +187,11 @@ namespace BuCoClient.Views
                 {
                     if (multiArr.All(o => o is Actuator))
                     {
-                        // A configured setup moves actuators only into a comfort group. A
-                        // predefined setup moves them only back onto the actuators toolbox.
-                        if ((Configuration.Type == ConfigurationType.Configured &&
+                        // A facade-based setup moves actuators only into a comfort group. A
+                        // group-based setup moves them only back onto the actuators toolbox.
+                        if ((Configuration.Type == ConfigurationType.FacadeBased &&
                             e.OriginalSenderElement.DataContext is ComfortGroup)
-                            || (Configuration.Type == ConfigurationType.Predefined && e.SenderElement == ActuatorsToolBox))
+                            || (Configuration.Type == ConfigurationType.GroupBased && e.SenderElement == ActuatorsToolBox))
                         {
                             return DragDropEffects.Move;
                         }
@@ -199,7 +199,7 @@ namespace BuCoClient.Views
                 }
                 // A single dragged actuator follows the same rule as a collection, but only for
                 // the configured case.
-                if (e.Obj.Object is Actuator && Configuration.Type == ConfigurationType.Configured &&
+                if (e.Obj.Object is Actuator && Configuration.Type == ConfigurationType.FacadeBased &&
                     e.OriginalSenderElement.DataContext is ComfortGroup)
                 {
                     return DragDropEffects.Move;
@@ -303,8 +303,8 @@ namespace BuCoClient.Views
 
                             // The groups are copied with ToList so the loop does not enumerate
                             // act.Groups while removing the actuator may change it. Only
-                            // individual-control and motor-control groups are touched.
-                            foreach (Group g in act.Groups.Where(gr => gr.Type == GroupType.IndividualControl || gr.Type == GroupType.MotorControl).ToList())
+                            // comfort and security zones are touched.
+                            foreach (Group g in act.Groups.Where(gr => gr.Type == GroupType.Comfort || gr.Type == GroupType.Security).ToList())
                             {
                                 g.RemoveActuator(act, true);
                                 // A group left with no actuators is removed from the BuCo as well.
@@ -383,7 +383,7 @@ namespace BuCoClient.Views
         private void CanDelete(object sender, CanExecuteRoutedEventArgs e)
         {
             // Deletion needs at least admin level and a selected function or facade.
-            e.CanExecute = (Configuration.Controller.UserLevel >= UserLevel.Admin && (FacadesCtrl.SelectedItem is Function || FacadesCtrl.SelectedItem is Facade));
+            e.CanExecute = (Configuration.Controller.UserLevel >= ZalnoTo.UserLevel.Admin && (FacadesCtrl.SelectedItem is Function || FacadesCtrl.SelectedItem is Facade));
         }
 
         /// <summary>
@@ -613,7 +613,7 @@ namespace BuCoClient.Views
                 // longer refreshes this view.
                 if (configuration != null && Configuration.BuCo != null)
                 {
-                    configuration.BuCo.UnassingedGroup.Actuators.CollectionChanged -= BuCo_ActuatorGroupChange;
+                    ((INotifyCollectionChanged)configuration.BuCo.UnassingedGroup.Actuators).CollectionChanged -= BuCo_ActuatorGroupChange;
                 }
                 configuration = value;
 
@@ -623,14 +623,14 @@ namespace BuCoClient.Views
                     FunctionsCtrl.Library = new BindableQueryCollection<Function>(configuration.BuCo.FunctionsLibrary,
                                                                                    f => !f.AlwaysAssigned);
 
-                    // Configured setups show the tree down to actuators. Predefined setups show it
-                    // down to motor devices.
-                    FacadesCtrl.View = Configuration.Type == ConfigurationType.Configured
-                                                            ? FacadesTreeControl.ViewLevel.Actuators
-                                                            : FacadesTreeControl.ViewLevel.MotorsDevices;
+                    // Facade-based setups show the facades tree. Group-based setups show the
+                    // security zones.
+                    FacadesCtrl.View = Configuration.Type == ConfigurationType.FacadeBased
+                                                            ? FacadesTreeControl.ViewLevel.Facade
+                                                            : FacadesTreeControl.ViewLevel.Group;
                     // The subscription is added once for each configuration set, matching the
                     // removal above.
-                    configuration.BuCo.UnassingedGroup.Actuators.CollectionChanged += BuCo_ActuatorGroupChange;
+                    ((INotifyCollectionChanged)configuration.BuCo.UnassingedGroup.Actuators).CollectionChanged += BuCo_ActuatorGroupChange;
 
                     // Bindings are cleared first so that setting the configuration again does not
                     // stack duplicates.

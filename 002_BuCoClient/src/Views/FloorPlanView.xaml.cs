@@ -426,7 +426,7 @@ namespace BuCoClient.Views
                 // Integrator configurations list floor names from the facades; other types collect
                 // them from the actuators and remotes. Both leave out floors that already have a
                 // drawing, so the add list offers only free floors.
-                if (Configuration.Type == ConfigurationType.Integrator)
+                if (Configuration.Type == ConfigurationType.FacadeBased)
                 {
                     return Configuration.BuCo.Facades.SelectMany(f => f.Floors).Select(f => f.Name).Distinct().Where(f => !FloorPlanManager.FloorPlans.Any(fp => fp.FloorName == f));
                 }

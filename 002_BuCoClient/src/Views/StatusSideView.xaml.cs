@@ -32,33 +32,38 @@ namespace BuCoClient.Views
         }
         
         /// <summary>
-        /// Reports the most severe kind present, ranked Danger, then MissingData, then Warning,
-        /// then Normal. Null anomalies and an empty list both give Normal.
+        /// Reports the most severe kind present, ranked Error, then Information, then Warning,
+        /// then None. Null anomalies and an empty list both give None.
         /// </summary>
         public AnomalySeverity CurrentHighestSererity
         {
             get
             {
                 if (this.SystemAnomalies == null)
-                    return AnomalySeverity.Normal;
+                    return AnomalySeverity.None;
                 
                 // Distinct keeps each severity once, so the Any checks below scan at most one
                 // entry per kind.
                 IEnumerable<AnomalySeverity> severities = this.SystemAnomalies.Select(a => a.Severity).Distinct();
                 
-                if (severities.Any(a => a == AnomalySeverity.Danger)) 
-                    return AnomalySeverity.Danger;
+                if (severities.Any(a => a == AnomalySeverity.Error)) 
+                    return AnomalySeverity.Error;
 
-                if (severities.Any(a => a == AnomalySeverity.MissingData)) 
-                    return AnomalySeverity.MissingData;
+                if (severities.Any(a => a == AnomalySeverity.Information)) 
+                    return AnomalySeverity.Information;
 
                 if (severities.Any(a => a == AnomalySeverity.Warning)) 
                     return AnomalySeverity.Warning;
 
-                return AnomalySeverity.Normal;
+                return AnomalySeverity.None;
             }
         }
 
+
+        public bool ShowNoAnomaliesText
+        {
+            get { return this.SystemAnomalies == null || !this.SystemAnomalies.Any(); }
+        }
 
         #region Events:
         public event StatusSideViewInfoAction WeatherInfoClicked;

@@ -133,7 +133,7 @@ namespace BuCoClient.Views {
         public bool IsConfigurationDisabled {
             get {
                 // Throws if read before a configuration is set.
-                return configuration.Type != ConfigurationType.Instant || IsReadOnly;
+                return configuration.Type != ConfigurationType.GroupBased || IsReadOnly;
             }
         }
 
