@@ -73,7 +73,7 @@ namespace BuCoClient.Views
             dropTargetRemotesToolBoxWEB.Drop = RemotesToolboxDrop;
 
             // The actuators toolbox reuses the facades tree's accept rules. Within those rules it
-            // only takes actuator collections in a group-based configuration.
+            // only takes actuator collections in a facade-based configuration.
             var dropTargetActToolBox = new DropTarget(ActuatorsToolBox);
             dropTargetActToolBox.Accepts = FacadesCtrlAccepts;
             dropTargetActToolBox.Drop = ActToolBoxDrop;
@@ -187,11 +187,11 @@ namespace BuCoClient.Views
                 {
                     if (multiArr.All(o => o is Actuator))
                     {
-                        // A facade-based setup moves actuators only into a comfort group. A
-                        // group-based setup moves them only back onto the actuators toolbox.
-                        if ((Configuration.Type == ConfigurationType.FacadeBased &&
+                        // A group-based setup moves actuators only into a comfort group. A
+                        // facade-based setup moves them only back onto the actuators toolbox.
+                        if ((Configuration.Type == ConfigurationType.GroupBased &&
                             e.OriginalSenderElement.DataContext is ComfortGroup)
-                            || (Configuration.Type == ConfigurationType.GroupBased && e.SenderElement == ActuatorsToolBox))
+                            || (Configuration.Type == ConfigurationType.FacadeBased && e.SenderElement == ActuatorsToolBox))
                         {
                             return DragDropEffects.Move;
                         }
@@ -199,7 +199,7 @@ namespace BuCoClient.Views
                 }
                 // A single dragged actuator follows the same rule as a collection, but only for
                 // the configured case.
-                if (e.Obj.Object is Actuator && Configuration.Type == ConfigurationType.FacadeBased &&
+                if (e.Obj.Object is Actuator && Configuration.Type == ConfigurationType.GroupBased &&
                     e.OriginalSenderElement.DataContext is ComfortGroup)
                 {
                     return DragDropEffects.Move;
@@ -623,11 +623,11 @@ namespace BuCoClient.Views
                     FunctionsCtrl.Library = new BindableQueryCollection<Function>(configuration.BuCo.FunctionsLibrary,
                                                                                    f => !f.AlwaysAssigned);
 
-                    // Facade-based setups show the facades tree. Group-based setups show the
-                    // security zones.
-                    FacadesCtrl.View = Configuration.Type == ConfigurationType.FacadeBased
-                                                            ? FacadesTreeControl.ViewLevel.Facade
-                                                            : FacadesTreeControl.ViewLevel.Group;
+                    // Group-based setups show the security zones. Facade-based setups show the
+                    // facades tree.
+                    FacadesCtrl.View = Configuration.Type == ConfigurationType.GroupBased
+                                                            ? FacadesTreeControl.ViewLevel.Group
+                                                            : FacadesTreeControl.ViewLevel.Facade;
                     // The subscription is added once for each configuration set, matching the
                     // removal above.
                     ((INotifyCollectionChanged)configuration.BuCo.UnassingedGroup.Actuators).CollectionChanged += BuCo_ActuatorGroupChange;
