@@ -38,7 +38,7 @@ namespace BuCoClient.Catalogs.Wizard
         {
             // Unlike the page catalogs, this one shows its own window by making the resolved view
             // visible, not through WizardControl.
-            App.Container.Resolve<IVirginWizardView>().Visible = true;
+            App.Container.Resolve<IRemoteWizardView>().Visible = true;
         }
 
         #endregion
