@@ -75,7 +75,7 @@ namespace BuCoClient.Presenters.Wizard
             if (!(oldConfiguration.Controller is BuCoController))
                 throw new Exception(Properties.Resources.strMsgOnlineReqExtendWizard);
 
-            NewConfiguration = new Configuration(new BuCo(), App.MainPresenter.Controller);
+            NewConfiguration = new Configuration(new BuCo(null), App.MainPresenter.Controller);
             CurrentFacade = null;
 
             ExtendWelcomePressenter extendWelcomeP = App.Container.Resolve<ExtendWelcomePressenter>();
@@ -300,13 +300,13 @@ namespace BuCoClient.Presenters.Wizard
 
 
                     // If no new actuators were found, testing is skipped and leaving the wizard
-                    // needs no warning. Known-type configs go straight to metadata, and unknown
-                    // ones go to facade editing.
+                    // needs no warning. Group-based configs go straight to metadata, and
+                    // facade-based ones go to facade editing.
                     if (newActuators == 0)
                     {
                         View.WarnOnClose = false;
 
-                        if (NewConfiguration.Type != ConfigurationType.Unknown)
+                        if (NewConfiguration.Type != ConfigurationType.FacadeBased)
                         {
                             return MotorsMetadata;
                         }
@@ -330,7 +330,7 @@ namespace BuCoClient.Presenters.Wizard
                 },
                 () =>
                 {
-                    return NewConfiguration.Type == ConfigurationType.Unknown ? createFacadeInfo : MotorsMetadata;
+                    return NewConfiguration.Type == ConfigurationType.FacadeBased ? createFacadeInfo : MotorsMetadata;
                 }
             );
             createFacadeInfo.SetPrevNext
@@ -505,13 +505,13 @@ namespace BuCoClient.Presenters.Wizard
             (
                 () =>
                 {
-                    // Prev depends on how this page was reached. Known-type configs came from
-                    // Discover or TestActuators, and unknown ones came through FacadeAction.
-                    return NewConfiguration.Type != ConfigurationType.Unknown ? (DiscoverP.View.SkipDiscover ? Discover : TestActuators) : FacadeAction;
+                    // Prev depends on how this page was reached. Group-based configs came from
+                    // Discover or TestActuators, and facade-based ones came through FacadeAction.
+                    return NewConfiguration.Type != ConfigurationType.FacadeBased ? (DiscoverP.View.SkipDiscover ? Discover : TestActuators) : FacadeAction;
                 },
                 () =>
                 {
-                    if (NewConfiguration.Type == ConfigurationType.Unknown)
+                    if (NewConfiguration.Type == ConfigurationType.FacadeBased)
                         return FacadeAction;
 
                     /// Sensorbox ///
@@ -544,7 +544,7 @@ namespace BuCoClient.Presenters.Wizard
                     }
                     else
                     {
-                        if (NewConfiguration.Type == ConfigurationType.Unknown)
+                        if (NewConfiguration.Type == ConfigurationType.FacadeBased)
                             return FacadeAction;
 
                         return MotorsMetadata;
@@ -634,7 +634,7 @@ namespace BuCoClient.Presenters.Wizard
                     if (newActuators > 0)
                     {
                         /// Actuator ///
-                        if (NewConfiguration.Type == ConfigurationType.Unknown)
+                        if (NewConfiguration.Type == ConfigurationType.FacadeBased)
                             return FacadeAction;
 
                         return MotorsMetadata;
@@ -797,6 +797,9 @@ namespace BuCoClient.Presenters.Wizard
             
 			if (NewConfiguration.Controller != null)
             {
+                if (NewConfiguration.Controller.Monitor != null)
+                    NewConfiguration.Controller.Monitor.ControllerConnectionStatusChanged -= Monitor_ControllerConnectionStatusChanged;
+
                 // This runs on every close, whether cancelled or finished. It releases
                 // configuration blocks and clears the controller's pending configuration and
                 // balance databases.

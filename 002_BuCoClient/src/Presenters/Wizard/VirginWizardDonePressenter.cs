@@ -76,13 +76,26 @@ namespace BuCoClient.Presenters.Wizard
         internal static void Upload(IView page, IWizardView wizard, Action uploading, Action uploadFailed, Action uploadSuccessful,
             Configuration config, bool skipSensorboxConfig, int totalNumberOfActuatorsToConfigure, ConfigurationType type)
         {
+            Upload(page, wizard, uploading, uploadFailed, uploadSuccessful, config, delegate
+            {
+                PrepareConfiguration(config, false, skipSensorboxConfig, totalNumberOfActuatorsToConfigure, CountUsedActuators(config), type);
+                App.MainPresenter.SaveLocalCopy(config, "Commissioning");
+            });
+        }
+
+        /// <summary>
+        /// The upload of a wizard's last page after the page's own changes (prepare), telling the
+        /// page's view how it went; the replace wizard's last page uses it too.
+        /// </summary>
+        internal static void Upload(IView page, IWizardView wizard, Action uploading, Action uploadFailed, Action uploadSuccessful,
+            Configuration config, Action prepare)
+        {
             uploading();
 
             try
             {
-                PrepareConfiguration(config, false, skipSensorboxConfig, totalNumberOfActuatorsToConfigure, CountUsedActuators(config), type);
+                prepare();
 
-                App.MainPresenter.SaveLocalCopy(config, "Commissioning");
                 bool uploaded = App.MainPresenter.UploadConfiguration(page, config, false, true, true, false);
                 if (uploaded)
                 {

@@ -91,6 +91,7 @@ namespace BuCoClient.Views.Wizard
 			{
 				oldActuator = value;
 				Changed("OldActuator");
+				Changed("Text");
 			}
 		}
 
@@ -102,6 +103,20 @@ namespace BuCoClient.Views.Wizard
 			{
 				selectNewActuator = value;
 				Changed("SelectNewActuator");
+				Changed("Text");
+			}
+		}
+
+		/// <summary>
+		/// Depends on SelectNewActuator: the motor to replace, or the one that replaces it.
+		/// </summary>
+		public string Text
+		{
+			get
+			{
+				if (!SelectNewActuator)
+					return "Select the motor that is replaced.";
+				return OldActuator == null ? "Select the new motor." : String.Format("Select the new motor that replaces {0}.", OldActuator.Name);
 			}
 		}
 	}
