@@ -28,6 +28,7 @@ namespace BuCoClient.Presenters.Wizard
         RemoteSelectPresenter RemoteSelectP;
         Flow<IWizardPressenter> RemoteSelect;
         Flow<IWizardPressenter> RemoteDiscover;
+        RemoteDiscoverPresenter RemoteDiscoverP;
 
         Flow<IWizardPressenter> Discover;
         DiscoverPressenter DiscoverP;
@@ -72,7 +73,7 @@ namespace BuCoClient.Presenters.Wizard
             RemoteSelectP = App.Container.Resolve<RemoteSelectPresenter>();
             RemoteSelect = new Flow<IWizardPressenter>(RemoteSelectP) { Tag = 1 };
 
-            var RemoteDiscoverP = App.Container.Resolve<RemoteDiscoverPresenter>();
+            RemoteDiscoverP = App.Container.Resolve<RemoteDiscoverPresenter>();
             RemoteDiscover = new Flow<IWizardPressenter>(RemoteDiscoverP) { Tag = 2 };
 
             var ReplaceSensorInfoP = App.Container.Resolve<ReplaceSensorInfoPresenter>();
@@ -391,7 +392,7 @@ namespace BuCoClient.Presenters.Wizard
 
             if (remote != null)
             {
-                ReplaceDoneP.OldRemote = remote;
+                ReplaceDoneP.OldRemote = RemoteDiscoverP.OldRemote = remote;
 
                 ShowDialog(owner, RemoteDiscover);
             }
