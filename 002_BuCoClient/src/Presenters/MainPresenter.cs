@@ -403,7 +403,7 @@ namespace BuCoClient.Presenters
 
         private void Monitor_MaintenaceModeUpdated(IBuCoStateMonitor monitor, IBuCoController controller, bool mode, BuCoMaintenanceExitAction exitAction, String Message)
         {
-            // Only a Specialized user is offered to force the other client's maintenance mode off,
+            // Only a Sydera user is offered to force the other client's maintenance mode off,
             // and never while this client is upgrading firmware.
             if (mode && !SelectionEvents.FirmwareUpgradeInProgress && SelectionEvents.UserLevel == UserLevel.Sydera)
             {
@@ -1892,7 +1892,7 @@ namespace BuCoClient.Presenters
 
         private void BuCoCrashReporting()
         {
-            // Crash dumps are offered only to Specialized users connected to a real controller.
+            // Crash dumps are offered only to Sydera users connected to a real controller.
             if (Controller.UserLevel == UserLevel.Sydera)
             {
                 BuCoController bucoCont = Controller as BuCoController;

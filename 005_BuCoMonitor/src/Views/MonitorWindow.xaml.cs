@@ -96,7 +96,7 @@ namespace BuCoMonitor.Views
 
         void RemoteControl_Pressed(ManualControl sender, ManualControl.Button button)
         {
-            // Up is level 100, Stop the middle level 50, Down 0; unknown buttons go up.
+            // Up is level 100, My the middle level 50, Down 0; unknown buttons go up.
             int level;
             switch (button)
             {
