@@ -1387,9 +1387,15 @@ namespace ZalnoTo
             return Send(RequestPacketType.msg_admin_user_add, username, BuCoProtocol.AddUser.Generate("user", username, "password", password, "user_level", (int)level));
         }
 
+        /// <summary>
+        /// A new password of the user logged in is the one the next connections log in with.
+        /// </summary>
         public bool ChangeAdminUserPassword(string username, string password)
         {
-            return Send(RequestPacketType.msg_set_password, username, BuCoProtocol.SetPassword.Generate("user", username, "password", password));
+            bool ok = Send(RequestPacketType.msg_set_password, username, BuCoProtocol.SetPassword.Generate("user", username, "password", password));
+            if (ok && username == this.username)
+                this.password = password;
+            return ok;
         }
 
         public bool RemoveAdminUser(string username)

@@ -226,6 +226,11 @@ namespace BuCo.Tests.Controller
                 {
                     Assert.True(op.Connected);
                     Assert.Equal(UserLevel.Operator, op.UserLevel);
+
+                    // its own new password is the one it connects with again
+                    Assert.True(op.ChangeAdminUserPassword("operator", "third"));
+                    op.Disconnect();
+                    Assert.True(op.CheckConnected());
                 }
 
                 Assert.True(c.RemoveAdminUser("operator"));
