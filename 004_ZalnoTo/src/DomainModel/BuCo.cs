@@ -1045,9 +1045,11 @@ namespace ZalnoTo.DomainModel
 		public void RemoveActuator(Actuator act)
 		{
 			this.Actuators.Remove(act);
+			// The unassigned state is left alone, so the actuator does not end up in the
+			// Unassigned group on its way out.
 			foreach (Group grp in act.Groups.ToList())
 			{
-				grp.RemoveActuator(act, true);
+				grp.RemoveActuator(act, false);
 			}
 
 			List<ActuatorHardware> acthwlist = this.ActuatorHardware.Where(ah => ah.ActuatorID == act.ID).ToList();

@@ -132,6 +132,8 @@ namespace BuCo.Tests.ZalnoTo
             Assert.Null(buco.Actuators.TryGet("A1"));
             Assert.All(groups, g => Assert.DoesNotContain(act, g.Actuators));
             Assert.All(groups, g => Assert.DoesNotContain(g, act.Groups));
+            Assert.Empty(act.Groups);
+            Assert.DoesNotContain("actuator_id=A1,", buco.Generate());
             Assert.Contains(act, buco.RemovedActuators);
         }
 
