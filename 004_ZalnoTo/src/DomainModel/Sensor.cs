@@ -161,7 +161,7 @@ namespace ZalnoTo.DomainModel
         }
 
         /// <summary>
-        /// Sensors are equal by ID, like the other objects BuCo.Equals compares.
+        /// Sensors are equal by ID, like the other objects BuCo.Equals compares, and hash by it.
         /// </summary>
         public bool Equals(Sensor obj)
         {
@@ -172,7 +172,7 @@ namespace ZalnoTo.DomainModel
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return ID == null ? 0 : ID.GetHashCode();
         }
     }
 }

@@ -138,6 +138,18 @@ namespace BuCo.Tests.ZalnoTo
         }
 
         [Fact]
+        public void ASensorAndItsCopyInAnotherBuCoAreOneSensorInSetOperations()
+        {
+            var buco = new BuCoConfig(null);
+            var sensor = new Sensor(buco) { ID = "S1", Name = "Wind" };
+            buco.Sensors.Add(sensor);
+            var copy = sensor.Copy(new BuCoConfig(null));
+
+            Assert.Equal(sensor, copy);
+            Assert.Empty(buco.Sensors.Except(new[] { copy }));
+        }
+
+        [Fact]
         public void RemovedZoneLeavesTheFacadeAndTheBuCoLists()
         {
             var buco = new BuCoConfig(null);
