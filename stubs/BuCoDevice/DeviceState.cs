@@ -378,6 +378,8 @@ namespace BuCoDevice
             Running.Table("act_group").Add(new Record("group_id", "G1", "actuator_id", "A1"));
             Running.Table("act_group").Add(new Record("group_id", "G1", "actuator_id", "A2"));
             Running.Table("remote").Add(new Record("remote_id", "R1", "remote_name", "Remote 1", "hardware_id", "HW1", "remote_type", 0));
+            Running.Table("user").Add(new Record("user_id", "U1", "realname", "User 1", "password", "", "user_type", 0));
+            Running.Table("user_remote").Add(new Record("user_id", "U1", "remote_id", "R1", "disabled", 0));
 
             Running.Table("sensor").Add(new Record("sensor_id", "S1", "sensor_name", "Wind", "sensor_ndx", "0", "sensor_type", "0",
                 "oActuatorInfo", "", "hardware_id", "HW2", "emulated", "1"));

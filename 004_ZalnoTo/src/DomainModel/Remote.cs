@@ -327,5 +327,25 @@ namespace ZalnoTo.DomainModel
         }
 
         #endregion
+
+        public override bool Equals(object obj)
+        {
+            return Equals(obj as Remote);
+        }
+
+        /// <summary>
+        /// Remotes are equal by ID, and hash by it, so a BuCo's Remotes keep one of each.
+        /// </summary>
+        public bool Equals(Remote obj)
+        {
+            if (object.ReferenceEquals(this, obj))
+                return true;
+            return obj != null && ID == obj.ID;
+        }
+
+        public override int GetHashCode()
+        {
+            return ID == null ? 0 : ID.GetHashCode();
+        }
     }
 }

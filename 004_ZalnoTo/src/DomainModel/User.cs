@@ -133,5 +133,25 @@ namespace ZalnoTo.DomainModel
                 inTx = false;
             }
         }
+
+        public override bool Equals(object obj)
+        {
+            return Equals(obj as User);
+        }
+
+        /// <summary>
+        /// Users are equal by ID, and hash by it, so a BuCo's Users keep one of each.
+        /// </summary>
+        public bool Equals(User obj)
+        {
+            if (object.ReferenceEquals(this, obj))
+                return true;
+            return obj != null && ID == obj.ID;
+        }
+
+        public override int GetHashCode()
+        {
+            return ID == null ? 0 : ID.GetHashCode();
+        }
     }
 }

@@ -12,6 +12,20 @@ namespace ZalnoTo.DomainModel
 
         public UserRemote() { }
 
+        public override bool Equals(object obj)
+        {
+            UserRemote other = obj as UserRemote;
+            return other != null && UserID == other.UserID && RemoteID == other.RemoteID;
+        }
+
+        /// <summary>
+        /// A link is the user and remote it joins, whatever its access.
+        /// </summary>
+        public override int GetHashCode()
+        {
+            return (UserID ?? "").GetHashCode() ^ (RemoteID ?? "").GetHashCode();
+        }
+
         public event PropertyChangedEventHandler PropertyChanged;
         /// <summary>
         /// Fires on every set, even when the value is unchanged.

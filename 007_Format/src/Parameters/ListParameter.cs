@@ -167,12 +167,14 @@ namespace Format.Parameters
                 else
                 {
                     // With a tokenizer, each portion is parsed into a new item through Constructor
-                    // and Format.
+                    // and Format. An item equal to one the collection held before is not added
+                    // again, so parsing into a filled object adds only what is new.
+                    List<ListT> held = collection != null ? collection.ToList() : null;
                     foreach (string dataPortion in Tokenizer.Tokenize(data))
                     {
                         ListT outList = Constructor(obj, typeof(ListT));
                         outList = Format.Parse(dataPortion, outList, obj);
-                        if (collection != null && !NoAdd)
+                        if (collection != null && !NoAdd && !held.Contains(outList))
                         {
                             collection.Add(outList);
                         }

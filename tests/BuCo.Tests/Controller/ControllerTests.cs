@@ -83,6 +83,22 @@ namespace BuCo.Tests.Controller
         }
 
         [Fact]
+        public void DownloadingIntoABuCoThatHoldsTheConfigurationAddsNothing()
+        {
+            using (var c = Connect())
+            {
+                BuCoConfig buco = null;
+                Assert.True(c.DownloadConfig(ref buco, ConfigDatabase.Running));
+                Assert.NotEmpty(buco.Users);
+                Assert.NotEmpty(buco.UserRemotes);
+                string once = buco.Generate();
+
+                Assert.True(c.DownloadConfig(ref buco, ConfigDatabase.Running));
+                Assert.Equal(once, buco.Generate());
+            }
+        }
+
+        [Fact]
         public void CommitRaisesTheCommitNumber()
         {
             using (var c = Connect())
