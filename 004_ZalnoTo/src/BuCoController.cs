@@ -1309,7 +1309,9 @@ namespace ZalnoTo
 
         /// <summary>
         /// Read from the firmware description the device reports (the same layout as the
-        /// firmware.desc the client uploads).
+        /// firmware.desc the client uploads). The client's updates are firmware of
+        /// BuCoProtocol.FirmwareType, so a description of another type supports none; one that
+        /// names no type is taken to be of it.
         /// </summary>
         public bool GetBucoVersion(out Version version, out string qualificationLevel, out bool supportsUpdates, out string platform)
         {
@@ -1329,7 +1331,8 @@ namespace ZalnoTo
                 version = new Version((int)v.Attribute("major"), (int)v.Attribute("minor"), (int)v.Attribute("release"), (int)v.Attribute("build"));
                 qualificationLevel = (string)v.Attribute("qualificationlevel");
                 platform = firmware.Descendants("platform").Select(p => (string)p.Attribute("name")).FirstOrDefault();
-                supportsUpdates = true;
+                string type = (string)firmware.Attribute("type");
+                supportsUpdates = type == null || String.Equals(type, BuCoProtocol.FirmwareType, StringComparison.OrdinalIgnoreCase);
                 return true;
             }
             catch (Exception ex)

@@ -89,6 +89,7 @@ namespace ZalnoTo
     ///            (PackagesInfo → PackageBundleFormat XML)
     ///  192 firmware_info_get ("" | "") → firmware description XML
     ///            &lt;firmware type=""&gt;&lt;version major minor release build qualificationlevel/&gt;&lt;platforms&gt;&lt;platform name/&gt;&lt;/platforms&gt;&lt;/firmware&gt;
+    ///            (type: FirmwareType, that of the firmware.desc the client installs with its updates)
     ///  194 firmware_install ("" | "") → ok
     ///  anything else → 0
     /// </summary>
@@ -109,6 +110,7 @@ namespace ZalnoTo
         public const string ConfigScriptName = "ConfigScript";
         public const string CommitNumberParameter = "COMMIT_NR";
         public const string LogLineSeparator = "\n";
+        public const string FirmwareType = "AnimeoIP";
 
         public static RecordFormat Login { get { return new RecordFormat("user", "password"); } }
         public static AdminUserFormat LoginReply { get { return new AdminUserFormat(); } }

@@ -835,13 +835,14 @@ namespace BuCoDevice
         private string FirmwareInfo()
         {
             var v = state.Firmware;
-            return "<firmware type=\"AnimeoIP\"><version major=\"" + v.Major + "\" minor=\"" + v.Minor + "\" release=\"" + v.Build +
+            string type = state.FirmwareType != null ? " type=\"" + SecurityElement.Escape(state.FirmwareType) + "\"" : "";
+            return "<firmware" + type + "><version major=\"" + v.Major + "\" minor=\"" + v.Minor + "\" release=\"" + v.Build +
                 "\" build=\"" + v.Revision + "\" qualificationlevel=\"release\" /><platforms><platform name=\"picocom\" /></platforms></firmware>";
         }
 
         /// <summary>
-        /// Installs the uploaded firmware description's version; without one there is nothing to
-        /// install.
+        /// Installs the uploaded firmware description's version and type; without one there is
+        /// nothing to install.
         /// </summary>
         private Reply InstallFirmware()
         {
@@ -850,9 +851,11 @@ namespace BuCoDevice
                 return Reply.Error("no firmware uploaded");
             try
             {
-                var version = System.Xml.Linq.XElement.Parse(Encoding.UTF8.GetString(entry.Data)).Element("version");
+                var firmware = System.Xml.Linq.XElement.Parse(Encoding.UTF8.GetString(entry.Data));
+                var version = firmware.Element("version");
                 state.Firmware = new Version((int)version.Attribute("major"), (int)version.Attribute("minor"),
                     (int)version.Attribute("release"), (int)version.Attribute("build"));
+                state.FirmwareType = (string)firmware.Attribute("type");
             }
             catch (Exception ex)
             {

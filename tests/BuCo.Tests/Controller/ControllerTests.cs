@@ -432,6 +432,15 @@ namespace BuCo.Tests.Controller
                 Assert.True(c.GetBucoVersion(out version, out level, out updates, out platform));
                 Assert.NotNull(version);
                 Assert.True(updates);
+
+                // a firmware of another type takes none of the client's updates
+                Func<string, bool> install = type => c.FirmwareImageUpload("firmware.desc", new MemoryStream(System.Text.Encoding.UTF8.GetBytes(
+                    "<firmware type=\"" + type + "\"><version major=\"3\" minor=\"0\" release=\"0\" build=\"0\" qualificationlevel=\"release\" /></firmware>")))
+                    && c.FirmwareTriggerInstall();
+                Assert.True(install("Other"));
+                Assert.True(c.GetBucoVersion(out version, out level, out updates, out platform));
+                Assert.False(updates);
+                Assert.True(install(BuCoProtocol.FirmwareType));
             }
         }
 
