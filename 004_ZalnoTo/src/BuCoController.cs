@@ -733,6 +733,11 @@ namespace ZalnoTo
             return true;
         }
 
+        /// <summary>
+        /// Detects the hardware, discovers the actuators on each SDN adapter (and the manual ones),
+        /// the sensors on each sensor box and the remotes into the commissioning configuration,
+        /// commits it to running and returns it.
+        /// </summary>
         public BuCo Discover(BuCoControllerDiscoverEvent progress, string[] manualMotorIDs = null, IEnumerable<string> ignoreHardware = null)
         {
             abortDiscover = false;
@@ -763,7 +768,8 @@ namespace ZalnoTo
                 if (!DetectHardware() || !DownloadConfig(ref commissioning, ConfigDatabase.Commissioning))
                     return end(DiscoverProgress.DiscoverFailed);
 
-                var adapters = commissioning.SDNAdapters.Where(h => ignoreHardware == null || !ignoreHardware.Contains(h.ID)).ToList();
+                Func<Hardware, bool> wanted = h => ignoreHardware == null || !ignoreHardware.Contains(h.ID);
+                var adapters = commissioning.SDNAdapters.Where(wanted).ToList();
                 var manual = manualMotorIDs ?? new string[0];
                 int steps = adapters.Count + manual.Length, step = 0;
                 foreach (var hw in adapters)
@@ -781,16 +787,28 @@ namespace ZalnoTo
                         return end(DiscoverProgress.DiscoverFailed);
                 }
 
-                if (!report(DiscoverProgress.DiscoverSensors, 1, 1))
-                    return end(DiscoverProgress.DiscoverAborted);
+                var sensorboxes = commissioning.Sensorboxes.Where(wanted).ToList();
+                step = 0;
+                foreach (var hw in sensorboxes)
+                {
+                    if (!report(DiscoverProgress.DiscoverSensors, ++step, sensorboxes.Count))
+                        return end(DiscoverProgress.DiscoverAborted);
+                    if (DiscoverHardware(hw) < 0)
+                        return end(DiscoverProgress.DiscoverFailed);
+                }
+
                 if (!report(DiscoverProgress.DiscoverRemotes, 1, 1))
                     return end(DiscoverProgress.DiscoverAborted);
                 if (!Send(RequestPacketType.msg_detect_remote, ""))
                     return end(DiscoverProgress.DiscoverFailed);
+                // No message optimizes radio coverage: the client picks each actuator's adapter
+                // (BuCo.AssignHardware) from the discovered RSSI values.
                 if (!report(DiscoverProgress.DiscoverOptimizing, 1, 1))
                     return end(DiscoverProgress.DiscoverAborted);
                 if (!report(DiscoverProgress.DiscoverCommit, 1, 1))
                     return end(DiscoverProgress.DiscoverAborted);
+                if (!CommitConfig(ConfigDatabase.Commissioning, false))
+                    return end(DiscoverProgress.DiscoverFailed);
 
                 BuCo result = new BuCo(monitor);
                 if (!DownloadConfig(ref result, ConfigDatabase.Commissioning))

@@ -54,6 +54,7 @@ namespace ZalnoTo
     ///            single=0 also removes every priority above it
     ///  30 wink_actuator (actuator id | "") → ok
     ///  101 detect_hardware ("" | "") → ok;  103 discover (hardware id | "") → decimal count of devices found
+    ///            (the actuators of an SDN adapter, the sensors of a sensor box)
     ///  104 discover_actuator (actuator id | "") → ok;  110 detect_remote ("" | "") → ok
     ///  51 find_actuator_single (actuator id | rec(update=0/1)) → decimal DetectHardwareResult
     ///  43 find_remote (remote id | "") → RemoteFormat(false) record, unknown: 0

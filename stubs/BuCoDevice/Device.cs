@@ -565,6 +565,12 @@ namespace BuCoDevice
             foreach (var actuator in state.PhysicalActuators.Where(a => a.Get("hardware_id") == hardwareID))
                 if (AddToCommissioning(actuator.Get("actuator_id")) != null)
                     found++;
+            foreach (var sensor in state.PhysicalSensors.Where(s => s.Get("hardware_id") == hardwareID))
+            {
+                if (state.Commissioning.Find("sensor", "sensor_id", sensor.Get("sensor_id")) == null)
+                    state.Commissioning.Table("sensor").Add(sensor.Clone());
+                found++;
+            }
             return Reply.Text(found.ToString());
         }
 

@@ -268,6 +268,7 @@ namespace BuCoDevice
         /// </summary>
         public List<Record> PhysicalHardware = new List<Record>();
         public List<Record> PhysicalActuators = new List<Record>();
+        public List<Record> PhysicalSensors = new List<Record>();
         public Record PhysicalRemote;
 
         public DeviceState()
@@ -390,6 +391,7 @@ namespace BuCoDevice
             PhysicalActuators.AddRange(Running.Table("actuator").Select(r => r.Clone()));
             PhysicalActuators.Add(PhysicalActuators[0].Clone().Set("actuator_id", "A3").Set("actuator_name", "Actuator 3")
                 .SetRaw("oActuatorInfo", Record.Escaped("0100030000000000000000000000000000000000")));
+            PhysicalSensors.AddRange(Running.Table("sensor").Select(r => r.Clone()));
             PhysicalRemote = Running.Table("remote")[0].Clone();
 
             Users.Add(new AdminUserEntry { Name = "administrator", Password = "administrator", Level = (int)UserLevel.Admin });

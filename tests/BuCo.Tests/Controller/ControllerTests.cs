@@ -316,19 +316,26 @@ namespace BuCo.Tests.Controller
         }
 
         [Fact]
-        public void DetectsHardwareAndDiscovers()
+        public void DiscoverFindsActuatorsSensorsAndRemotesAndCommitsThem()
         {
-            using (var c = Connect())
+            using (var own = new DeviceFixture())
+            using (var c = Connect(own.Port))
             {
-                Assert.True(c.DetectHardware());
+                // as a wizard leaves it: the commissioning configuration cleared
+                Assert.True(c.ClearConfig(ConfigDatabase.Commissioning));
+                int before = c.CommitNumber.Value;
                 var steps = new List<DiscoverProgress>();
                 BuCoConfig discovered = c.Discover((sender, progress, step, of) => steps.Add(progress));
 
                 Assert.NotNull(discovered);
                 Assert.Equal(DiscoverProgress.DiscoverSuccess, steps.Last());
-                Assert.Contains(DiscoverProgress.DiscoverActuators, steps);
-                Assert.NotEmpty(discovered.Actuators);
-                Assert.True(c.ClearConfig(ConfigDatabase.Commissioning));
+                Assert.Contains(discovered.Actuators, a => a.ID == "A3");
+                Assert.Equal("HW2", Assert.Single(discovered.Sensors).HardwareID);
+                Assert.Contains(discovered.Remotes, r => r.ID == "R1");
+
+                Assert.Equal(before + 1, c.CommitNumber);
+                Assert.Contains(c.RunningConfig.Actuators, a => a.ID == "A3");
+                Assert.Equal("S1", Assert.Single(c.RunningConfig.Sensors).ID);
             }
         }
 
