@@ -1,5 +1,6 @@
-// Stand-in for the BuCo building controller device (the device is not rebuilt): answers each
-// message of RequestPacketType from DeviceState, with the payloads settled in ZalnoTo.BuCoProtocol.
+// Stand-in for the BuCo building controller device (the device is not rebuilt): answers, from
+// DeviceState, each message of RequestPacketType that ZalnoTo.BuCoController sends, with the
+// payloads settled in ZalnoTo.BuCoProtocol.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -75,21 +76,7 @@ namespace BuCoDevice
                     case T.msg_commit_tmp_config:
                     case T.msg_commit_commissioning_config:
                         return Commit(state.Store(type), Flag(P.ClearOrCommit.Parse(text), "floorplans", true));
-                    case T.msg_copy_config_running_to_tmp:
-                        state.Running.CopyTo(state.Temporary);
-                        return Reply.Done();
-                    case T.msg_copy_config_running_to_commissioning:
-                        state.Running.CopyTo(state.Commissioning);
-                        return Reply.Done();
-                    case T.msg_copy_config_commissioning_to_tmp:
-                        state.Commissioning.CopyTo(state.Temporary);
-                        return Reply.Done();
-                    case T.msg_copy_config_tmp_to_running:
-                        return Commit(state.Temporary, true);
-                    case T.msg_copy_config_commissioning_to_running:
-                        return Commit(state.Commissioning, true);
                     case T.msg_config_write:
-                    case T.msg_verify_tmp_config:
                         return Reply.Done();
 
                     case T.msg_script_upload:
@@ -136,8 +123,6 @@ namespace BuCoDevice
 
                     case T.msg_wink_actuator:
                         return Reply.If(state.Actuators.Any(a => a.ID == path), "no such actuator");
-                    case T.msg_wink_ipio:
-                        return Reply.If(state.Running.Find("ipio", "ipio_id", path) != null, "no such ipio");
 
                     case T.msg_detect_hardware:
                         return DetectHardware();
@@ -145,16 +130,8 @@ namespace BuCoDevice
                         return Discover(path);
                     case T.msg_discover_actuator:
                         return Reply.If(AddToCommissioning(path) != null, "no such actuator");
-                    case T.msg_find_actuator:
                     case T.msg_find_actuator_single:
                         return FindActuator(path, Flag(P.FindActuator.Parse(text), "update", false));
-                    case T.msg_detect_hardware_single:
-                    case T.msg_discover_single:
-                        return Reply.Done();
-                    case T.msg_nr_emulated_devices:
-                        if (text != "")
-                            state.EmulatedDevices = int.Parse(text);
-                        return Reply.Text(state.EmulatedDevices.ToString());
 
                     case T.msg_detect_remote:
                         return DetectRemote();
@@ -166,16 +143,10 @@ namespace BuCoDevice
                         return RemoteSend(path, P.RemoteSend.Parse(text));
                     case T.msg_set_remote_timeout:
                         return SetRemoteTimeout(path, P.RemoteTimeout.Parse(text));
-                    case T.msg_get_remote_timeout:
-                        return Reply.Text(state.RemoteTimeouts.ContainsKey(path) ? state.RemoteTimeouts[path].ToString() : "0");
                     case T.msg_remote_disable:
                         return ResetLocal(path);
                     case T.msg_remote_reconfigure:
                         return ReplaceRecord("remote", "remote_id", path, Record.Parse(text));
-                    case T.msg_set_remote_priority:
-                    case T.msg_remote_set_addr:
-                    case T.msg_function_disable:
-                        return Reply.Done();
 
                     case T.msg_generate_2w_key:
                         state.Key2w = new Random().Next(0x10000).ToString("X4");
@@ -184,8 +155,6 @@ namespace BuCoDevice
                         return Reply.Text(state.Key2w);
                     case T.msg_share_2w_key:
                         return Reply.Text(Flag(P.KeyTransfer.Parse(text), "mode", false) ? "key transfer mode on" : "key transfer mode off");
-                    case T.msg_initiate_io_card:
-                        return Reply.Done();
                     case T.msg_ipio_register:
                         return RemoveIPIO(path, Flag(P.RemoveIPIO.Parse(text), "remove", false));
 
@@ -196,9 +165,6 @@ namespace BuCoDevice
                         return ActuatorStatus(path);
                     case T.msg_all_sensor_values:
                         return Reply.Text(P.ToLines(state.Sensors.Select(s => SensorRecord(s).ToString())));
-                    case T.msg_sensor_value:
-                        var sensor = state.Sensors.FirstOrDefault(s => s.ID == path);
-                        return sensor == null ? Reply.Error("no such sensor") : Reply.Text(SensorRecord(sensor).ToString());
                     case T.msg_set_sensor_value:
                         return SetSensorValue(path, P.SensorValue.Parse(text));
 
@@ -240,20 +206,14 @@ namespace BuCoDevice
                         state.MaintenanceMessage = mode.ContainsKey("message") ? mode["message"] : "";
                         return Reply.Done();
 
-                    case T.msg_opkg_list:
-                        return Reply.Text(P.ToLines(state.PackageFiles.Keys.Select(f => new Record("package", PackageName(f), "version", "1", "filename", f, "action", 0).ToString())));
                     case T.msg_opkg_list_installed:
                         return Reply.Text(P.ToLines(state.InstalledPackages.Select(r => r.ToString())));
                     case T.msg_opkg_install:
                         return InstallPackage(path);
                     case T.msg_opkg_install_test:
                         return Reply.If(state.PackageFiles.ContainsKey(path), "no such package file");
-                    case T.msg_opkg_remove:
-                        return Reply.If(state.InstalledPackages.RemoveAll(r => r.Get("package") == path || r.Get("filename") == path) > 0, "not installed");
                     case T.msg_opkg_upload:
                         return UploadFile(state.PackageFiles, path, payload, offset);
-                    case T.msg_opkg_cmd:
-                        return Reply.Done();
                     case T.msg_opkg_file_dir:
                         var dir = path == P.DumpDirectory ? state.Dumps : state.PackageFiles;
                         return Reply.Text(P.ToLines(dir.Keys.Select(f => FileInfoRecord(f, dir).ToString())));
@@ -266,8 +226,6 @@ namespace BuCoDevice
                         return Reply.Text(FirmwareInfo());
                     case T.msg_firmware_install:
                         return InstallFirmware();
-                    case T.msg_sendmail:
-                        return Reply.Done();
                 }
                 return Reply.Error("unknown message " + (int)type);
             }

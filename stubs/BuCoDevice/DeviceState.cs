@@ -260,7 +260,6 @@ namespace BuCoDevice
         public Version Firmware = new Version(3, 0, 0, 0);
         public string FirmwareType = BuCoProtocol.FirmwareType;
         public string Key2w = "";
-        public int EmulatedDevices;
 
         /// <summary>
         /// What the bus holds: hardware detection and discovery copy these into the commissioning
