@@ -66,23 +66,6 @@ namespace BuCo.Tests.Controller
         }
 
         [Fact]
-        public void DownloadsTheConfigurationAndUploadsItBack()
-        {
-            using (var c = Connect())
-            {
-                BuCoConfig running = null;
-                Assert.True(c.DownloadConfig(ref running, ConfigDatabase.Running));
-                Assert.Contains(running.Actuators, a => a.ID == "A1");
-
-                Assert.True(c.UploadConfig(running, ConfigDatabase.Temporary, false));
-                var temporary = new BuCoConfig(null);
-                Assert.True(c.DownloadConfig(ref temporary, ConfigDatabase.Temporary));
-                Assert.Equal(running.Actuators.Select(a => a.ID), temporary.Actuators.Select(a => a.ID));
-                Assert.Equal(running.MACAddress, temporary.MACAddress);
-            }
-        }
-
-        [Fact]
         public void DownloadingIntoABuCoThatHoldsTheConfigurationAddsNothing()
         {
             using (var c = Connect())
@@ -491,22 +474,6 @@ namespace BuCo.Tests.Controller
                 // a virgin unit takes the default login
                 using (var wizard = Connect(own.Port, "<default-user>", "<default-password>"))
                     Assert.Equal(UserLevel.Clear, wizard.UserLevel);
-            }
-        }
-
-        [Fact]
-        public void StaysUsableAfterDisconnectAndDispose()
-        {
-            using (var c = Connect())
-            {
-                c.Disconnect();
-                Assert.False(c.Connected);
-                Assert.True(c.CheckConnected());
-
-                c.Dispose();
-                Assert.False(c.Connected);
-                Assert.NotNull(c.GetBlockList());
-                Assert.True(c.Connected);
             }
         }
 

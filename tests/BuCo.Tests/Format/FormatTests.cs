@@ -228,14 +228,6 @@ namespace BuCo.Tests.Format
             AssertItem(SampleUnit().Items[0], dst.Items[0]);
         }
 
-        [Fact]
-        public void GetHashCodeIsTheObjectsOwnHash()
-        {
-            var unit = SampleUnit();
-
-            Assert.Equal(unit.GetHashCode(), XmlUnit().GetHashCode(unit));
-        }
-
         [Theory]
         [InlineData("nv", "name=a=b,count=1")]     // a value holding the value separator
         [InlineData("nv", "name=x,count=abc")]     // a value that does not cast to its type

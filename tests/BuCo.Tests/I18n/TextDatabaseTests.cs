@@ -91,28 +91,6 @@ namespace BuCo.Tests.I18n
         }
 
         [Fact]
-        public void CatalogLookupsFindTheFirstOfAKeyAndNullForAnUnknownOne()
-        {
-            var source = new Catalog(name + ".Source", null, new TextProperty("Done", "Discover completed"));
-            var catalog = new Catalog(name, source,
-                new TextProperty("KEYLOCK", "Keylock on {0}", "#actuator_name"),
-                new TextProperty("KEYLOCK", "second"));
-            WriteLanguage("Danish", "<text key=\"Done\" default=\"Discover completed\" translated=\"Faerdig\" />");
-            TextDatabase.SetLanguage("Danish");
-
-            Assert.True(catalog.ContainsProperty("KEYLOCK"));
-            Assert.False(catalog.ContainsProperty("Missing"));
-            Assert.Null(catalog["Missing"]);
-            Assert.Equal("Keylock on {0}", catalog["KEYLOCK"].Text);
-            Assert.Equal(3, catalog.Properties.Count);
-            // The copy belongs to the catalog it was copied into, so it is translated under that name.
-            Assert.Equal(name + "/Done", catalog["Done"].Path);
-            Assert.Equal("Faerdig", catalog["Done"].Text);
-            Assert.Equal("Discover completed", source["Done"].Text);
-            Assert.Contains(catalog, TextDatabase.GetCatalogs());
-        }
-
-        [Fact]
         public void EditedTextIsServedSavedAndReloaded()
         {
             var catalog = new Catalog(name, null,

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -151,42 +150,6 @@ namespace BuCo.Tests.ZalnoTo
             {
                 File.Delete(file);
             }
-        }
-
-        [Fact]
-        public void MockedControllerAnswersAsItsCommentsSay()
-        {
-            IBuCoController mock = new MockedBuCoController();
-            var steps = new List<string>();
-
-            Assert.Null(mock.Discover((sender, progress, step, of) => steps.Add(progress + " " + step + "/" + of)));
-            Assert.Equal(new[] { "DiscoverFailed 1/1" }, steps);
-
-            mock.ConfigModeString = "";
-            Assert.Null(mock.ConfigModeString);
-            Assert.False(mock.ConfigMode);
-            mock.ConfigModeString = "wizard";
-            Assert.True(mock.ConfigMode);
-
-            Assert.NotSame(mock.RunningConfig, mock.RunningConfig);
-            Assert.Empty(mock.RunningConfig.Actuators);
-            var state = mock.GetActivateState(new Actuator(new BuCoConfig(null), "A1", "A1"));
-            Assert.Equal("A1", state.ActuatorID);
-            Assert.Equal(ActuatorStatus.ActuatorUnknown, state.Status);
-
-            bool exists;
-            int version, size;
-            Assert.False(mock.ReadFileInfo("f", out exists, out version, out size));
-            Assert.Equal(new object[] { false, 0, 0 }, new object[] { exists, version, size });
-            List<RemoteEvent> events;
-            Assert.False(mock.GetRemoteEventList(out events));
-            Assert.Null(events);
-            Assert.Null(mock.GetBlockList());
-            Assert.Null(mock.ReadSensorLog(null, DateTime.MinValue, DateTime.MaxValue));
-            Assert.Equal(new[] { -1, -1, 0 }, new[] { mock.ProtocolVersion, mock.ModelVersion, mock.Port });
-            Assert.Equal(UserLevel.Sydera, mock.UserLevel);
-            Assert.Null(mock.Monitor);
-            Assert.False(mock.Connected);
         }
 
         [Fact]

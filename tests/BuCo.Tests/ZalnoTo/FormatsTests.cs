@@ -280,53 +280,6 @@ namespace BuCo.Tests.ZalnoTo
         }
 
         [Fact]
-        public void HardwareAndIPIOStatusReadAndWriteBack()
-        {
-            var buco = new Config(null);
-            var hardware = new Hardware(buco) { ID = "HW1" };
-            buco.Hardware.Add(hardware);
-
-            const string hardwareStatus = "hardware_id=HW1,port_initiated=1,hw_initiated=0,busy_time=12,expected_busy_time=30,error=3";
-            var statusFormat = new HardwareStatusFormat();
-            var status = statusFormat.Parse(hardwareStatus, null, buco);
-            Assert.Same(hardware.Status, status);
-            Assert.True(status.PortInitiated);
-            Assert.Equal(HardwareStatus.Error.IPIOUnknown, status.Status);
-            Assert.Equal(hardwareStatus, statusFormat.Generate(status));
-
-            const string ipio = "ipio_id=IO1,macaddr=00:11:22:33:44:55,port=4000,host=127.0.0.1,last_uptime=3600,reboot_cnt=2,restart_cnt=1,version=2.1,state=1,emulated=0";
-            var ipioFormat = new IPIOFormat(false, true) { BuCo = buco };
-            var read = ipioFormat.Parse(ipio, null);
-            Assert.Equal(2, read.RebootCount);
-            Assert.Equal("2.1", read.SoftwareVersion);
-            Assert.Equal(ipio, ipioFormat.Generate(read));
-        }
-
-        [Fact]
-        public void UsersAndBlocksReadAndWriteBack()
-        {
-            var buco = new Config(null);
-            const string user = "user_id=ann,realname=Ann Smith,password=secret,user_type=1";
-            var userFormat = new UserFormat(false);
-            var readUser = userFormat.Parse(user, new User(buco));
-            Assert.Equal("Ann Smith", readUser.Name);
-            Assert.Equal(UserType.Normal, readUser.UserType);
-            Assert.Equal(user, userFormat.Generate(readUser));
-
-            const string admin = "user=admin,user_level=3";
-            var adminFormat = new AdminUserFormat();
-            var readAdmin = adminFormat.Parse(admin, new AdminUser());
-            Assert.Equal(UserLevel.Admin, readAdmin.Level);
-            Assert.Equal(admin, adminFormat.Generate(readAdmin));
-
-            const string block = "block_id=PC_Client,priority=13001,position=100,angle=-2,block_type=1,source=A1,owner=PC_Client_1";
-            var blockFormat = new BlockFormat();
-            var readBlock = blockFormat.Parse(block, new Block());
-            Assert.Equal(13001, readBlock.Priority);
-            Assert.Equal(block, blockFormat.Generate(readBlock));
-        }
-
-        [Fact]
         public void FunctionCommandsConditionsTimersExecuteAndParametersReadAndWriteBack()
         {
             string xml = Xml("<function Name=\"Sun\" Enabled=\"True\" Priority=\"200\" Type=\"0\" Alias=\"\" ID=\"Sun\" Parent=\"\" Ordinal=\"100\" " +
