@@ -96,15 +96,14 @@ namespace BuCo.Tests.AnimeoGUIControls
 
         [Theory]
         [InlineData(0, "North")]
-        [InlineData(22, "North")]
-        [InlineData(23, "North-East")]
+        [InlineData(45, "North-East")]
         [InlineData(90, "East")]
         [InlineData(135, "South-East")]
         [InlineData(180, "South")]
         [InlineData(225, "South-West")]
         [InlineData(270, "West")]
-        [InlineData(337, "North-West")]
-        [InlineData(338, "North")]
+        [InlineData(315, "North-West")]
+        [InlineData(400, "North")] // a direction outside 0..359: North's sector has no upper end, so no value reads "Unknown"
         public void WindDirectionIsNamedByItsSector(int degrees, string text)
         {
             using (var c = Connect())

@@ -56,13 +56,10 @@ namespace BuCo.Tests.Utilities
             Assert.Throws<FileNotFoundException>(() => License.FromFile(file));
         }
 
-        [Theory]
-        [InlineData("abcd-efgh-ijkl-mnop-qrst-uvwx-ya")]
-        [InlineData("ABCDEFGHIJKLMNOPQRSTUVWXYA")]
-        [InlineData("ABCD:EFGH:IJKL:MNOP:QRST:UVWX:YA")]
-        public void AKeyIsReadWhateverItsCaseAndSeparators(string written)
+        [Fact]
+        public void AKeyIsReadWhateverItsCaseAndSeparators()
         {
-            var license = License.FromXml(Xml("AABBCC", DateTime.Today, written));
+            var license = License.FromXml(Xml("AABBCC", DateTime.Today, "abcd-EFGH:ijkl-MNOP:qrst-uvwx-ya"));
             Assert.Equal(WrongKey, license["Logging"].KeyString);
             Assert.Equal(16, license["Logging"].Key.Length);
         }

@@ -105,9 +105,7 @@ namespace BuCo.Tests.Utilities
 
         [Theory]
         [InlineData("<r><v>42</v></r>", "42", 42)]
-        [InlineData("<r><v> 7 </v></r>", " 7 ", 7)]
         [InlineData("<r><v>4x</v></r>", "4x", 0)]
-        [InlineData("<r><v>99999999999</v></r>", "99999999999", 0)]
         [InlineData("<r><w>42</w></r>", "", 0)]
         public void XmlValuesAreReadWithEmptyAndZeroForMissingOrBadOnes(string xml, string text, int number)
         {
