@@ -733,6 +733,11 @@ namespace ZalnoTo
             return true;
         }
 
+        /// <summary>
+        /// Detects the hardware, discovers the actuators on each SDN adapter (and the manual ones),
+        /// the sensors on each sensor box and the remotes into the commissioning configuration,
+        /// commits it to running and returns it.
+        /// </summary>
         public BuCo Discover(BuCoControllerDiscoverEvent progress, string[] manualMotorIDs = null, IEnumerable<string> ignoreHardware = null)
         {
             abortDiscover = false;
@@ -763,7 +768,8 @@ namespace ZalnoTo
                 if (!DetectHardware() || !DownloadConfig(ref commissioning, ConfigDatabase.Commissioning))
                     return end(DiscoverProgress.DiscoverFailed);
 
-                var adapters = commissioning.SDNAdapters.Where(h => ignoreHardware == null || !ignoreHardware.Contains(h.ID)).ToList();
+                Func<Hardware, bool> wanted = h => ignoreHardware == null || !ignoreHardware.Contains(h.ID);
+                var adapters = commissioning.SDNAdapters.Where(wanted).ToList();
                 var manual = manualMotorIDs ?? new string[0];
                 int steps = adapters.Count + manual.Length, step = 0;
                 foreach (var hw in adapters)
@@ -781,16 +787,28 @@ namespace ZalnoTo
                         return end(DiscoverProgress.DiscoverFailed);
                 }
 
-                if (!report(DiscoverProgress.DiscoverSensors, 1, 1))
-                    return end(DiscoverProgress.DiscoverAborted);
+                var sensorboxes = commissioning.Sensorboxes.Where(wanted).ToList();
+                step = 0;
+                foreach (var hw in sensorboxes)
+                {
+                    if (!report(DiscoverProgress.DiscoverSensors, ++step, sensorboxes.Count))
+                        return end(DiscoverProgress.DiscoverAborted);
+                    if (DiscoverHardware(hw) < 0)
+                        return end(DiscoverProgress.DiscoverFailed);
+                }
+
                 if (!report(DiscoverProgress.DiscoverRemotes, 1, 1))
                     return end(DiscoverProgress.DiscoverAborted);
                 if (!Send(RequestPacketType.msg_detect_remote, ""))
                     return end(DiscoverProgress.DiscoverFailed);
+                // No message optimizes radio coverage: the client picks each actuator's adapter
+                // (BuCo.AssignHardware) from the discovered RSSI values.
                 if (!report(DiscoverProgress.DiscoverOptimizing, 1, 1))
                     return end(DiscoverProgress.DiscoverAborted);
                 if (!report(DiscoverProgress.DiscoverCommit, 1, 1))
                     return end(DiscoverProgress.DiscoverAborted);
+                if (!CommitConfig(ConfigDatabase.Commissioning, false))
+                    return end(DiscoverProgress.DiscoverFailed);
 
                 BuCo result = new BuCo(monitor);
                 if (!DownloadConfig(ref result, ConfigDatabase.Commissioning))
@@ -1309,7 +1327,9 @@ namespace ZalnoTo
 
         /// <summary>
         /// Read from the firmware description the device reports (the same layout as the
-        /// firmware.desc the client uploads).
+        /// firmware.desc the client uploads). The client's updates are firmware of
+        /// BuCoProtocol.FirmwareType, so a description of another type supports none; one that
+        /// names no type is taken to be of it.
         /// </summary>
         public bool GetBucoVersion(out Version version, out string qualificationLevel, out bool supportsUpdates, out string platform)
         {
@@ -1329,7 +1349,8 @@ namespace ZalnoTo
                 version = new Version((int)v.Attribute("major"), (int)v.Attribute("minor"), (int)v.Attribute("release"), (int)v.Attribute("build"));
                 qualificationLevel = (string)v.Attribute("qualificationlevel");
                 platform = firmware.Descendants("platform").Select(p => (string)p.Attribute("name")).FirstOrDefault();
-                supportsUpdates = true;
+                string type = (string)firmware.Attribute("type");
+                supportsUpdates = type == null || String.Equals(type, BuCoProtocol.FirmwareType, StringComparison.OrdinalIgnoreCase);
                 return true;
             }
             catch (Exception ex)
@@ -1387,9 +1408,15 @@ namespace ZalnoTo
             return Send(RequestPacketType.msg_admin_user_add, username, BuCoProtocol.AddUser.Generate("user", username, "password", password, "user_level", (int)level));
         }
 
+        /// <summary>
+        /// A new password of the user logged in is the one the next connections log in with.
+        /// </summary>
         public bool ChangeAdminUserPassword(string username, string password)
         {
-            return Send(RequestPacketType.msg_set_password, username, BuCoProtocol.SetPassword.Generate("user", username, "password", password));
+            bool ok = Send(RequestPacketType.msg_set_password, username, BuCoProtocol.SetPassword.Generate("user", username, "password", password));
+            if (ok && username == this.username)
+                this.password = password;
+            return ok;
         }
 
         public bool RemoveAdminUser(string username)

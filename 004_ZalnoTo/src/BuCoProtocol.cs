@@ -54,6 +54,7 @@ namespace ZalnoTo
     ///            single=0 also removes every priority above it
     ///  30 wink_actuator (actuator id | "") → ok
     ///  101 detect_hardware ("" | "") → ok;  103 discover (hardware id | "") → decimal count of devices found
+    ///            (the actuators of an SDN adapter, the sensors of a sensor box)
     ///  104 discover_actuator (actuator id | "") → ok;  110 detect_remote ("" | "") → ok
     ///  51 find_actuator_single (actuator id | rec(update=0/1)) → decimal DetectHardwareResult
     ///  43 find_remote (remote id | "") → RemoteFormat(false) record, unknown: 0
@@ -89,6 +90,7 @@ namespace ZalnoTo
     ///            (PackagesInfo → PackageBundleFormat XML)
     ///  192 firmware_info_get ("" | "") → firmware description XML
     ///            &lt;firmware type=""&gt;&lt;version major minor release build qualificationlevel/&gt;&lt;platforms&gt;&lt;platform name/&gt;&lt;/platforms&gt;&lt;/firmware&gt;
+    ///            (type: FirmwareType, that of the firmware.desc the client installs with its updates)
     ///  194 firmware_install ("" | "") → ok
     ///  anything else → 0
     /// </summary>
@@ -109,6 +111,7 @@ namespace ZalnoTo
         public const string ConfigScriptName = "ConfigScript";
         public const string CommitNumberParameter = "COMMIT_NR";
         public const string LogLineSeparator = "\n";
+        public const string FirmwareType = "AnimeoIP";
 
         public static RecordFormat Login { get { return new RecordFormat("user", "password"); } }
         public static AdminUserFormat LoginReply { get { return new AdminUserFormat(); } }

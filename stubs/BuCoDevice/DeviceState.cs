@@ -258,8 +258,8 @@ namespace BuCoDevice
 
         public string DeviceType = ZalnoTo.DeviceType.SDN.ToString();
         public Version Firmware = new Version(3, 0, 0, 0);
+        public string FirmwareType = BuCoProtocol.FirmwareType;
         public string Key2w = "";
-        public int EmulatedDevices;
 
         /// <summary>
         /// What the bus holds: hardware detection and discovery copy these into the commissioning
@@ -267,6 +267,7 @@ namespace BuCoDevice
         /// </summary>
         public List<Record> PhysicalHardware = new List<Record>();
         public List<Record> PhysicalActuators = new List<Record>();
+        public List<Record> PhysicalSensors = new List<Record>();
         public Record PhysicalRemote;
 
         public DeviceState()
@@ -378,6 +379,8 @@ namespace BuCoDevice
             Running.Table("act_group").Add(new Record("group_id", "G1", "actuator_id", "A1"));
             Running.Table("act_group").Add(new Record("group_id", "G1", "actuator_id", "A2"));
             Running.Table("remote").Add(new Record("remote_id", "R1", "remote_name", "Remote 1", "hardware_id", "HW1", "remote_type", 0));
+            Running.Table("user").Add(new Record("user_id", "U1", "realname", "User 1", "password", "", "user_type", 0));
+            Running.Table("user_remote").Add(new Record("user_id", "U1", "remote_id", "R1", "disabled", 0));
 
             Running.Table("sensor").Add(new Record("sensor_id", "S1", "sensor_name", "Wind", "sensor_ndx", "0", "sensor_type", "0",
                 "oActuatorInfo", "", "hardware_id", "HW2", "emulated", "1"));
@@ -387,6 +390,7 @@ namespace BuCoDevice
             PhysicalActuators.AddRange(Running.Table("actuator").Select(r => r.Clone()));
             PhysicalActuators.Add(PhysicalActuators[0].Clone().Set("actuator_id", "A3").Set("actuator_name", "Actuator 3")
                 .SetRaw("oActuatorInfo", Record.Escaped("0100030000000000000000000000000000000000")));
+            PhysicalSensors.AddRange(Running.Table("sensor").Select(r => r.Clone()));
             PhysicalRemote = Running.Table("remote")[0].Clone();
 
             Users.Add(new AdminUserEntry { Name = "administrator", Password = "administrator", Level = (int)UserLevel.Admin });

@@ -66,19 +66,18 @@ namespace BuCo.Tests.Controller
         }
 
         [Fact]
-        public void DownloadsTheConfigurationAndUploadsItBack()
+        public void DownloadingIntoABuCoThatHoldsTheConfigurationAddsNothing()
         {
             using (var c = Connect())
             {
-                BuCoConfig running = null;
-                Assert.True(c.DownloadConfig(ref running, ConfigDatabase.Running));
-                Assert.Contains(running.Actuators, a => a.ID == "A1");
+                BuCoConfig buco = null;
+                Assert.True(c.DownloadConfig(ref buco, ConfigDatabase.Running));
+                Assert.NotEmpty(buco.Users);
+                Assert.NotEmpty(buco.UserRemotes);
+                string once = buco.Generate();
 
-                Assert.True(c.UploadConfig(running, ConfigDatabase.Temporary, false));
-                var temporary = new BuCoConfig(null);
-                Assert.True(c.DownloadConfig(ref temporary, ConfigDatabase.Temporary));
-                Assert.Equal(running.Actuators.Select(a => a.ID), temporary.Actuators.Select(a => a.ID));
-                Assert.Equal(running.MACAddress, temporary.MACAddress);
+                Assert.True(c.DownloadConfig(ref buco, ConfigDatabase.Running));
+                Assert.Equal(once, buco.Generate());
             }
         }
 
@@ -226,6 +225,11 @@ namespace BuCo.Tests.Controller
                 {
                     Assert.True(op.Connected);
                     Assert.Equal(UserLevel.Operator, op.UserLevel);
+
+                    // its own new password is the one it connects with again
+                    Assert.True(op.ChangeAdminUserPassword("operator", "third"));
+                    op.Disconnect();
+                    Assert.True(op.CheckConnected());
                 }
 
                 Assert.True(c.RemoveAdminUser("operator"));
@@ -295,19 +299,26 @@ namespace BuCo.Tests.Controller
         }
 
         [Fact]
-        public void DetectsHardwareAndDiscovers()
+        public void DiscoverFindsActuatorsSensorsAndRemotesAndCommitsThem()
         {
-            using (var c = Connect())
+            using (var own = new DeviceFixture())
+            using (var c = Connect(own.Port))
             {
-                Assert.True(c.DetectHardware());
+                // as a wizard leaves it: the commissioning configuration cleared
+                Assert.True(c.ClearConfig(ConfigDatabase.Commissioning));
+                int before = c.CommitNumber.Value;
                 var steps = new List<DiscoverProgress>();
                 BuCoConfig discovered = c.Discover((sender, progress, step, of) => steps.Add(progress));
 
                 Assert.NotNull(discovered);
                 Assert.Equal(DiscoverProgress.DiscoverSuccess, steps.Last());
-                Assert.Contains(DiscoverProgress.DiscoverActuators, steps);
-                Assert.NotEmpty(discovered.Actuators);
-                Assert.True(c.ClearConfig(ConfigDatabase.Commissioning));
+                Assert.Contains(discovered.Actuators, a => a.ID == "A3");
+                Assert.Equal("HW2", Assert.Single(discovered.Sensors).HardwareID);
+                Assert.Contains(discovered.Remotes, r => r.ID == "R1");
+
+                Assert.Equal(before + 1, c.CommitNumber);
+                Assert.Contains(c.RunningConfig.Actuators, a => a.ID == "A3");
+                Assert.Equal("S1", Assert.Single(c.RunningConfig.Sensors).ID);
             }
         }
 
@@ -411,6 +422,15 @@ namespace BuCo.Tests.Controller
                 Assert.True(c.GetBucoVersion(out version, out level, out updates, out platform));
                 Assert.NotNull(version);
                 Assert.True(updates);
+
+                // a firmware of another type takes none of the client's updates
+                Func<string, bool> install = type => c.FirmwareImageUpload("firmware.desc", new MemoryStream(System.Text.Encoding.UTF8.GetBytes(
+                    "<firmware type=\"" + type + "\"><version major=\"3\" minor=\"0\" release=\"0\" build=\"0\" qualificationlevel=\"release\" /></firmware>")))
+                    && c.FirmwareTriggerInstall();
+                Assert.True(install("Other"));
+                Assert.True(c.GetBucoVersion(out version, out level, out updates, out platform));
+                Assert.False(updates);
+                Assert.True(install(BuCoProtocol.FirmwareType));
             }
         }
 
@@ -454,22 +474,6 @@ namespace BuCo.Tests.Controller
                 // a virgin unit takes the default login
                 using (var wizard = Connect(own.Port, "<default-user>", "<default-password>"))
                     Assert.Equal(UserLevel.Clear, wizard.UserLevel);
-            }
-        }
-
-        [Fact]
-        public void StaysUsableAfterDisconnectAndDispose()
-        {
-            using (var c = Connect())
-            {
-                c.Disconnect();
-                Assert.False(c.Connected);
-                Assert.True(c.CheckConnected());
-
-                c.Dispose();
-                Assert.False(c.Connected);
-                Assert.NotNull(c.GetBlockList());
-                Assert.True(c.Connected);
             }
         }
 

@@ -132,7 +132,21 @@ namespace BuCo.Tests.ZalnoTo
             Assert.Null(buco.Actuators.TryGet("A1"));
             Assert.All(groups, g => Assert.DoesNotContain(act, g.Actuators));
             Assert.All(groups, g => Assert.DoesNotContain(g, act.Groups));
+            Assert.Empty(act.Groups);
+            Assert.DoesNotContain("actuator_id=A1,", buco.Generate());
             Assert.Contains(act, buco.RemovedActuators);
+        }
+
+        [Fact]
+        public void ASensorAndItsCopyInAnotherBuCoAreOneSensorInSetOperations()
+        {
+            var buco = new BuCoConfig(null);
+            var sensor = new Sensor(buco) { ID = "S1", Name = "Wind" };
+            buco.Sensors.Add(sensor);
+            var copy = sensor.Copy(new BuCoConfig(null));
+
+            Assert.Equal(sensor, copy);
+            Assert.Empty(buco.Sensors.Except(new[] { copy }));
         }
 
         [Fact]
