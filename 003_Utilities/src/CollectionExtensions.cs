@@ -27,9 +27,21 @@ namespace Utilities
         /// <summary>
         /// Joins the selected texts of the items with the separator.
         /// </summary>
-        public static string ToString<T>(IEnumerable<T> items, Func<T, string> selector, string separator)
+        public static string ToString<T>(this IEnumerable<T> items, Func<T, string> selector, string separator)
         {
             return string.Join(separator, items.Select(selector));
+        }
+
+        /// <summary>
+        /// Adds to the collection the items it does not hold yet.
+        /// </summary>
+        public static void MergeIn<T>(this ICollection<T> collection, IEnumerable<T> items)
+        {
+            foreach (T item in items)
+            {
+                if (!collection.Contains(item))
+                    collection.Add(item);
+            }
         }
     }
 }

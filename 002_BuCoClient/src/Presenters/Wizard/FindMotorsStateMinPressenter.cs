@@ -198,7 +198,7 @@ namespace BuCoClient.Presenters.Wizard
                     if (act.State != null && !act.State.IsManu && !act.State.IsLocal)
                         {
                         Function func = act.State.ActiveFunction;
-                        if (func != null && func.Type != FunctionType.None)
+                        if (func != null)
                             {
                             if (!functionNames.Contains(func.Name))
                                 {
@@ -238,7 +238,7 @@ namespace BuCoClient.Presenters.Wizard
                     {
                     if (actuator.State.HasError)
                         {
-                        if (actuator.State.Status == ActuatorStatus.TimeOut)
+                        if (actuator.State.Status == ActuatorStatus.ActuatorNoResult)
                             {
                             timeoutActuators.Add(actuator);
                             }
@@ -300,9 +300,9 @@ namespace BuCoClient.Presenters.Wizard
             {
             this.Wizard.BeginDispatch(() =>
                 {
-                // Lists every IPIO that is not a BuCo and not disconnected, and passes them to the
+                // Lists every IPIO that is not a BuCo and not Ok (lost), and passes them to the
                 // view.
-                var errorList = ipios.Where(i => !i.IsBuCo && i.State != IPIOState.Disconnected);
+                var errorList = ipios.Where(i => !i.IsBuCo && i.State != IPIOState.Ok);
 
                 View.SetIpioError(errorList);
 				});
@@ -639,7 +639,7 @@ namespace BuCoClient.Presenters.Wizard
                         {
                         foreach (Actuator act in waitActuators.ToList())
                             {
-                            if (act.State.Status != ActuatorStatus.InMove)
+                            if (act.State.Status != ActuatorStatus.Moving)
                                 {
                                 waitActuators.Remove(act);
                                 }

@@ -150,7 +150,7 @@ namespace BuCoClient.Presenters.Wizard
             Wizard.BeginDispatch(() => {
                 // The BuCo entry itself is ignored; any other controller not Active counts as
                 // lost.
-                var lost = ipios.Where(i => !i.IsBuCo && i.State != IPIOState.Active);
+                var lost = ipios.Where(i => !i.IsBuCo && i.State != IPIOState.Ok);
 
                 if (lost.Any())
                 {
@@ -226,8 +226,8 @@ namespace BuCoClient.Presenters.Wizard
 
                 foreach (Actuator act in actuators)
                 {
-                    // A motor counts as done once its status is OPEN.
-                    if (act.State.Status == ActuatorStatus.OPEN)
+                    // A motor counts as done once its status is Ok again.
+                    if (act.State.Status == ActuatorStatus.Ok)
                     {
                         View.Dispatch(() =>
                         {

@@ -231,9 +231,6 @@ namespace BuCoClient.Presenters.Wizard
             this.View.ErrorAbortClicked += this.View_ErrorAbortClicked;
             this.View.ErrorRecoverClicked += this.View_ErrorRecoverClicked;
             this.View.ErrorSaveClicked += this.View_ErrorSaveClicked;
-
-            // Offer a new IO key only when the controller has none stored.
-            DiscoverP.ShowGenerateNewIOKey = string.IsNullOrEmpty(NewConfiguration.Controller.GetParameter("ioKey2w"));
         }
 
         private void InitFlows(Flow<IWizardPressenter> VirginWelcome, Flow<IWizardPressenter> ConnectBuCo,
@@ -297,7 +294,7 @@ namespace BuCoClient.Presenters.Wizard
                 // True only when the clear succeeded and there was a real configuration to lose.
                 // On cancel, OnClose uses this flag to decide whether to reload the
                 // "BeforeCommissioning" copy.
-                ClearedConfiguration = App.MainPresenter.ClearConfiguration(this.View, NewConfiguration) && !virgin;
+                ClearedConfiguration = App.MainPresenter.ClearConfiguration(this.View, NewConfiguration, false) && !virgin;
 
                 bool clearBlocksFailed = false;
 
@@ -344,6 +341,8 @@ namespace BuCoClient.Presenters.Wizard
                 // wired in the constructor still hold the placeholder configuration.
                 ProjectParametersP.Configuration = this.NewConfiguration;
                 DiscoverP.Controller = this.NewConfiguration.Controller;
+                // Offer a new IO key only when the controller has none stored.
+                DiscoverP.ShowGenerateNewIOKey = string.IsNullOrEmpty(NewConfiguration.Controller.GetParameter("ioKey2w"));
                 TestActuatorsP.Controller = this.NewConfiguration.Controller;
                 FacadeActionP.Configuration = this.NewConfiguration;
                 MotorsMetadataP.Configuration = this.NewConfiguration;
@@ -455,7 +454,7 @@ namespace BuCoClient.Presenters.Wizard
                 // Snapshot taken before facade editing. Previous on ConfigureFacade puts it back,
                 // which discards half-done facade changes.
                 facadeTempBuCo = NewConfiguration.BuCo.Clone();
-                if (FacadeActionP.Action == FacadeConfigChoice.CreateFacade)
+                if (FacadeActionP.Action == FacadeConfigChoice.CreateNewFacade)
                 {
                     ConfigureFacadeP.IsCreateFacade = true;
                     ConfigureFacadeP.BuCo = NewConfiguration.BuCo;
@@ -709,8 +708,8 @@ namespace BuCoClient.Presenters.Wizard
                 // Only AddISB gives an ISB remote. AddISBKeySW, and anything else reaching here,
                 // gives a key switch.
                 RemoteType remotetype = RemoteActionP.Action == RemoteViewAction.AddISB ?
-                                        RemoteType.ISB :
-                                        RemoteType.KeySwitch;
+                                        RemoteType.ISBRemote :
+                                        RemoteType.ISBKeySwitch;
 
                 // Reuse the remote built for the same switch, so going back and forward does not
                 // generate a second ID for it.
@@ -722,9 +721,9 @@ namespace BuCoClient.Presenters.Wizard
                     newRemote.ID = NewConfiguration.BuCo.GenerateNodeID();
                     newRemote.RemoteType = remotetype;
                     newRemote.Switch = RemoteSwitchSelectP.Switch;
-                    newRemote.Name = (remotetype == RemoteType.ISB ? "Remote " : "Key Switch ") +
+                    newRemote.Name = (remotetype == RemoteType.ISBRemote ? "Remote " : "Key Switch ") +
                                         RemoteSwitchSelectP.Switch.Name;
-                    newRemote.ConfigType = RemoteConfigType.Automatic;
+                    newRemote.ConfigType = RemoteConfigType.Standard;
 
                     this.CurrentRemote = newRemote;
                 }
@@ -1023,7 +1022,7 @@ namespace BuCoClient.Presenters.Wizard
             this.View.ErrorRecoverClicked -= this.View_ErrorRecoverClicked;
             this.View.ErrorSaveClicked -= this.View_ErrorSaveClicked;
 
-            if (this.NewConfiguration.Controller.Monitor != null)
+            if (this.NewConfiguration.Controller != null && this.NewConfiguration.Controller.Monitor != null)
             {
                 this.NewConfiguration.Controller.Monitor.ControllerConnectionStatusChanged -= Monitor_ControllerConnectionStatusChanged;
             }
@@ -1050,7 +1049,8 @@ namespace BuCoClient.Presenters.Wizard
                 if (App.MainPresenter.Controller != ctrl)
                 {
                     this.NewConfiguration.Controller = null;
-                    ctrl.Dispose();
+                    if (ctrl != null)
+                        ctrl.Dispose();
 
                     if (this.ConnectBuCoP.Controller != null && this.ConnectBuCoP.Controller != ctrl)
                     {

@@ -30,7 +30,7 @@ namespace BuCoClient.Views.Wizard
 
 	    private void ZoneRadio_Checked(object sender, RoutedEventArgs e)
 	    {
-	        ConfigType = ConfigurationType.Zone;
+	        ConfigType = ConfigurationType.GroupBased;
 	    }
 
         /// <summary>

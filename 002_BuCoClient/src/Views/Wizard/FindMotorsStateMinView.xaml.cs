@@ -526,10 +526,10 @@ namespace BuCoClient.Views.Wizard
                         case ActuatorStatus.ActuatorError:
                             errorMessages.Add(Properties.Resources.strActuatorError);
                             break;
-                        case ActuatorStatus.SubCoConnUnknown:
+                        case ActuatorStatus.IPIOUnknown:
                             errorMessages.Add(Properties.Resources.strUnknownSubCoError);
                             break;
-                        case ActuatorStatus.SubCoConnLost:
+                        case ActuatorStatus.IPIONoResult:
                             errorMessages.Add(Properties.Resources.strSubCoConnectionError);
                             break;
                     }

@@ -1,0 +1,27 @@
+using BuCoClient.Views.Wizard.Interfaces;
+using ZalnoTo.DomainModel;
+
+namespace BuCoClient.Presenters.Wizard
+{
+    /// <summary>
+    /// Wizard page where the installer chooses a facade based or a group based configuration.
+    /// </summary>
+    public class ConfigurationTypePresenter : WizardPagePresenterBase<IConfigurationTypeView>
+    {
+        public ConfigurationTypePresenter(IConfigurationTypeView view) : base(view)
+        {
+        }
+
+        public ConfigurationType ConfigType
+        {
+            get { return View.ConfigType; }
+        }
+
+        public override void Show(IWizardView wizard)
+        {
+            base.Show(wizard);
+            Wizard.View = View;
+            Wizard.Header = View.Header;
+        }
+    }
+}
