@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Windows;
-using System.Windows.Controls;
 using BuCoClient.Views.Wizard.Interfaces;
 
 namespace BuCoClient.Views.Wizard
@@ -10,7 +9,7 @@ namespace BuCoClient.Views.Wizard
     /// A Wizard page: host and port of the BuCo, connect and disconnect, and the login when the BuCo asks for one.
     /// The Show methods set the state text and which buttons can be used.
     /// </summary>
-    public partial class ConnectBuCoView : UserControl, IConnectBuCoView
+    public partial class ConnectBuCoView : ViewBase, IConnectBuCoView
     {
         private string host, username, password, filePath, status;
         private int port;
@@ -22,38 +21,6 @@ namespace BuCoClient.Views.Wizard
 
             InitializeComponent();
         }
-
-        #region IView implementation
-        public bool Visible
-        {
-            get { return Visibility == System.Windows.Visibility.Visible; }
-            set
-            {
-                if (value)
-                    Visibility = System.Windows.Visibility.Visible;
-                else
-                    Visibility = System.Windows.Visibility.Collapsed;
-            }
-        }
-
-        public void Dispatch(Action act)
-        {
-            if (Dispatcher.CheckAccess())
-                act(); //the dispatcher thread IS the current thread
-            else
-                Dispatcher.Invoke(act); //we are not in the dispatcher thread, have it invoke on our behalf
-        }
-        #endregion
-
-        #region INotifyPropertyChanged
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        private void Changed(string property)
-        {
-            if (PropertyChanged != null)
-                PropertyChanged(this, new PropertyChangedEventArgs(property));
-        }
-        #endregion
 
         #region Bound by the page only
         public string Status { get { return status; } }
@@ -76,7 +43,7 @@ namespace BuCoClient.Views.Wizard
         #endregion
 
         #region IConnectBuCoView implementation
-        public string Header
+        public new string Header
         {
             get { return "Connect to the BuCo"; }
         }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows;
-using System.Windows.Controls;
 using I18n;
 using BuCoClient.Views.Wizard.Interfaces;
 using ZalnoTo;
@@ -15,7 +14,7 @@ namespace BuCoClient.Views.Wizard
     /// A Wizard page: runs a discover and shows what it found. Texts come from DiscoverCatalog, which holds the
     /// progress texts of DiscoverProgressCatalog as well.
     /// </summary>
-    public partial class DiscoverView : UserControl, IDiscoverView
+    public partial class DiscoverView : ViewBase, IDiscoverView
     {
         private TextCatalog Catalog;
 
@@ -36,37 +35,7 @@ namespace BuCoClient.Views.Wizard
             InitializeComponent();
         }
 
-        #region IView implementation
-        public bool Visible
-        {
-            get { return Visibility == System.Windows.Visibility.Visible; }
-            set
-            {
-                if (value)
-                    Visibility = System.Windows.Visibility.Visible;
-                else
-                    Visibility = System.Windows.Visibility.Collapsed;
-            }
-        }
-
-        public void Dispatch(Action act)
-        {
-            if (Dispatcher.CheckAccess())
-                act(); //the dispatcher thread IS the current thread
-            else
-                Dispatcher.Invoke(act); //we are not in the dispatcher thread, have it invoke on our behalf
-        }
-        #endregion
-
-        #region INotifyPropertyChanged
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        private void Changed(string property)
-        {
-            if (PropertyChanged != null)
-                PropertyChanged(this, new PropertyChangedEventArgs(property));
-        }
-
+        #region Count texts
         /// <summary>
         /// The texts below follow from the counts, so every count change raises them too.
         /// </summary>
@@ -130,7 +99,7 @@ namespace BuCoClient.Views.Wizard
         #endregion
 
         #region IDiscoverView implementation
-        public string Header
+        public new string Header
         {
             get { return Catalog["Header"].Text; }
         }

@@ -1,23 +1,17 @@
 using System;
 using System.Windows;
-using System.Windows.Controls;
 using I18n;
 using BuCoClient.Views.Wizard.Interfaces;
 using System.ComponentModel;
-using BuCoClient.Views.Interfaces;
 
 namespace BuCoClient.Views.Wizard
 {
     /// <summary>
     /// A Wizard page
     /// </summary>
-    public partial class EndlimitsAreSetView : UserControl, IEndlimitsAreSetView, INotifyPropertyChanged
+    public partial class EndlimitsAreSetView : ViewBase, IEndlimitsAreSetView
     {
         private TextCatalog Catalog;
-        /// <summary>
-        /// Backs the PropertyChanged event through explicit add and remove accessors.
-        /// </summary>
-        private PropertyChangedEventHandler propertyChanged;
 
         private bool endlimitsSet;
 
@@ -32,50 +26,8 @@ namespace BuCoClient.Views.Wizard
             InitializeComponent();
         }
 
-        #region IView implementation
-        public bool Visible
-        {
-            get { return Visibility == System.Windows.Visibility.Visible; }
-            set
-            {
-                if (value)
-                    Visibility = System.Windows.Visibility.Visible;
-                else
-                    Visibility = System.Windows.Visibility.Collapsed;
-            }
-        }
-
-        public void Dispatch(Action act)
-        {
-            if (Dispatcher.CheckAccess())
-                act(); //the dispatcher thread IS the current thread
-            else
-                Dispatcher.Invoke(act); //we are not in the dispatcher thread, have it invoke on our behalf
-        }
-        #endregion
-
-
-        #region INotifyPropertyChanged
-        public event PropertyChangedEventHandler PropertyChanged
-        {
-            add
-            {
-                propertyChanged += value;
-            }
-            remove
-            {
-                propertyChanged -= value;
-            }
-        }
-        private void Changed(string property)
-        {
-            if (propertyChanged == null)
-                return;
-            propertyChanged(this, new PropertyChangedEventArgs(property));
-        }
-        #endregion
         #region IEndlimitsAreSetView implementation
-        public string Header
+        public new string Header
         {
             get { return Catalog["Header"].Text; }
         }

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Windows;
-using System.Windows.Controls;
 using BuCoClient.Views.Wizard.Interfaces;
 using ZalnoTo.DomainModel;
 
@@ -10,7 +9,7 @@ namespace BuCoClient.Views.Wizard
     /// <summary>
     /// A Wizard page: a grid of all motors of the configuration with their metadata.
     /// </summary>
-    public partial class MotorsMetadataView : UserControl, IMotorsMetadataView, INotifyPropertyChanged
+    public partial class MotorsMetadataView : ViewBase, IMotorsMetadataView
     {
         private Configuration configuration;
 
@@ -20,38 +19,6 @@ namespace BuCoClient.Views.Wizard
 
             InitializeComponent();
         }
-
-        #region IView implementation
-        public bool Visible
-        {
-            get { return Visibility == System.Windows.Visibility.Visible; }
-            set
-            {
-                if (value)
-                    Visibility = System.Windows.Visibility.Visible;
-                else
-                    Visibility = System.Windows.Visibility.Collapsed;
-            }
-        }
-
-        public void Dispatch(Action act)
-        {
-            if (Dispatcher.CheckAccess())
-                act(); //the dispatcher thread IS the current thread
-            else
-                Dispatcher.Invoke(act); //we are not in the dispatcher thread, have it invoke on our behalf
-        }
-        #endregion
-
-        #region INotifyPropertyChanged
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        private void Changed(string property)
-        {
-            if (PropertyChanged != null)
-                PropertyChanged(this, new PropertyChangedEventArgs(property));
-        }
-        #endregion
 
         #region IMotorsMetadataView implementation
         public Configuration Configuration

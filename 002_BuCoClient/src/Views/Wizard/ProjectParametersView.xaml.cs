@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Windows;
-using System.Windows.Controls;
 using BuCoClient.Views.Wizard.Interfaces;
 
 namespace BuCoClient.Views.Wizard
@@ -10,7 +9,7 @@ namespace BuCoClient.Views.Wizard
     /// A Wizard page: the project's settings. The location, the passwords and the mail server are changed in their
     /// own dialogs, which the presenter opens on the events.
     /// </summary>
-    public partial class ProjectParametersView : UserControl, IProjectParametersView
+    public partial class ProjectParametersView : ViewBase, IProjectParametersView
     {
         private DateTime currentBuCoTime;
         private string locationID, city, country, region, timeZone, projectName, configPassword, errorsEmail, serviceEmail,
@@ -25,40 +24,8 @@ namespace BuCoClient.Views.Wizard
             InitializeComponent();
         }
 
-        #region IView implementation
-        public bool Visible
-        {
-            get { return Visibility == System.Windows.Visibility.Visible; }
-            set
-            {
-                if (value)
-                    Visibility = System.Windows.Visibility.Visible;
-                else
-                    Visibility = System.Windows.Visibility.Collapsed;
-            }
-        }
-
-        public void Dispatch(Action act)
-        {
-            if (Dispatcher.CheckAccess())
-                act(); //the dispatcher thread IS the current thread
-            else
-                Dispatcher.Invoke(act); //we are not in the dispatcher thread, have it invoke on our behalf
-        }
-        #endregion
-
-        #region INotifyPropertyChanged
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        private void Changed(string property)
-        {
-            if (PropertyChanged != null)
-                PropertyChanged(this, new PropertyChangedEventArgs(property));
-        }
-        #endregion
-
         #region IProjectParametersView implementation
-        public string Header
+        public new string Header
         {
             get { return "Project parameters"; }
         }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Input;
 using AnimeoGUIControls;
 using BuCoClient.Views.Wizard.Interfaces;
@@ -15,7 +14,7 @@ namespace BuCoClient.Views.Wizard
     /// A Wizard page: the facade grid, the question whether all shades went up and, when some went down, the
     /// marking of those openings.
     /// </summary>
-    public partial class TurnDirectionView : UserControl, ITurnDirectionView
+    public partial class TurnDirectionView : ViewBase, ITurnDirectionView
     {
         private bool showTurnDirQ, showTurnDirSet, moving;
         private FindActuatorMethod method;
@@ -28,38 +27,6 @@ namespace BuCoClient.Views.Wizard
 
             InitializeComponent();
         }
-
-        #region IView implementation
-        public bool Visible
-        {
-            get { return Visibility == System.Windows.Visibility.Visible; }
-            set
-            {
-                if (value)
-                    Visibility = System.Windows.Visibility.Visible;
-                else
-                    Visibility = System.Windows.Visibility.Collapsed;
-            }
-        }
-
-        public void Dispatch(Action act)
-        {
-            if (Dispatcher.CheckAccess())
-                act(); //the dispatcher thread IS the current thread
-            else
-                Dispatcher.Invoke(act); //we are not in the dispatcher thread, have it invoke on our behalf
-        }
-        #endregion
-
-        #region INotifyPropertyChanged
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        private void Changed(string property)
-        {
-            if (PropertyChanged != null)
-                PropertyChanged(this, new PropertyChangedEventArgs(property));
-        }
-        #endregion
 
         #region Bound by the page only
         public bool NotMoving { get { return !moving; } }
@@ -77,7 +44,7 @@ namespace BuCoClient.Views.Wizard
         #endregion
 
         #region ITurnDirectionView implementation
-        public string Header
+        public new string Header
         {
             get { return "Motors - Turn direction"; }
         }
