@@ -34,7 +34,7 @@ namespace BuCoClient.Presenters.Wizard
         public Actuator OldActuator { get; set; }
 
         /// <summary>
-        /// Motors entered on the DiscoverActuators page; their IDs are discovered by hand.
+        /// Motors entered on the DiscoverActuators page; they are discovered by their IDs and get the metadata entered.
         /// </summary>
         public List<ILTMotorMetadata> MotorMetadata { get; set; }
 
@@ -153,6 +153,7 @@ namespace BuCoClient.Presenters.Wizard
                 {
                     if (result != null)
                     {
+                        ApplyMotorMetadata(result);
                         Discovered = result;
                         Count(result);
                     }
@@ -167,6 +168,33 @@ namespace BuCoClient.Presenters.Wizard
         private void DiscoverProgressChanged(IBuCoController sender, DiscoverProgress progress, int step, int ofstep)
         {
             View.Dispatch(() => View.SetProgress(progress, step, ofstep));
+        }
+
+        /// <summary>
+        /// Gives the motors entered by hand the facade, floor, room, direction and inside flag entered with them.
+        /// </summary>
+        private void ApplyMotorMetadata(BuCo found)
+        {
+            if (MotorMetadata == null)
+                return;
+
+            foreach (ILTMotorMetadata data in MotorMetadata)
+            {
+                Actuator act = found.Actuators.FirstOrDefault(a => a.ID == data.ID);
+                if (act == null)
+                    continue;
+
+                if (data.Facade != null)
+                    act.FacadeName = data.Facade;
+                if (data.Floor != null)
+                    act.Floor = data.Floor;
+                if (data.Room != null)
+                    act.Room = data.Room;
+                if (data.Dir.HasValue)
+                    act.Direction = data.Dir.Value;
+                if (data.IsInterior.HasValue)
+                    act.IsInside = data.IsInterior.Value;
+            }
         }
 
         /// <summary>
