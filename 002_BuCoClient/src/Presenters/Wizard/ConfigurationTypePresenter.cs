@@ -10,6 +10,8 @@ namespace BuCoClient.Presenters.Wizard
     {
         public ConfigurationTypePresenter(IConfigurationTypeView view) : base(view)
         {
+            // Facade based is the recommended type, so it is the one chosen at first.
+            View.ConfigType = ConfigurationType.FacadeBased;
         }
 
         public ConfigurationType ConfigType
