@@ -213,7 +213,7 @@ namespace BuCoClient.Presenters.Wizard
 
             BuCo old = OldConfiguration;
             View.NumNewActuators = found.Actuators.Count(a => !old.Actuators.Any(o => o.ID == a.ID));
-            View.NumUnassignedActuators = old.Actuators.Count(o => found.Actuators.Any(a => a.ID == o.ID) && old.IsActuatorUnassigned(o));
+            View.NumUnassignedActuators = old.Actuators.Count(o => found.Actuators.Any(a => a.ID == o.ID) && o.IsUnassigned && !o.IsUsed);
             View.NumNewSensorBoxes = found.Sensorboxes.Count(h => !old.Sensorboxes.Any(o => o.ID == h.ID));
             View.NumUnusedSensorBoxes = old.Sensorboxes.Count(o => !o.Use && found.Sensorboxes.Any(h => h.ID == o.ID));
             View.NumNewSensors = found.Sensors.Count(s => !old.Sensors.Any(o => o.ID == s.ID));
