@@ -347,6 +347,7 @@ namespace BuCoClient.Presenters.Wizard
                 FacadeActionP.Configuration = this.NewConfiguration;
                 MotorsMetadataP.Configuration = this.NewConfiguration;
                 FindMotorsP.Controller = this.NewConfiguration.Controller;
+                RemoteActionP.Configuration = this.NewConfiguration;
                 RemoteDiscoverP.Configuration = this.NewConfiguration;
                 VirginWizardDoneP.Configuration = this.NewConfiguration;
 
