@@ -378,8 +378,8 @@ namespace AnimeoGUIControls
         {
             get
             {
-                // The sectors do not overlap, so order is irrelevant. "Unknown" appears only for
-                // values outside 0..359.
+                // The sectors do not overlap, so order is irrelevant. North takes every value below
+                // 22.5 or from 337.5 up, so no whole number reaches "Unknown".
                 if (WindDirN) return "North";
                 if (WindDirS) return "South";
                 if (WindDirE) return "East";

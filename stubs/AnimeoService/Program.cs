@@ -125,7 +125,7 @@ namespace AnimeoService
             var address = new Uri("http://127.0.0.1:" + port + "/AnimeoService");
             using (var host = new ServiceHost(service, address))
             {
-                host.AddServiceEndpoint(typeof(IAnimeoService), new BasicHttpBinding(), "");
+                host.AddServiceEndpoint(typeof(IAnimeoService), new BasicHttpBinding { HostNameComparisonMode = HostNameComparisonMode.Exact }, "");
                 host.Open();
                 Console.WriteLine("AnimeoService listening on " + address);
                 Thread.Sleep(Timeout.Infinite);

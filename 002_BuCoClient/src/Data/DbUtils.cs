@@ -17,9 +17,6 @@ namespace BuCoClient.Data
         public enum SQLCEVersion
         {
             Unknown,
-            SQLCE30,
-            SQLCE35,
-            SQLCE40,
             SQLite3
         }
 
@@ -41,25 +38,16 @@ namespace BuCoClient.Data
         }
 
         /// <summary>
-        /// Reads the file's header: SQL CE keeps its version signature at offset 16, SQLite starts with
-        /// "SQLite format 3".
+        /// Reads the file's header: SQLite starts with "SQLite format 3".
         /// </summary>
         public static SQLCEVersion DetermineVersion(string path)
         {
-            var header = new byte[20];
+            var header = new byte[16];
             using (var file = File.OpenRead(path))
                 if (file.Read(header, 0, header.Length) < header.Length)
                     return SQLCEVersion.Unknown;
 
-            if (System.Text.Encoding.ASCII.GetString(header, 0, 16) == "SQLite format 3\0")
-                return SQLCEVersion.SQLite3;
-            switch (BitConverter.ToInt32(header, 16))
-            {
-                case 0x002DD714: return SQLCEVersion.SQLCE30;
-                case 0x00357B9D: return SQLCEVersion.SQLCE35;
-                case 0x003D0900: return SQLCEVersion.SQLCE40;
-                default: return SQLCEVersion.Unknown;
-            }
+            return System.Text.Encoding.ASCII.GetString(header) == "SQLite format 3\0" ? SQLCEVersion.SQLite3 : SQLCEVersion.Unknown;
         }
 
         /// <summary>

@@ -76,30 +76,19 @@ namespace BuCo.Tests.Client
 
             Assert.Equal("1.2.3.4-release", firmware.Version.ToString());
             Assert.Equal("update.bpk2", firmware.Images.Single().Filename);
+            firmware.Images[0].Stream.Dispose();
         }
 
         [Fact]
-        public void MigrationKeepsTheBootloaderPartitionAsKernelImage()
+        public void MigrationAddsTheBootloaderPartitionAsKernelImageAndADescriptionWithTheirCrc32()
         {
-            var file = Package(Part(FWV, "1.1.0.7-test"), Part(PBL, "the kernel"), Part(PRFS, "after it"));
+            var file = Package(Part(FWV, "1.1.0.7-test"), Part(PBL, "123456789"), Part(PRFS, "after it"));
             var firmware = Firmware.Load(file);
 
             firmware.PrepareMigration(new Version(1, 0, 1, 440));
 
             Assert.Equal(new[] { "update.bpk2", "kernel.bin", "firmware.desc" }, firmware.Images.Select(i => i.Filename));
-            Assert.Equal("the kernel", ReadAll(firmware.Images[1].Stream));
-            firmware.Images[1].Stream.Dispose();
-            firmware.Images[0].Stream.Dispose();
-        }
-
-        [Fact]
-        public void MigrationDescriptionCarriesTheCrc32OfKernelAndPackage()
-        {
-            var file = Package(Part(FWV, "1.1.0.7-test"), Part(PBL, "123456789"));
-            var firmware = Firmware.Load(file);
-
-            firmware.PrepareMigration(new Version(1, 0, 1, 12));
-
+            Assert.Equal("123456789", ReadAll(firmware.Images[1].Stream));
             var desc = ReadAll(firmware.Images[2].Stream);
             // CRC-32 of "123456789" is cbf43926.
             Assert.Contains("<image type=\"kernel\" filename=\"kernel.bin\" crc=\"cbf43926\" />", desc);

@@ -349,6 +349,17 @@ namespace BuCo.Tests.Controller
         }
 
         [Fact]
+        public void ReadsHardwareStates()
+        {
+            using (var c = Connect())
+            {
+                Assert.True(c.UpdateHardwareState(c.RunningConfig));
+                Assert.NotEmpty(c.RunningConfig.Hardware);
+                Assert.All(c.RunningConfig.Hardware, h => Assert.True(h.Status.HardwareInitiated));
+            }
+        }
+
+        [Fact]
         public void SendsAndListsRemoteEvents()
         {
             using (var c = Connect())

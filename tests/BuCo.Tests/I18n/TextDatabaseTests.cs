@@ -91,6 +91,19 @@ namespace BuCo.Tests.I18n
         }
 
         [Fact]
+        public void CopiedTextsAreTranslatedUnderTheCatalogTheyAreCopiedInto()
+        {
+            var source = new Catalog(name + ".Source", null, new TextProperty("Done", "Discover completed"));
+            var catalog = new Catalog(name, source);
+            WriteLanguage("Danish", "<text key=\"Done\" default=\"Discover completed\" translated=\"Faerdig\" />");
+            TextDatabase.SetLanguage("Danish");
+
+            Assert.True(catalog.ContainsProperty("Done"));
+            Assert.Equal("Faerdig", catalog["Done"].Text);
+            Assert.Equal("Discover completed", source["Done"].Text);
+        }
+
+        [Fact]
         public void EditedTextIsServedSavedAndReloaded()
         {
             var catalog = new Catalog(name, null,

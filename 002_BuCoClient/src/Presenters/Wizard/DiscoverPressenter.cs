@@ -109,7 +109,7 @@ namespace BuCoClient.Presenters.Wizard
             if (Wizard == null)
                 return;
             Wizard.NextEnabled = !IsDiscovering && (Discovered != null || View.SkipDiscover);
-            Wizard.PreviousEnabled = !IsDiscovering;
+            Wizard.PreviousEnabled = !IsDiscovering && !Wizard.IsFirstPage;
         }
 
         void View_PropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -271,9 +271,9 @@ namespace BuCoClient.Presenters.Wizard
         }
 
         /// <summary>
-        /// Puts every IO motor of discovered on the hardware with room for it (BuCo.AssignHardware) and stores the
-        /// result in the controller's commissioning database. Returns false when a motor found no room or the upload
-        /// failed. Works without a view.
+        /// Puts every IO motor of discovered on the hardware with room for it (BuCo.AssignHardware) and commits the
+        /// result on the controller (the protocol uploads to the temporary database only). Returns false when a motor
+        /// found no room or the upload failed. Works without a view.
         /// </summary>
         public bool LoadBalanceIOMotors(BuCo discovered)
         {
@@ -297,7 +297,7 @@ namespace BuCoClient.Presenters.Wizard
                 return false;
             }
 
-            if (!Controller.UploadConfig(discovered, ConfigDatabase.Commissioning, false, false))
+            if (!Controller.UploadConfig(discovered, ConfigDatabase.Temporary, false, false) || !Controller.CommitConfig(ConfigDatabase.Temporary, false))
             {
                 if (View != null)
                     View.Dispatch(() => View.ShowUploadFailed());

@@ -39,14 +39,6 @@ namespace BuCoClient.Views.Wizard {
             WizardCtrl.NextClicked += WizardCtrl_NextClicked;
             WizardCtrl.PreviousClicked += WizardCtrl_PreviousClicked;
             WizardCtrl.AltNextClicked += WizardCtrl_AltNextClicked;
-            WizardCtrl.CloseClicked += WizardCtrl_CloseClicked;
-        }
-
-        /// <summary>
-        /// The Cancel button closes the window; the Closed handler of the derived window reports the cancel.
-        /// </summary>
-        private void WizardCtrl_CloseClicked(WizardControl wizard) {
-            Close();
         }
 
         /// <summary>
@@ -71,8 +63,8 @@ namespace BuCoClient.Views.Wizard {
         }
 
         /// <summary>
-        /// The CancelClicked event is not raised by the Cancel button directly: the button closes the window, and
-        /// derived windows raise it through this method when they close.
+        /// Cancel is not wired from WizardCtrl above, so derived windows raise it through this
+        /// method.
         /// </summary>
         protected void TriggerCancelClicked() {
             if (CancelClicked != null) {
