@@ -108,13 +108,32 @@ namespace BuCoClient
         public bool IsOnline
         {
             get { return isOnline; }
-            set { isOnline = value; Changed("IsOnline"); }
+            set
+            {
+                isOnline = value;
+                Changed("IsOnline");
+                CommandManager.InvalidateRequerySuggested();
+            }
         }
 
         public Configuration Configuration
         {
             get { return configuration; }
-            set { configuration = value; Changed("Configuration"); }
+            set
+            {
+                configuration = value;
+                Changed("Configuration");
+                Changed("HasConfiguration");
+                CommandManager.InvalidateRequerySuggested();
+            }
+        }
+
+        /// <summary>
+        /// A configuration is loaded (from a BuCo or a file): the screens that show one can open.
+        /// </summary>
+        public bool HasConfiguration
+        {
+            get { return configuration != null && configuration.BuCo != null; }
         }
 
         public bool IsConfigurationMode
@@ -333,6 +352,16 @@ namespace BuCoClient
             e.CanExecute = IsOnline;
         }
 
+        private void Loaded_CanExecute(object sender, CanExecuteRoutedEventArgs e)
+        {
+            e.CanExecute = configuration != null && configuration.IsLoaded;
+        }
+
+        private void HasConfiguration_CanExecute(object sender, CanExecuteRoutedEventArgs e)
+        {
+            e.CanExecute = HasConfiguration;
+        }
+
         #region Commands and menu
 
         private void WelcomeCenter_Executed(object sender, ExecutedRoutedEventArgs e) { Raise(OpenWizardsHome, this); }
@@ -387,6 +416,8 @@ namespace BuCoClient
             string msg = "";
             if (Configuration.Controller.SetKeyTransferMode(true, ref msg))
                 new KeyTransferDlg(Configuration, msg) { Owner = this }.ShowDialog();
+            else
+                MessageBox.Show(this, msg, Title, MessageBoxButton.OK, MessageBoxImage.Warning);
         }
 
         private void Connect_Click(object sender, RoutedEventArgs e) { Raise(OpenConToBuco, this); }
@@ -416,38 +447,22 @@ namespace BuCoClient
         private void GeneralSettings_Click(object sender, RoutedEventArgs e) { App.MainPresenter.ShowGeneralSettings(); }
         private void Periods_Click(object sender, RoutedEventArgs e) { App.MainPresenter.ShowPeriodsView(); }
         private void Positions_Click(object sender, RoutedEventArgs e) { App.MainPresenter.ManagePositions(null); }
-        private void License_Click(object sender, RoutedEventArgs e) { App.Container.Resolve<LicensePresenter>().ShowDialog(this); }
+        private void License_Click(object sender, RoutedEventArgs e)
+        {
+            using (var presenter = App.Container.Resolve<LicensePresenter>())
+                presenter.ShowDialog(this);
+        }
         private void Translation_Click(object sender, RoutedEventArgs e) { TranslationWindow.ShowCatalog(null); }
 
         private void MailSettings_Click(object sender, RoutedEventArgs e)
         {
-            var c = Configuration;
-            var dialog = new MailSettingsView
-            {
-                Owner = this,
-                ErrorsEmail = c.ErrorsEmail,
-                FromEmail = c.FromEmail,
-                ServiceEmail = c.ServiceEmail,
-                SmtpHost = c.SmtpHost,
-                SmtpPort = c.SmtpPort,
-                SmtpAuthRequired = c.SmtpAuthRequired,
-                SmtpAuthMethod = c.SmtpAuthMethod,
-                SmtpUseSSL = c.SmtpUseSSL,
-                SmtpUser = c.SmtpUser,
-                SmtpPassword = c.SmtpPassword
-            };
+            var dialog = new MailSettingsView { Owner = this, ErrorsEmail = Configuration.ErrorsEmail, ServiceEmail = Configuration.ServiceEmail };
+            dialog.LoadSending(Configuration);
             if (dialog.ShowDialog() == true)
             {
-                c.ErrorsEmail = dialog.ErrorsEmail;
-                c.FromEmail = dialog.FromEmail;
-                c.ServiceEmail = dialog.ServiceEmail;
-                c.SmtpHost = dialog.SmtpHost;
-                c.SmtpPort = dialog.SmtpPort;
-                c.SmtpAuthRequired = dialog.SmtpAuthRequired;
-                c.SmtpAuthMethod = dialog.SmtpAuthMethod;
-                c.SmtpUseSSL = dialog.SmtpUseSSL;
-                c.SmtpUser = dialog.SmtpUser;
-                c.SmtpPassword = dialog.SmtpPassword;
+                Configuration.ErrorsEmail = dialog.ErrorsEmail;
+                Configuration.ServiceEmail = dialog.ServiceEmail;
+                dialog.SaveSending(Configuration);
             }
         }
 

@@ -1817,6 +1817,8 @@ namespace BuCoClient.Presenters
             if (Controller != null)
             {
                 SelectionEvents.UserLevel = Controller.UserLevel;
+                // The monitor reports the connection it starts with before these handlers are attached.
+                View.IsOnline = Controller.Connected && !Controller.Local;
                 ReloadConfig();
 
                 /* Only start the monitor after we have set our controller in fields. Otherwise we might receive an monitor event befor Controller is set.!*/
@@ -1844,6 +1846,7 @@ namespace BuCoClient.Presenters
                 SetConfiguration(new Configuration(new BuCo(null), null));
                 floorPlanManager = null;
                 View.IsMajorAlarmActive = false;
+                View.IsOnline = false;
             }
 
             Changed("Controller");

@@ -18,7 +18,6 @@ namespace BuCoClient.Presenters
         {
             View.CreateSecurityZoneClicked += View_CreateSecurityZoneClicked;
             View.CreateComfortZoneClicked += View_CreateComfortZoneClicked;
-            View.DeleteZoneClicked += View_DeleteZoneClicked;
             View.ZoneDoubleClicked += View_ZoneDoubleClicked;
             View.ActuatorDoubleClicked += View_ActuatorDoubleClicked;
         }
@@ -38,11 +37,6 @@ namespace BuCoClient.Presenters
         void View_CreateComfortZoneClicked(object sender, GroupEventArgs e)
         {
             View.DropHandler.CreateComfortZone(e.Group);
-        }
-
-        void View_DeleteZoneClicked(object sender, GroupEventArgs e)
-        {
-            View.DropHandler.DeleteGroups(new[] { e.Group });
         }
 
         /// <summary>

@@ -135,6 +135,33 @@ namespace BuCoClient.Views
 
 		#region Methods (1) 
 
+		/// <summary>
+		/// Shows how the configuration sends its mails: the sender and the SMTP server.
+		/// </summary>
+		public void LoadSending(Configuration configuration)
+		{
+			FromEmail = configuration.FromEmail;
+			SmtpHost = configuration.SmtpHost;
+			SmtpPort = configuration.SmtpPort;
+			SmtpAuthRequired = configuration.SmtpAuthRequired;
+			SmtpAuthMethod = configuration.SmtpAuthMethod;
+			SmtpUseSSL = configuration.SmtpUseSSL;
+			SmtpUser = configuration.SmtpUser;
+			SmtpPassword = configuration.SmtpPassword;
+		}
+
+		public void SaveSending(Configuration configuration)
+		{
+			configuration.FromEmail = FromEmail;
+			configuration.SmtpHost = SmtpHost;
+			configuration.SmtpPort = SmtpPort;
+			configuration.SmtpAuthRequired = SmtpAuthRequired;
+			configuration.SmtpAuthMethod = SmtpAuthMethod;
+			configuration.SmtpUseSSL = SmtpUseSSL;
+			configuration.SmtpUser = SmtpUser;
+			configuration.SmtpPassword = SmtpPassword;
+		}
+
 		// Private Methods (1) 
         private void btnOK_Click(object sender, RoutedEventArgs e)
         {

@@ -218,6 +218,12 @@ namespace BuCoClient.Views
 
         public void ShowDialog(IView owner)
         {
+            // The main window may have it open already (not modal): then it comes to the front.
+            if (IsVisible)
+            {
+                Activate();
+                return;
+            }
             Owner = (Window)owner;
             ShowDialog();
         }

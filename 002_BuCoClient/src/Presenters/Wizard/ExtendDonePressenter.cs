@@ -27,9 +27,10 @@ namespace BuCoClient.Presenters.Wizard
 
         void View_UploadConfiguration(IExtendDoneView sender)
         {
-            // Finalized and uploaded the same way as the new-configuration wizard.
+            // Finalized and uploaded the same way as the new-configuration wizard; the sensors of unused
+            // sensor boxes are always switched off here.
             VirginWizardDonePressenter.Upload(View, Wizard, View.Uploading, View.UploadFailed, View.UploadSuccessful,
-                Configuration, SkipSensorboxConfig, TotalNumberOfActuatorsToConfigure, ConfigurationType);
+                Configuration, false, TotalNumberOfActuatorsToConfigure, ConfigurationType);
         }
 
         public override void Show(IWizardView wizard)

@@ -123,7 +123,7 @@ namespace BuCoClient.Presenters.Wizard
             float longitude = View.Longitude, latitude = View.Latitude;
             string timeZone = View.TimeZone;
 
-            if (App.Container.Resolve<CoordinatesPresenter>().ShowDialog(View, ref location, ref longitude, ref latitude, ref timeZone))
+            if (App.Container.Resolve<CoordinatesPresenter>().ShowDialog(Wizard, ref location, ref longitude, ref latitude, ref timeZone))
             {
                 ShowLocation(location);
                 View.Longitude = longitude;
@@ -147,27 +147,13 @@ namespace BuCoClient.Presenters.Wizard
             mail.Owner = (Window)Wizard;
             mail.ErrorsEmail = View.ErrorsEmail;
             mail.ServiceEmail = View.ServiceEmail;
-            mail.FromEmail = Configuration.FromEmail;
-            mail.SmtpHost = Configuration.SmtpHost;
-            mail.SmtpPort = Configuration.SmtpPort;
-            mail.SmtpAuthRequired = Configuration.SmtpAuthRequired;
-            mail.SmtpAuthMethod = Configuration.SmtpAuthMethod;
-            mail.SmtpUseSSL = Configuration.SmtpUseSSL;
-            mail.SmtpUser = Configuration.SmtpUser;
-            mail.SmtpPassword = Configuration.SmtpPassword;
+            mail.LoadSending(Configuration);
 
             if (mail.ShowDialog() == true)
             {
                 View.ErrorsEmail = mail.ErrorsEmail;
                 View.ServiceEmail = mail.ServiceEmail;
-                Configuration.FromEmail = mail.FromEmail;
-                Configuration.SmtpHost = mail.SmtpHost;
-                Configuration.SmtpPort = mail.SmtpPort;
-                Configuration.SmtpAuthRequired = mail.SmtpAuthRequired;
-                Configuration.SmtpAuthMethod = mail.SmtpAuthMethod;
-                Configuration.SmtpUseSSL = mail.SmtpUseSSL;
-                Configuration.SmtpUser = mail.SmtpUser;
-                Configuration.SmtpPassword = mail.SmtpPassword;
+                mail.SaveSending(Configuration);
             }
         }
 
