@@ -109,7 +109,8 @@ namespace BuCoClient.Presenters.Wizard
         {
             string city = "", country = "", region = "";
             if (!string.IsNullOrEmpty(locationID))
-                App.Container.Resolve<CoordinatesPresenter>().LocationManager.GetRegionName(locationID, out city, out country, out region);
+                using (var coordinates = App.Container.Resolve<CoordinatesPresenter>())
+                    coordinates.LocationManager.GetRegionName(locationID, out city, out country, out region);
 
             View.LocationID = locationID;
             View.City = city;

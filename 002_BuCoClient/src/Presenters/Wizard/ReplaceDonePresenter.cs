@@ -99,6 +99,9 @@ namespace BuCoClient.Presenters.Wizard
                     Remote existing = buco.Remotes.FirstOrDefault(r => r.ID == NewRemote.ID);
                     if (existing != null && existing != oldRemote)
                         buco.Remotes.Remove(existing);
+                    // The web users' links follow the remote to its new identity.
+                    foreach (UserRemote link in buco.UserRemotes.Where(u => u.RemoteID == oldRemote.ID).ToList())
+                        link.RemoteID = NewRemote.ID;
                     oldRemote.ID = NewRemote.ID;
                     oldRemote.HardwareID = NewRemote.HardwareID;
                     oldRemote.RemoteType = NewRemote.RemoteType;
