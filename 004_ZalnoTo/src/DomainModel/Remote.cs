@@ -345,7 +345,8 @@ namespace ZalnoTo.DomainModel
 
         public override int GetHashCode()
         {
-            return ID == null ? 0 : ID.GetHashCode();
+            // By reference, as the other model objects: the client edits the IDs of objects held in bound lists.
+            return base.GetHashCode();
         }
     }
 }

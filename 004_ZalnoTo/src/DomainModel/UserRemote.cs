@@ -12,18 +12,19 @@ namespace ZalnoTo.DomainModel
 
         public UserRemote() { }
 
+        /// <summary>
+        /// A link is the user and remote it joins, whatever its access.
+        /// </summary>
         public override bool Equals(object obj)
         {
             UserRemote other = obj as UserRemote;
             return other != null && UserID == other.UserID && RemoteID == other.RemoteID;
         }
 
-        /// <summary>
-        /// A link is the user and remote it joins, whatever its access.
-        /// </summary>
         public override int GetHashCode()
         {
-            return (UserID ?? "").GetHashCode() ^ (RemoteID ?? "").GetHashCode();
+            // By reference, as the other model objects: the client edits the IDs of objects held in bound lists.
+            return base.GetHashCode();
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
