@@ -1,13 +1,11 @@
 using System;
-using System.Windows;
-using System.Windows.Controls;
 using I18n;
 using BuCoClient.Views.Interfaces;
 
 namespace BuCoClient.Views.Wizard
 {
     [Obsolete]
-    public partial class SensorBoxWizardDoneView : UserControl, ISensorBoxWizardDoneView
+    public partial class SensorBoxWizardDoneView : ViewBase, ISensorBoxWizardDoneView
     {
         private TextCatalog Catalog;
         public SensorBoxWizardDoneView()
@@ -16,36 +14,9 @@ namespace BuCoClient.Views.Wizard
             InitializeComponent();
         }
 
-        public string Header
+        public new string Header
         {
             get { return Catalog["Header"].Text; }
         }
-
-        #region IView
-
-        public bool Visible
-        {
-            get { return Visibility == System.Windows.Visibility.Visible; }
-            set
-            {
-                if (value)
-                    Visibility = System.Windows.Visibility.Visible;
-                else
-                    Visibility = System.Windows.Visibility.Collapsed;
-            }
-        }
-
-        public void Dispatch(Action act)
-        {
-            if (Dispatcher.CheckAccess())
-            {
-                act();
-            }
-            else
-            {
-                Dispatcher.Invoke(act, null);
-            }
-        }
-        #endregion
     }
 }
