@@ -588,7 +588,7 @@ namespace BuCoClient.ViewModels
 
         bool CanProgram(IList selectedItems)
         {
-            return IsConnected() && selectedItems.Count > 0;
+            return IsConnected() && selectedItems != null && selectedItems.Count > 0;
         }
 
         /// <summary>

@@ -221,6 +221,8 @@ namespace BuCoClient.Views
                             MessageBox.Show(
                                 string.Format(Properties.Resources.strFailedChangeTurndirection, SelectedMotor.Name));
                         }
+                        else
+                            SelectedMotor.TurnDirection = !SelectedMotor.TurnDirection;
                     }
                 }
             e.Handled = true;
