@@ -114,8 +114,8 @@ namespace BuCoClient.Catalogs
         /// </summary>
         public override void Show()
         {
-            // Showing this catalog opens the main view in a wrapper window.
-            UserControlWrapperWindow.Show((UserControl)App.Container.Resolve<IMainView>());
+            // Showing this catalog opens the main view, which is a window of its own.
+            App.Container.Resolve<IMainView>().Visible = true;
         }
 
         /// <summary>
