@@ -283,6 +283,7 @@ namespace BuCoClient
             Container.RegisterType<ISensorboxEnableView, SensorboxEnableView>();
 
             Container.RegisterType<IRemoteConfigSkipView, RemoteConfigSkipView>();
+            Container.RegisterType<IRemoteConfigTypeView, RemoteConfigTypeView>();
             Container.RegisterType<IRemoteDiscoverView, RemoteDiscoverView>();
             Container.RegisterType<IRemoteMetadataView, RemoteMetadataView>();
             Container.RegisterType<IRemoteSwitchSelectView, RemoteSwitchSelectView>();
