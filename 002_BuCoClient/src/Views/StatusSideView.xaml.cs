@@ -32,7 +32,7 @@ namespace BuCoClient.Views
         }
         
         /// <summary>
-        /// Reports the most severe kind present, ranked Error, then Information, then Warning,
+        /// Reports the most severe kind present, ranked Error, then Warning, then Information,
         /// then None. Null anomalies and an empty list both give None.
         /// </summary>
         public AnomalySeverity CurrentHighestSererity
@@ -49,11 +49,11 @@ namespace BuCoClient.Views
                 if (severities.Any(a => a == AnomalySeverity.Error)) 
                     return AnomalySeverity.Error;
 
-                if (severities.Any(a => a == AnomalySeverity.Information)) 
-                    return AnomalySeverity.Information;
-
                 if (severities.Any(a => a == AnomalySeverity.Warning)) 
                     return AnomalySeverity.Warning;
+
+                if (severities.Any(a => a == AnomalySeverity.Information)) 
+                    return AnomalySeverity.Information;
 
                 return AnomalySeverity.None;
             }
