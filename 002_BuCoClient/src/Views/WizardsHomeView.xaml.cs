@@ -208,7 +208,7 @@ namespace BuCoClient.Views
 
         /// <summary>
         /// Unlike the other hint actions, this only minimizes the window and raises no event, and
-        /// nothing restores it here.
+        /// nothing restores it here. Both group-based hints (unassigned motors, no groups) use it.
         /// </summary>
         private void StepInfoCtrl_UnassignedMotorsGroupBasedActionPressed(object sender, EventArgs e)
         {
