@@ -1454,7 +1454,9 @@ namespace BuCoClient.Presenters
         public bool ElevateUserLevel(UserLevel neededLevel)
         {
             // A login is only possible against a real controller; any other controller counts as
-            // having enough level.
+            // having enough level, and no controller (nothing connected or opened) as too little.
+            if (Controller == null)
+                return false;
             if (Controller.UserLevel < neededLevel)
             {
                 BuCoController bucoCtrl = Controller as BuCoController;
