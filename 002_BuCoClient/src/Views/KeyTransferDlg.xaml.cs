@@ -51,10 +51,13 @@ namespace BuCoClient.Views
 
         #region Methods
 
-        private void buttonClose_Click(object sender, RoutedEventArgs e)
+        /// <summary>
+        /// Close (a cancel button) and the title bar both close the dialog; closing ends key-transfer
+        /// mode.
+        /// </summary>
+        private void Window_Closed(object sender, System.EventArgs e)
         {
-            // Without a configuration there is no controller to notify, and the click does
-            // nothing.
+            // Without a configuration there is no controller to notify.
             if (config != null)
             {
                 string text = ""; ;
