@@ -133,7 +133,7 @@ namespace BuCoClient
         /// </summary>
         public bool HasConfiguration
         {
-            get { return configuration != null && configuration.BuCo != null; }
+            get { return configuration != null && configuration.IsLoaded; }
         }
 
         public bool IsConfigurationMode
