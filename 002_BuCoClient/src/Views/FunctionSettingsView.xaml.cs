@@ -43,7 +43,21 @@ namespace BuCoClient.Views
         public bool ShowDialog(IView owner)
         {
             Owner = (Window)owner;
-            return ShowDialog() == true;
+            // The bindings write straight into the functions, so Cancel puts back each one's
+            // switch, parameter values and timers from a copy taken before.
+            var saved = Functions.Select(f => new { Function = f, Enabled = f.UncheckedEnabled, Copy = f.Clone() }).ToList();
+            if (ShowDialog() == true)
+                return true;
+            foreach (var s in saved)
+            {
+                s.Function.Enabled = s.Enabled;
+                foreach (var parameter in s.Function.Parameters)
+                    parameter.Value = s.Copy.GetParameter(parameter.ID).Value;
+                s.Function.CommandTimers.Clear();
+                foreach (var timer in s.Copy.CommandTimers)
+                    s.Function.CommandTimers.Add(timer);
+            }
+            return false;
         }
 
         private void OkButton_Click(object sender, RoutedEventArgs e)
