@@ -786,13 +786,17 @@ namespace BuCoClient.Presenters
             return false;
         }
 
-        public bool LoadLocalCopy(IView view, String buildingName, String copyName, bool checkCommitNumbers, bool ignoreLocalChanges)
+        /// <summary>
+        /// Uploads a local copy to target, the main window's controller when none is given; only
+        /// the main window's controller is loaded after the upload.
+        /// </summary>
+        public bool LoadLocalCopy(IView view, String buildingName, String copyName, bool checkCommitNumbers, bool ignoreLocalChanges, IBuCoController target = null)
         {
             lock (configurationUploadMutex)
             {
                 LocalController controller = new LocalController(App.GetBuCoBackupPath(buildingName, copyName));
-                Configuration configuration = new Configuration(controller.RunningConfig, Controller);
-                UploadConfiguration(view, configuration, checkCommitNumbers, ignoreLocalChanges, true);
+                Configuration configuration = new Configuration(controller.RunningConfig, target ?? Controller);
+                UploadConfiguration(view, configuration, checkCommitNumbers, ignoreLocalChanges, configuration.Controller == Controller);
             }
             return true;
         }

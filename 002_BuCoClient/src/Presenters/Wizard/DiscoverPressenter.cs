@@ -157,6 +157,8 @@ namespace BuCoClient.Presenters.Wizard
                         Discovered = result;
                         Count(result);
                     }
+                    // The discover has ended, but this thread is still alive while the buttons are checked.
+                    discoverThread = null;
                     UpdateButtons();
                 });
             }) { IsBackground = true };

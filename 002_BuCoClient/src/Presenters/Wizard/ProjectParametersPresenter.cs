@@ -137,7 +137,10 @@ namespace BuCoClient.Presenters.Wizard
         {
             var p = App.Container.Resolve<PasswordPresenter>();
             p.Controller = Configuration.Controller;
-            p.ShowDialog(View);
+            // The wizard logs in on its own controller, not at the main window's user level: the
+            // service tab is shown and no old password is asked.
+            p.View.ShowSyderaTab = true;
+            p.ShowDialog(View, false);
 
             UpdatePasswordsSet();
         }

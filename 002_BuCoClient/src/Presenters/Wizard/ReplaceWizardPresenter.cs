@@ -41,6 +41,10 @@ namespace BuCoClient.Presenters.Wizard
         Flow<IWizardPressenter> ReplaceBuCoInfo;
 
         Flow<IWizardPressenter> DiscoverIPIO;
+        DiscoverPressenter DiscoverIPIOP;
+
+        // The copy saved on opening, by its own building name: a main window reload replaces Configuration.
+        Configuration before;
         #endregion
 
 
@@ -52,6 +56,10 @@ namespace BuCoClient.Presenters.Wizard
             // Works on a cloned BuCo so that edits made during discovery or selection stay off the
             // live configuration until the caller applies the result.
             Configuration = new Configuration(cfg.BuCo.Clone(), cfg.Controller);
+            // A discover commits to the BuCo: OnClose reloads this copy when the wizard is cancelled
+            // after one.
+            before = Configuration;
+            App.MainPresenter.SaveLocalCopy(before, "BeforeCommissioning");
 
             /* Instanciate wizard transitions */
             ReplaceTypeP = App.Container.Resolve<ReplaceTypePresenter>();
@@ -79,7 +87,7 @@ namespace BuCoClient.Presenters.Wizard
             var ReplaceSensorInfoP = App.Container.Resolve<ReplaceSensorInfoPresenter>();
             var ReplaceSensorInfo = new Flow<IWizardPressenter>(ReplaceSensorInfoP) { Tag = 3 };
 
-            var DiscoverIPIOP = App.Container.Resolve<DiscoverPressenter>();
+            DiscoverIPIOP = App.Container.Resolve<DiscoverPressenter>();
             DiscoverIPIO = new Flow<IWizardPressenter>(DiscoverIPIOP) { Tag = 1 };
 
             var IPIOSelectP = App.Container.Resolve<IPIOSelectPresenter>();
@@ -401,9 +409,9 @@ namespace BuCoClient.Presenters.Wizard
                 ReplaceDoneP.OldRemote = null;
                 ShowDialog(owner, RemoteSelect);
             }
-            // Returns null when no discovered remote matched or nothing was chosen. This is not
-            // gated on Successful.
-            return ReplaceDoneP.NewRemote;
+            // Returns null when no discovered remote matched or nothing was chosen. The main
+            // configuration is reloaded after the upload, so the remote is taken from it by ID.
+            return ReplaceDoneP.NewRemote == null ? null : App.MainPresenter.Configuration.BuCo.Remotes.FirstOrDefault(r => r.ID == ReplaceDoneP.NewRemote.ID);
         }
 
         public bool ShowDialogReplaceBuCo(IView owner)
@@ -424,6 +432,8 @@ namespace BuCoClient.Presenters.Wizard
         protected override void OnClose()
         {
             base.OnClose();
+            if (!Successful && (DiscoverP.Discovered != null || DiscoverIPIOP.Discovered != null))
+                App.MainPresenter.LoadLocalCopy(App.MainPresenter.View, before.BuildingName, "BeforeCommissioning", false, true);
         }
 
 

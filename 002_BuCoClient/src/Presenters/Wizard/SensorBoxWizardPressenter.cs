@@ -11,7 +11,7 @@ namespace BuCoClient.Presenters.Wizard
     /// <summary>
     /// Wizard over the sensor boxes of the current configuration, with the sensor-box pages of the
     /// virgin wizard: welcome, the boxes to use, then the name and sensors of each enabled box.
-    /// The pages edit the configuration's hardware directly.
+    /// The pages edit the configuration's hardware directly; a cancel puts it back as it was.
     /// </summary>
     public class SensorBoxWizardPressenter : WizardPresenterBase<ISensorBoxWizardView>
     {
@@ -20,6 +20,8 @@ namespace BuCoClient.Presenters.Wizard
         private List<Hardware> Sensorboxes { get; set; }
 
         private Hardware CurrentSensorbox { get; set; }
+
+        private BuCo before;
 
         public SensorBoxWizardPressenter(ISensorBoxWizardView view)
             : base(view)
@@ -33,6 +35,7 @@ namespace BuCoClient.Presenters.Wizard
             var SensorsSelectP = App.Container.Resolve<SensorsSelectPresenter>();
             var SensorsSelect = new Flow<IWizardPressenter>(SensorsSelectP) { Tag = 3 };
 
+            this.before = this.Configuration.BuCo.Clone();
             this.View.NumSteps = 3;
             this.startpage = SensorboxWelcome;
 
@@ -97,6 +100,9 @@ namespace BuCoClient.Presenters.Wizard
         protected override void OnClose()
         {
             base.OnClose();
+
+            if (!this.Successful)
+                this.Configuration.BuCo.Merge(this.before);
 
             // The presenter is not reusable after closing.
             this.Dispose();

@@ -1036,13 +1036,13 @@ namespace BuCoClient.Presenters.Wizard
 
                 var ctrl = this.NewConfiguration.Controller;
 
-                // Restore the backup taken on connect only if that configuration was actually
-                // cleared.
+                // Restore the backup taken on connect, onto the wizard's controller, only if that
+                // configuration was actually cleared.
                 if (this.ClearedConfiguration)
                 {
                     App.MainPresenter.LoadLocalCopy(App.MainPresenter.View,
                         this.ClearedConfigurationBuildingName, "BeforeCommissioning",
-                        false, true);
+                        false, true, ctrl);
                 }
 
                 // A controller that the main window already uses is left open. Any other is
@@ -1108,6 +1108,7 @@ namespace BuCoClient.Presenters.Wizard
             config.InstallerContact = originalConfig.InstallerContact;
             config.InstallerEMail = originalConfig.InstallerEMail;
             config.InstallerPhone = originalConfig.InstallerPhone;
+            config.ConfiguredBy = originalConfig.ConfiguredBy;
             config.SmtpHost = originalConfig.SmtpHost;
             config.SmtpPort = originalConfig.SmtpPort;
             config.SmtpAuthRequired = originalConfig.SmtpAuthRequired;
