@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using Format.Tokenizers;
 using Xunit;
+using ZalnoTo;
 using ZalnoTo.DomainModel;
 using ZalnoTo.Formats;
 using Config = ZalnoTo.DomainModel.BuCo;
@@ -51,15 +52,35 @@ namespace BuCo.Tests.Client
         }
 
         [Fact]
-        public void FunctionLibraryHoldsTheDefaultFunctionAndTheAlarmsTheMonitorWatches()
+        public void FunctionLibraryOnAZoneWritesEachFunctionsCommandThePeriodAndTheSuntrack()
         {
-            var library = FunctionLibrary.Load(Shipped("Functions/Default.xml"));
             var buco = new Config(null);
-            foreach (Function function in library.Functions)
+            foreach (var period in TimePeriodCollection.Load(Shipped("TimePeriods/DefaultPeriods.xml")).TimePeriods)
+                buco.TimePeriods.Add(period);
+            foreach (var position in GenericPositionCollection.Load(Shipped("Positions/DefaultPositions.xml")).Positions)
+                buco.Positions.Add(position);
+            foreach (var suntrack in SuntrackPositionCollection.Load(Shipped("Positions/DefaultSuntrack.xml")).SuntrackPositions)
+                buco.SuntrackPositions.Add(suntrack);
+            foreach (Function function in FunctionLibrary.Load(Shipped("Functions/Default.xml")).Functions)
                 buco.FunctionsLibrary.Add(function);
+            var zone = buco.CreateGroup("North", GroupType.Security, buco.BuildingGroup);
+            foreach (Function function in buco.FunctionsLibrary)
+                zone.AddFunction(function.Clone());
 
-            Assert.NotNull(buco.DefaultFunction);
-            Assert.Equal(new[] { "Fire", "Key Building Lock", "Major Error" }, library.SecurityFunctions.Select(f => f.Name));
+            string script = new ConfigScriptGenerator().GenerateScript(buco, 8);
+
+            // Default: suntrack in its period ("Working days", 08:00-18:00), position "Up" at other times.
+            Assert.Contains("tp_working_days_0800_1800 = {\n\t0800,1800,\t// Start/End time\n\t1,5,\t// Start/End weekday\n", script);
+            Assert.Contains("snt_default_suntrack = {\n\t100,\t// MaximumPosition\n\t90,\t// MaximumAngle\n", script);
+            Assert.Contains("c = execute_function_group(func_default, \"North\", cmd_default_suntrack, tp_working_days_0800_1800, 1, snt_default_suntrack);\n", script);
+            Assert.Contains("cmd_default_position = {\n\t0,\t// On delay\n\t0,\t// Off delay\n\t0,\t// Position\n", script);
+            Assert.Contains("c = execute_function_group(func_default, \"North\", cmd_default_position, tp_default, 2);\n", script);
+            // The security functions: their motors to the secure position (-2).
+            foreach (var name in new[] { "fire", "keybuildinglock", "majorerror" })
+            {
+                Assert.Contains(string.Format("cmd_{0}_secure = {{\n\t0,\t// On delay\n\t0,\t// Off delay\n\t-2,\t// Position\n\t-2,\t// Angle\n", name), script);
+                Assert.Contains(string.Format("c = execute_function_group(func_{0}_input, \"North\", cmd_{0}_secure, tp_default, ", name), script);
+            }
         }
 
         [Fact]
