@@ -3,6 +3,7 @@
 // payloads settled in ZalnoTo.BuCoProtocol.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Security;
 using System.Text;
@@ -805,28 +806,57 @@ namespace BuCoDevice
         }
 
         /// <summary>
-        /// Installs the uploaded firmware description's version and type; without one there is
-        /// nothing to install.
+        /// Installs what the client uploaded: the version of its package (update.bpk2, read as
+        /// the client reads it), or of the firmware description when there is no package; the
+        /// description's type when given. Without either there is nothing to install.
         /// </summary>
         private Reply InstallFirmware()
         {
-            FileEntry entry;
-            if (!state.PackageFiles.TryGetValue("firmware.desc", out entry))
+            FileEntry entry, package;
+            bool described = state.PackageFiles.TryGetValue("firmware.desc", out entry);
+            if (!state.PackageFiles.TryGetValue("update.bpk2", out package) && !described)
                 return Reply.Error("no firmware uploaded");
             try
             {
-                var firmware = System.Xml.Linq.XElement.Parse(Encoding.UTF8.GetString(entry.Data));
-                var version = firmware.Element("version");
-                state.Firmware = new Version((int)version.Attribute("major"), (int)version.Attribute("minor"),
-                    (int)version.Attribute("release"), (int)version.Attribute("build"));
-                state.FirmwareType = (string)firmware.Attribute("type");
+                if (described)
+                {
+                    // Load, not Parse: the client's description starts with a byte order mark
+                    var firmware = System.Xml.Linq.XElement.Load(new MemoryStream(entry.Data));
+                    var version = firmware.Element("version");
+                    state.Firmware = new Version((int)version.Attribute("major"), (int)version.Attribute("minor"),
+                        (int)version.Attribute("release"), (int)version.Attribute("build"));
+                    state.FirmwareType = (string)firmware.Attribute("type");
+                }
+                if (package != null)
+                    state.Firmware = PackageVersion(package.Data);
             }
             catch (Exception ex)
             {
-                return Reply.Error("bad firmware description: " + ex.Message);
+                return Reply.Error("bad firmware: " + ex.Message);
             }
             state.AddLog("FW_UPGRADE_DONE", "version=" + state.Firmware + ";");
             return Reply.Done();
+        }
+
+        private static Version PackageVersion(byte[] data)
+        {
+            string file = Path.GetTempFileName();
+            try
+            {
+                File.WriteAllBytes(file, data);
+                using (var package = new BuCoClient.BPK2File(file))
+                {
+                    Version version;
+                    string level;
+                    if (!package.Load() || !package.GetVersion(out version, out level))
+                        throw new FormatException("not a firmware package");
+                    return version;
+                }
+            }
+            finally
+            {
+                File.Delete(file);
+            }
         }
 
         #endregion
