@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
 using System.Configuration;
+using System.Data.Entity.Core.EntityClient;
+using System.Data.SQLite;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -94,6 +96,8 @@ namespace BuCoClient
             // GetBuCoUserDataPath creates that folder on first run.
             AppDomain.CurrentDomain.SetData("DataDirectory", GetBuCoUserDataPath());
             startupPath = Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName);
+            // The shipped files are read from the program's folder, not the working folder.
+            TextDatabase.TranslationsPath = startupPath;
 
             // Initialize logging
             XmlConfigurator.Configure();
@@ -516,9 +520,17 @@ namespace BuCoClient
             return userDataPath;
         }
 
+        /// <summary>
+        /// The CitiesEntities connection string of App.config, its data source resolved against
+        /// the program's folder.
+        /// </summary>
         public static string GetCitiesConnectionString()
         {
-            return Settings.Default.CitiesConnectionString;
+            var entities = new EntityConnectionStringBuilder(ConfigurationManager.ConnectionStrings["CitiesEntities"].ConnectionString);
+            var cities = new SQLiteConnectionStringBuilder(entities.ProviderConnectionString);
+            cities.DataSource = Path.Combine(startupPath, cities.DataSource);
+            entities.ProviderConnectionString = cities.ToString();
+            return entities.ToString();
         }
 
         /// <summary>

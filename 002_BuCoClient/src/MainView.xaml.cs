@@ -289,12 +289,12 @@ namespace BuCoClient
 
         public bool AlertNewClientVersion(VersionInfo newVersion)
         {
-            return Ask(string.Format("A new version {0} of the client is available. Do you want to download it?", newVersion));
+            return Ask(string.Format("A new version {0}.{1}.{2}.{3} of the client is available. Do you want to download it?", newVersion.Major, newVersion.Minor, newVersion.Build, newVersion.Revision));
         }
 
         public bool NotifyUserNewBuCoVersion(VersionInfo newVersion, bool allowUserToUpgrade)
         {
-            string text = string.Format("A new firmware version {0} is available for the BuCo.", newVersion);
+            string text = string.Format("A new firmware version {0}.{1}.{2}.{3} is available for the BuCo.", newVersion.Major, newVersion.Minor, newVersion.Build, newVersion.Revision);
             if (!allowUserToUpgrade)
             {
                 MessageBox.Show(this, text, Title, MessageBoxButton.OK, MessageBoxImage.Information);

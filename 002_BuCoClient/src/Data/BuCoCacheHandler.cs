@@ -186,20 +186,27 @@ namespace BuCoClient.Data
         }
 
         /// <summary>
-        /// The handler is detached from the old monitor before the configuration is replaced.
+        /// The handlers are detached from the old monitor before the configuration is replaced;
+        /// the next download attaches them again.
         /// </summary>
         private void OnConfigurationChanging()
         {
             if (Configuration != null && Configuration.Controller != null && Configuration.Controller.Monitor != null)
+            {
                 Configuration.Controller.Monitor.SensorsUpdated -= Monitor_SensorsUpdated;
+                Configuration.Controller.Monitor.AppLogsReceived -= Monitor_AppLogsReceived;
+            }
         }
 
         private void DownloadCacheDataAsync()
         {
             StopDownloadCacheDataAsync(false);
+            // Each download has an abort event of its own: the old thread, still running, keeps
+            // the one just set, and the new one starts unsignalled.
+            var abort = abortThread = new ManualResetEvent(false);
             // This is a background thread, so an unfinished download does not keep the process
             // alive.
-            asyncDownloadThread = new Thread(DownloadCacheData);
+            asyncDownloadThread = new Thread(() => DownloadCacheData(abort));
             asyncDownloadThread.Name = "CacheDataDownload";
             asyncDownloadThread.IsBackground = true;
             asyncDownloadThread.Start();
@@ -223,7 +230,8 @@ namespace BuCoClient.Data
                 abortThread.Reset();
         }
 
-        private void DownloadCacheData()
+        /// <param name="abortThread">This download's own abort event; it hides the field.</param>
+        private void DownloadCacheData(ManualResetEvent abortThread)
         {
             try
             {

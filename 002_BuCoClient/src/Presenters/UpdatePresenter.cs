@@ -297,6 +297,9 @@ namespace BuCoClient.Presenters
 		{
 			if (View.BuCoSupportsUpdates)
 			{
+				Configuration.Controller.GetBucoVersion(out Version version, out string qualification, out _, out string platform);
+				View.ShowFirmwareDetails(string.Format("Version: {0}\nQualification: {1}\nPlatform: {2}\n\n{3}",
+					version, qualification, platform, Configuration.Controller.FirmwareGetInfo()));
 			}
 		}
 

@@ -10,11 +10,12 @@ namespace BuCoClient.Views
         public AboutSplashView()
         {
             InitializeComponent();
+            softwareversion.Text = "Version " + App.AssemblyName.Version;
             try
             {
                 // If the file is missing or unreadable, the IOException message is shown in its
                 // place, so the window still opens.
-                acknowledgements.Text = File.ReadAllText("acknowledgements.txt", Encoding.ASCII);
+                acknowledgements.Text = File.ReadAllText(Path.Combine(App.startupPath, "acknowledgements.txt"), Encoding.ASCII);
             }
             catch (IOException exc)
             {

@@ -197,5 +197,10 @@ namespace BuCoClient.Views
         {
             Dispatch(() => MessageBox.Show(this, Properties.Resources.strPackageDownloadFail, Properties.Resources.strPackageDownloadFailTitle, MessageBoxButton.OK, MessageBoxImage.Error));
         }
+
+        public void ShowFirmwareDetails(string details)
+        {
+            MessageBox.Show(this, details, Title, MessageBoxButton.OK, MessageBoxImage.Information);
+        }
     }
 }

@@ -7,10 +7,11 @@ namespace Utilities.Locations
     public class CitiesEntities : DbContext
     {
         /// <summary>
-        /// Reads the connection string named CitiesEntities from the application config file.
+        /// Opens the database of the connection string, or of the one it names ("name=...") in the
+        /// application config file.
         /// </summary>
-        public CitiesEntities()
-            : base("name=CitiesEntities")
+        public CitiesEntities(string nameOrConnectionString)
+            : base(nameOrConnectionString)
         {
         }
 

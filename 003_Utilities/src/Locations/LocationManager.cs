@@ -15,7 +15,7 @@ namespace Utilities.Locations
 
         public void Load(String connectionString)
         {
-            citiesDb = new CitiesEntities();
+            citiesDb = new CitiesEntities(connectionString);
             IsLoaded = true;
         }
 

@@ -46,5 +46,9 @@ namespace BuCoClient.Views.Interfaces
         /// </summary>
         bool AlertUserMaintMode(bool reboot);
         void ShowUpdateDownloadFailed();
+        /// <summary>
+        /// Shows the BuCo's firmware details (version, qualification, platform, description).
+        /// </summary>
+        void ShowFirmwareDetails(string details);
     }
 }
