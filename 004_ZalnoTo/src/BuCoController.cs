@@ -225,11 +225,6 @@ namespace ZalnoTo
             }
         }
 
-        private ResponsePacket Request(RequestPacketType type, string path)
-        {
-            return Request(new RequestPacket(type, path));
-        }
-
         private ResponsePacket Request(RequestPacketType type, string path, string payload)
         {
             return Request(new RequestPacket(type, path, payload ?? ""));

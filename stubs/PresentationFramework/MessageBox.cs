@@ -4,11 +4,7 @@ namespace System.Windows
 {
     public enum MessageBoxResult
     {
-        None = 0,
-        OK = 1,
-        Cancel = 2,
-        Yes = 6,
-        No = 7
+        OK = 1
     }
 
     public static class MessageBox

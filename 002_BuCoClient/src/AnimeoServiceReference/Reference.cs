@@ -92,23 +92,11 @@ namespace BuCoClient.AnimeoServiceReference {
         [DataMember()] public string Version { get; set; }
     }
     
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
-    public interface IAnimeoServiceChannel : IAnimeoService, System.ServiceModel.IClientChannel {
-    }
-    
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     public partial class AnimeoServiceClient : System.ServiceModel.ClientBase<IAnimeoService>, IAnimeoService {
         
         public AnimeoServiceClient() {
-        }
-        
-        public AnimeoServiceClient(string endpointConfigurationName) : 
-                base(endpointConfigurationName) {
-        }
-        
-        public AnimeoServiceClient(System.ServiceModel.Channels.Binding binding, System.ServiceModel.EndpointAddress remoteAddress) : 
-                base(binding, remoteAddress) {
         }
         
         public VersionInfo CheckForBuCoClientUpdate(VersionInfo currentClientVersion) {
