@@ -1,6 +1,6 @@
 // Stand-in for the update service (the maker's server, not rebuilt) that the client asks for new
-// client and BuCo firmware versions, their download addresses and change logs, and tells about a
-// BuCo's hardware. It serves the client's own IAnimeoService over basic HTTP on 127.0.0.1 (the
+// client and BuCo firmware versions and their download addresses, and tells about a BuCo's
+// hardware. It serves the client's own IAnimeoService over basic HTTP on 127.0.0.1 (the
 // client's App.config endpoint) and answers from versions.xml beside it; the hardware reports are
 // written to hardware/<BuCo ID>.xml. Start: mono AnimeoService.exe [port] (default 8733)
 using System;
@@ -59,14 +59,6 @@ namespace AnimeoService
             return entry == null ? null : (string)entry.Attribute("url");
         }
 
-        private string ChangeLog(string name, VersionInfo fromVersion, VersionInfo toVersion)
-        {
-            return string.Join(Environment.NewLine, Entries(name)
-                .Where(e => VersionOf(e) > VersionOf(fromVersion) && VersionOf(e) <= VersionOf(toVersion))
-                .OrderBy(VersionOf)
-                .Select(e => VersionOf(e) + ": " + (string)e.Attribute("changelog")));
-        }
-
         public VersionInfo CheckForBuCoClientUpdate(VersionInfo currentClientVersion)
         {
             return Newest(Entries("client"), currentClientVersion);
@@ -91,12 +83,12 @@ namespace AnimeoService
 
         public string GetBuCoClientChangeLog(VersionInfo fromVersion, VersionInfo toVersion)
         {
-            return ChangeLog("client", fromVersion, toVersion);
+            return null;
         }
 
         public string GetBuCoFirmwareChangeLog(VersionInfo fromVersion, VersionInfo toVersion)
         {
-            return ChangeLog("firmware", fromVersion, toVersion);
+            return null;
         }
 
         public void UpdateBuCoHardwareInfo(string buCoID, BuCoInfo buCo)
