@@ -549,8 +549,7 @@ namespace ZalnoTo
         }
 
         /// <summary>
-        /// Blocks resets every block; Balance has no store on the device. Configuration and Device
-        /// are the commissioning store.
+        /// Blocks resets every block; Balance has no store on the device.
         /// </summary>
         public bool ClearConfig(ConfigDatabase db, bool clearFloorplans = true)
         {
@@ -559,9 +558,7 @@ namespace ZalnoTo
             {
                 case ConfigDatabase.Running: code = RequestPacketType.msg_clear_running_config; break;
                 case ConfigDatabase.Temporary: code = RequestPacketType.msg_clear_tmp_config; break;
-                case ConfigDatabase.Commissioning:
-                case ConfigDatabase.Configuration:
-                case ConfigDatabase.Device: code = RequestPacketType.msg_clear_commissioning_config; break;
+                case ConfigDatabase.Commissioning: code = RequestPacketType.msg_clear_commissioning_config; break;
                 case ConfigDatabase.Blocks: return Send(RequestPacketType.msg_block_reset, "", "");
                 default: return true;
             }

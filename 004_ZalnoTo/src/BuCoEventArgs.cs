@@ -33,7 +33,7 @@ namespace ZalnoTo
 
     public enum DeviceType { Unknown, IO, SDN, BC4A, XP }
 
-    public enum ConfigDatabase { Running, Commissioning, Temporary, Configuration, Balance, Blocks, Device }
+    public enum ConfigDatabase { Running, Commissioning, Temporary, Balance, Blocks }
 
     /// <summary>
     /// Lower-case names match the device's table names and are likely used as text, so keep their

@@ -809,7 +809,7 @@ namespace BuCoClient.Presenters.Wizard
                         // NewConfiguration's.
                         NewConfiguration.Controller.UnBlock(Configuration.BuCo.UnassingedGroup, ClientBlockType.WizardBlock);
                         NewConfiguration.Controller.BlockReset(null, ClientBlockType.WizardBlock, true);
-                        NewConfiguration.Controller.ClearConfig(ConfigDatabase.Configuration, true);
+                        NewConfiguration.Controller.ClearConfig(ConfigDatabase.Commissioning, true);
                         NewConfiguration.Controller.ClearConfig(ConfigDatabase.Balance, true); 
                     });
             }

@@ -144,6 +144,8 @@ namespace BuCoClient.Presenters.Wizard
 
             config.ConfigurationTool = "BuCoClient";
             config.ConfigurationToolVersion = 1;
+            // Set from the page property, so the uploaded configuration carries the type the
+            // wizard chose, whatever it was loaded as.
             config.Type = type;
 
             if (!skipSensorboxConfig)

@@ -1015,7 +1015,7 @@ namespace BuCoClient.Presenters.Wizard
 
                         // Delete device database
 
-                        NewConfiguration.Controller.ClearConfig(ConfigDatabase.Device, true);
+                        NewConfiguration.Controller.ClearConfig(ConfigDatabase.Commissioning, true);
                     });
             }
 
