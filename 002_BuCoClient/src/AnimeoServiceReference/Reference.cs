@@ -1,5 +1,4 @@
 namespace BuCoClient.AnimeoServiceReference {
-    using System;
     using System.Runtime.Serialization;
     
 

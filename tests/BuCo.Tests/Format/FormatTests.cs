@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using Format;
 using Format.Converters;
 using Format.Parameters;

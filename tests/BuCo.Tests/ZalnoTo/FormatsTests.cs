@@ -4,7 +4,6 @@ using System.Xml.Linq;
 using Format;
 using Xunit;
 using ZalnoTo.DomainModel;
-using ZalnoTo;
 using ZalnoTo.Formats;
 using Config = ZalnoTo.DomainModel.BuCo;
 using FileInfo = ZalnoTo.DomainModel.FileInfo;

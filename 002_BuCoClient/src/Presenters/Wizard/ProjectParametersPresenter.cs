@@ -3,7 +3,6 @@ using System.Windows;
 using BuCoClient.Views;
 using BuCoClient.Views.Wizard.Interfaces;
 using Unity;
-using Utilities.Locations;
 
 namespace BuCoClient.Presenters.Wizard
 {

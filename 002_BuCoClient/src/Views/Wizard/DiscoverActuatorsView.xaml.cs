@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel;
 using BuCoClient.Views.Wizard.Interfaces;
 
 namespace BuCoClient.Views.Wizard

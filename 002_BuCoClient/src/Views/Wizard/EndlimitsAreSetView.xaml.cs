@@ -1,8 +1,5 @@
-using System;
-using System.Windows;
 using I18n;
 using BuCoClient.Views.Wizard.Interfaces;
-using System.ComponentModel;
 
 namespace BuCoClient.Views.Wizard
 {

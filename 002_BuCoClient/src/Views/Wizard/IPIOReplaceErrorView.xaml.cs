@@ -1,7 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
 using BuCoClient.Views.Wizard.Interfaces;
 using ZalnoTo.DomainModel;
 
@@ -23,7 +20,7 @@ namespace BuCoClient.Views.Wizard
             LayoutRoot.DataContext = this;
         }
 
-        public string Header
+        public new string Header
         {
             get { return "Devices that will be removed"; }
         }

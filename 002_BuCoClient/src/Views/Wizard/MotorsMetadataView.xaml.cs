@@ -1,5 +1,3 @@
-using System;
-using System.ComponentModel;
 using System.Windows;
 using BuCoClient.Views.Wizard.Interfaces;
 using ZalnoTo.DomainModel;

@@ -1,9 +1,6 @@
-using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Linq;
 using System.Windows;
-using System.Windows.Controls;
 using BuCoClient.Views.Wizard.Interfaces;
 using ZalnoTo.DomainModel;
 
@@ -12,7 +9,7 @@ namespace BuCoClient.Views.Wizard
     ///
     /// Interaction logic for RemoteActionView.xaml
     ///
-    public partial class RemoteActionView : UserControl, IRemoteActionView
+    public partial class RemoteActionView : ViewBase, IRemoteActionView
     {
         private RemoteViewAction action;
         private IEnumerable<Remote> remotes;
@@ -29,7 +26,7 @@ namespace BuCoClient.Views.Wizard
             LayoutRoot.DataContext = this;
         }
 
-        public string Header { get { return "Remote configuration"; } }
+        public new string Header { get { return "Remote configuration"; } }
 
         /// Current user choice displayed by radio buttons; None checks no radio.
         public RemoteViewAction Action
@@ -120,29 +117,5 @@ namespace BuCoClient.Views.Wizard
             Action = RemoteViewAction.Continue;
         }
         #endregion
-
-        public bool Visible
-        {
-            get { return Visibility == Visibility.Visible; }
-            set { Visibility = value ? Visibility.Visible : Visibility.Collapsed; }
-        }
-
-        public void Dispatch(System.Action act)
-        {
-            if (Dispatcher.CheckAccess())
-                act();
-            else
-                Dispatcher.Invoke(act);
-        }
-
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        private void Changed(string property)
-        {
-            if (PropertyChanged != null)
-            {
-                PropertyChanged(this, new PropertyChangedEventArgs(property));
-            }
-        }
     }
 }

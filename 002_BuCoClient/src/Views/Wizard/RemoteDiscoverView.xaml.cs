@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Linq;
-using System.Windows;
-using System.Windows.Controls;
 using BuCoClient.Views.Wizard.Interfaces;
 using I18n;
 using ZalnoTo.DomainModel;
@@ -15,7 +12,7 @@ namespace BuCoClient.Views.Wizard
     /// list seen is the baseline; the first remote that then appears or is used again is the one
     /// just pressed: it is selected and discovering stops.
     /// </summary>
-    public partial class RemoteDiscoverView : UserControl, IRemoteDiscoverView
+    public partial class RemoteDiscoverView : ViewBase, IRemoteDiscoverView
     {
         private TextCatalog Catalog;
         private IEnumerable<RemoteEvent> remoteEvents;
@@ -31,7 +28,7 @@ namespace BuCoClient.Views.Wizard
             LayoutRoot.DataContext = this;
         }
 
-        public string Header
+        public new string Header
         {
             get { return Catalog["Header"].Text; }
         }
@@ -120,32 +117,5 @@ namespace BuCoClient.Views.Wizard
             // The list holds new objects on every update, so the selection is found again by ID.
             SelectedRemote = list.FirstOrDefault(e => e.RemoteID == selectID);
         }
-
-        #region IView
-
-        public bool Visible
-        {
-            get { return Visibility == Visibility.Visible; }
-            set { Visibility = value ? Visibility.Visible : Visibility.Collapsed; }
-        }
-
-        public void Dispatch(Action act)
-        {
-            if (Dispatcher.CheckAccess()) act();
-            else Dispatcher.Invoke(act);
-        }
-
-        #endregion
-
-        #region INotifyPropertyChanged
-
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        private void Changed(string property)
-        {
-            if (PropertyChanged != null) PropertyChanged(this, new PropertyChangedEventArgs(property));
-        }
-
-        #endregion
     }
 }

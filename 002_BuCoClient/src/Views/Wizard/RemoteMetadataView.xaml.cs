@@ -1,8 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
-using System.Windows.Controls;
 using BuCoClient.Views.Wizard.Interfaces;
 using I18n;
 using ZalnoTo.DomainModel;
@@ -12,7 +8,7 @@ namespace BuCoClient.Views.Wizard
     /// <summary>
     /// Interaction logic for RemoteMetadataView.xaml; the fields edit the remote directly.
     /// </summary>
-    public partial class RemoteMetadataView : UserControl, IRemoteMetadataView, INotifyPropertyChanged
+    public partial class RemoteMetadataView : ViewBase, IRemoteMetadataView
     {
         private TextCatalog Catalog;
         private Remote remote;
@@ -25,7 +21,7 @@ namespace BuCoClient.Views.Wizard
             LayoutRoot.DataContext = this;
         }
 
-        public string Header
+        public new string Header
         {
             get { return Catalog["Header"].Text; }
         }
@@ -59,32 +55,5 @@ namespace BuCoClient.Views.Wizard
                 Changed("ExistingFloorNames");
             }
         }
-
-        #region IView
-
-        public bool Visible
-        {
-            get { return Visibility == Visibility.Visible; }
-            set { Visibility = value ? Visibility.Visible : Visibility.Collapsed; }
-        }
-
-        public void Dispatch(Action act)
-        {
-            if (Dispatcher.CheckAccess()) act();
-            else Dispatcher.Invoke(act);
-        }
-
-        #endregion
-
-        #region INotifyPropertyChanged
-
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        private void Changed(string property)
-        {
-            if (PropertyChanged != null) PropertyChanged(this, new PropertyChangedEventArgs(property));
-        }
-
-        #endregion
     }
 }

@@ -1,7 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
 using BuCoClient.Views.Wizard.Interfaces;
 using ZalnoTo.DomainModel;
 
@@ -21,7 +18,7 @@ namespace BuCoClient.Views.Wizard
             LayoutRoot.DataContext = this;
         }
 
-        public string Header
+        public new string Header
         {
             get { return "Select remote"; }
         }

@@ -1,8 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
-using System.Windows.Controls;
 using BuCoClient.Views.Wizard.Interfaces;
 using ZalnoTo.DomainModel;
 
@@ -11,7 +7,7 @@ namespace BuCoClient.Views.Wizard
     /// <summary>
     /// Interaction logic for RemoteSwitchSelectView.xaml
     /// </summary>
-    public partial class RemoteSwitchSelectView : UserControl, IRemoteSwitchSelectView
+    public partial class RemoteSwitchSelectView : ViewBase, IRemoteSwitchSelectView
     {
         private IEnumerable<Sensor> switches;
         private Sensor selectedSwitch;
@@ -22,7 +18,7 @@ namespace BuCoClient.Views.Wizard
             LayoutRoot.DataContext = this;
         }
 
-        public string Header
+        public new string Header
         {
             get { return "Select switch"; }
         }
@@ -46,31 +42,5 @@ namespace BuCoClient.Views.Wizard
                 Changed("SelectedSwitch");
             }
         }
-
-        #region IView interface
-
-        public bool Visible
-        {
-            get { return Visibility == Visibility.Visible; }
-            set { Visibility = value ? Visibility.Visible : Visibility.Collapsed; }
-        }
-
-        public void Dispatch(Action act)
-        {
-            if (Dispatcher.CheckAccess()) act();
-            else Dispatcher.Invoke(act);
-        }
-
-        #endregion
-
-        #region INotifyPropertyChanged interface
-
-        public event PropertyChangedEventHandler PropertyChanged;
-        private void Changed(string property)
-        {
-            if (PropertyChanged != null) PropertyChanged(this, new PropertyChangedEventArgs(property));
-        }
-
-        #endregion
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel;
 using System.Windows;
 using BuCoClient.Views.Wizard.Interfaces;
 using ZalnoTo.DomainModel;
@@ -29,7 +28,7 @@ namespace BuCoClient.Views.Wizard
             LayoutRoot.DataContext = this;
         }
 
-        public string Header
+        public new string Header
         {
             get { return "Done"; }
         }

@@ -1,6 +1,3 @@
-using System;
-using System.ComponentModel;
-using System.Windows;
 using BuCoClient.Views.Wizard.Interfaces;
 
 namespace BuCoClient.Views.Wizard
@@ -16,7 +13,7 @@ namespace BuCoClient.Views.Wizard
             LayoutRoot.DataContext = this;
         }
 
-        public string Header
+        public new string Header
         {
             get { return "Replace a sensor"; }
         }
