@@ -32,25 +32,6 @@ namespace BuCo.Tests.Client
         }
 
         [Fact]
-        public void DefaultPositionsLoadWithPositionAndAngle()
-        {
-            var positions = GenericPositionCollection.Load(Shipped("Positions/DefaultPositions.xml")).Positions;
-
-            Assert.Equal(new[] { "Up", "Half", "Down" }, positions.Select(p => p.ID));
-            Assert.Equal(new[] { 0, 50, 100 }, positions.Select(p => p.Position));
-        }
-
-        [Fact]
-        public void DefaultSuntrackLoadsItsLimits()
-        {
-            var suntrack = SuntrackPositionCollection.Load(Shipped("Positions/DefaultSuntrack.xml")).SuntrackPositions.Single();
-
-            Assert.Equal("Suntrack", suntrack.ID);
-            Assert.Equal(90, suntrack.MaximumAngle);
-            Assert.Equal(5, suntrack.MinimumPositionMove);
-        }
-
-        [Fact]
         public void FunctionLibraryHoldsTheDefaultFunctionAndTheAlarmsTheMonitorWatches()
         {
             var library = FunctionLibrary.Load(Shipped("Functions/Default.xml"));

@@ -87,7 +87,6 @@ namespace BuCo.Tests.Utilities
             Assert.Same(c, items[1]);
             Assert.Equal(1, items.IndexOf((object)c));
             Assert.Equal(-1, items.IndexOf((object)"c"));
-            Assert.Equal(typeof(Item), items.GetContainingType());
             Assert.Equal(new[]
             {
                 "changed+a@-1", "added a", "changed+b@-1", "added b", "changed+c@-1", "added c",

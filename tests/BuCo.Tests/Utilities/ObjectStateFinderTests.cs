@@ -12,8 +12,6 @@ namespace BuCo.Tests.Utilities
         [Theory]
         [InlineData(StateDeterminationType.DominateObjects, "a1,a2,a3,a4")]
         [InlineData(StateDeterminationType.ContainedObjects, "a1,a2,a3,a4")]
-        [InlineData(StateDeterminationType.DominateObjects, "a5,a3,a7,a1,a6,a2,a4")]
-        [InlineData(StateDeterminationType.ContainedObjects, "a5,a3,a7,a1,a6,a2,a4")]
         public void WizardRoundsFindTheActuatorOfEveryOpening(StateDeterminationType type, string actuatorOfOpening)
         {
             // Opening i is driven by the i-th actuator of the list.

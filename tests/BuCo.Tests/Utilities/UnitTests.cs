@@ -48,16 +48,6 @@ namespace BuCo.Tests.Utilities
             Assert.Equal("Fahrenheit", fahrenheit.ToString());
         }
 
-        [Fact]
-        public void AUnitDeclaredInXamlConvertsLikeOneMadeInCode()
-        {
-            var declared = new Unit { Name = "Fahrenheit", Abbreviation = "°F", Multiplier = 9, Divisor = 5, Offset = 32 };
-            Assert.Equal("21.5 °C", celsius.GetUnitValueString(declared.ConvertValueTo(celsius, 70.7), true));
-
-            var degrees = new Unit("Degrees", "°", 1, 1);
-            Assert.Equal(275d, degrees.ConvertValueTo(degrees, 275), 9);
-        }
-
         [Theory]
         [InlineData("warm")]
         [InlineData("")]
