@@ -94,10 +94,9 @@ namespace BuCoClient.Presenters
             // The group name is appended to the existing title, so repeated calls on the same view
             // keep lengthening it.
             View.Title = string.Format("{0} - {1}", View.Title, group.Name);
-            View.ShowDialog(owner);
-
-            // Runs after the modal dialog closes, so it acts on the edits just made.
-            DeleteDisabledSecurityFunctions(funcList);
+            // Runs after the modal dialog closes, so it acts on the edits just made, when accepted.
+            if (View.ShowDialog(owner))
+                DeleteDisabledSecurityFunctions(funcList);
         }
 
         public void ShowEditFunctionsDialog(IMainView owner, Group group)
@@ -110,9 +109,8 @@ namespace BuCoClient.Presenters
             View.BuCo = group.BuCo;
             View.Functions = group.ConfigurableFunctions;
             View.Title = string.Format("{0} - {1}", View.Title, group.Name);
-            View.ShowDialog(owner);
-
-            DeleteDisabledSecurityFunctions(group.ConfigurableFunctions);
+            if (View.ShowDialog(owner))
+                DeleteDisabledSecurityFunctions(group.ConfigurableFunctions);
         }
 
         public void ShowEditFunctionsDialog(IMainView owner, IEnumerable<Function> funcs)
@@ -121,9 +119,8 @@ namespace BuCoClient.Presenters
             View.BuCo = funcs.First().BuCo;
             View.Functions = funcs;
             View.Title = string.Format(Properties.Resources.strFunctionsSettingsTitleWithChanges, View.Title);
-            View.ShowDialog(owner);
-
-            DeleteDisabledSecurityFunctions(funcs);
+            if (View.ShowDialog(owner))
+                DeleteDisabledSecurityFunctions(funcs);
         }
 
         private void DeleteDisabledSecurityFunctions(IEnumerable<Function> funcs)
