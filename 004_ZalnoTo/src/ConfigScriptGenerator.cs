@@ -531,9 +531,9 @@ namespace ZalnoTo
                 TimePeriod period = buCo.TimePeriods.FirstOrDefault(tp => tp.ID == periodName);
 
                 FunctionParameter periodFuncParam = function.GetParameter("Period");
-                // Twilight is read from the function's "Period" parameter, not from the timer's
-                // own period parameter.
-                bool twilight = periodFuncParam != null && periodFuncParam.PeriodTwilight;
+                // Twilight is read from the function's "Period" parameter, for the timer that reads
+                // that parameter: the function's other timers keep their times.
+                bool twilight = periodFuncParam != null && periodFuncParam.PeriodTwilight && function.GetParameter(timer.Period) == periodFuncParam;
 
                 int predefinedStartTime=-1;
                 int predefinedStopTime=-1;

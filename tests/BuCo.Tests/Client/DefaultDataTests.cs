@@ -65,6 +65,23 @@ namespace BuCo.Tests.Client
         }
 
         [Fact]
+        public void ATwilightPeriodTimesOnlyTheTimerThatReadsIt()
+        {
+            var buco = new Config(null);
+            foreach (var period in TimePeriodCollection.Load(Shipped("TimePeriods/DefaultPeriods.xml")).TimePeriods)
+                buco.TimePeriods.Add(period);
+            var function = FunctionLibrary.Load(Shipped("Functions/Default.xml")).Functions.Cast<Function>().First(f => f.Name == "Default");
+            function.GetParameter("Period").Value = "Working days;8:0;18:0;2;1;15:m;15:m";
+            buco.FunctionsLibrary.Add(function);
+            buco.CreateGroup("North", GroupType.Security, buco.BuildingGroup).AddFunction(function.Clone());
+
+            string script = new ConfigScriptGenerator().GenerateScript(buco, 8);
+
+            Assert.Contains("dawnplus15 = get_dawn(-15);\n", script);
+            Assert.DoesNotContain("0000 = get_dawn", script);
+        }
+
+        [Fact]
         public void RemoteScriptsGiveAScriptForRemotesAndSmartSwitches()
         {
             var buco = new Config(null);
