@@ -368,6 +368,9 @@ namespace BuCoClient.Data
                     cacheDB.SaveChanges();
                 downloadActive.Set(); // Enable reception new app log lines (on yet another thread)
 
+                if (abortThread.WaitOne(0))
+                    return;
+
                 /* Board 1.10 fix with strict daily log */
                 if (Configuration.Controller.Monitor != null)
                     Configuration.Controller.Monitor.SensorsUpdated += new BuCoStateMonitorEvent(Monitor_SensorsUpdated);
