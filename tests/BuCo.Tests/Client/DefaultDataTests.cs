@@ -26,7 +26,7 @@ namespace BuCo.Tests.Client
         {
             var periods = TimePeriodCollection.Load(Shipped("TimePeriods/DefaultPeriods.xml")).TimePeriods;
 
-            Assert.Equal(new[] { "Every day", "Working days", "Weekend" }, periods.Select(p => p.ID));
+            Assert.Equal(new[] { "Everyday", "Working days", "Weekend" }, periods.Select(p => p.ID));
             Assert.Equal(TimePeriodType.Daily, periods[0].Type);
             Assert.Equal(TimePeriodType.Weekly, periods[2].Type);
             Assert.Equal("Saturday;Sunday", periods[2].Weekdays);
