@@ -8,7 +8,6 @@ using ZalnoTo.DomainModel;
 using Sydera.Milania.FloorPlans;
 using Utilities;
 using Ionic.Zip;
-using Unity;
 using System.Windows;
 using System.Data.SqlClient;
 using System.Media;

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Media.Animation;
 using ZalnoTo.DomainModel;
-using Unity;
 
 namespace BuCoClient.Views
 {
