@@ -718,6 +718,9 @@ namespace BuCoClient.Presenters
 
         public void ShowFloorplans()
         {
+            if (StatusView == null)
+                StatusView = App.Container.Resolve<StatusSidePresenter>();
+
             if (Controller != null && Controller.RunningConfig.License.IsServiceLicenseValid("Floorplans"))
             {
                 FloorPlanPresenter floorplanPresenter = App.Container.Resolve<FloorPlanPresenter>();
@@ -737,6 +740,9 @@ namespace BuCoClient.Presenters
 
         public void ShowZones()
         {
+            if (StatusView == null)
+                StatusView = App.Container.Resolve<StatusSidePresenter>();
+
             if (FacadeConfigSide == null)
                 FacadeConfigSide = App.Container.Resolve<FacadeConfigSidePresenter>();
 
