@@ -265,15 +265,5 @@ namespace BuCoClient {
                 this["FacadeZoomLevel"] = value;
             }
         }
-        
-        [global::System.Configuration.ApplicationScopedSettingAttribute()]
-        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.SpecialSettingAttribute(global::System.Configuration.SpecialSetting.ConnectionString)]
-        [global::System.Configuration.DefaultSettingValueAttribute("name=CitiesEntities")]
-        public string CitiesConnectionString {
-            get {
-                return ((string)(this["CitiesConnectionString"]));
-            }
-        }
     }
 }

@@ -802,13 +802,13 @@ namespace BuCoDevice
             var v = state.Firmware;
             string type = state.FirmwareType != null ? " type=\"" + SecurityElement.Escape(state.FirmwareType) + "\"" : "";
             return "<firmware" + type + "><version major=\"" + v.Major + "\" minor=\"" + v.Minor + "\" release=\"" + v.Build +
-                "\" build=\"" + v.Revision + "\" qualificationlevel=\"release\" /><platforms><platform name=\"picocom\" /></platforms></firmware>";
+                "\" build=\"" + v.Revision + "\" qualificationlevel=\"" + SecurityElement.Escape(state.FirmwareQualification) + "\" /><platforms><platform name=\"picocom\" /></platforms></firmware>";
         }
 
         /// <summary>
-        /// Installs what the client uploaded: the version of its package (update.bpk2, read as
-        /// the client reads it), or of the firmware description when there is no package; the
-        /// description's type when given. Without either there is nothing to install.
+        /// Installs what the client uploaded: the version and qualification of its package
+        /// (update.bpk2, read as the client reads it), or of the firmware description when there
+        /// is no package; the description's type when given. Without either there is nothing to install.
         /// </summary>
         private Reply InstallFirmware()
         {
@@ -826,9 +826,10 @@ namespace BuCoDevice
                     state.Firmware = new Version((int)version.Attribute("major"), (int)version.Attribute("minor"),
                         (int)version.Attribute("release"), (int)version.Attribute("build"));
                     state.FirmwareType = (string)firmware.Attribute("type");
+                    state.FirmwareQualification = (string)version.Attribute("qualificationlevel");
                 }
                 if (package != null)
-                    state.Firmware = PackageVersion(package.Data);
+                    state.Firmware = PackageVersion(package.Data, out state.FirmwareQualification);
             }
             catch (Exception ex)
             {
@@ -838,7 +839,7 @@ namespace BuCoDevice
             return Reply.Done();
         }
 
-        private static Version PackageVersion(byte[] data)
+        private static Version PackageVersion(byte[] data, out string level)
         {
             string file = Path.GetTempFileName();
             try
@@ -847,7 +848,6 @@ namespace BuCoDevice
                 using (var package = new BuCoClient.BPK2File(file))
                 {
                     Version version;
-                    string level;
                     if (!package.Load() || !package.GetVersion(out version, out level))
                         throw new FormatException("not a firmware package");
                     return version;

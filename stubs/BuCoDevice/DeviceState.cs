@@ -259,6 +259,7 @@ namespace BuCoDevice
         public string DeviceType = ZalnoTo.DeviceType.SDN.ToString();
         public Version Firmware = new Version(3, 0, 0, 0);
         public string FirmwareType = BuCoProtocol.FirmwareType;
+        public string FirmwareQualification = "release";
         public string Key2w = "";
 
         /// <summary>

@@ -2,8 +2,6 @@ using System;
 using System.Globalization;
 using System.Linq;
 using System.Text;
-using System.Windows.Controls;
-using BuCoClient.Controls;
 using BuCoClient.Views.Interfaces;
 using I18n;
 using ZalnoTo.DomainModel;

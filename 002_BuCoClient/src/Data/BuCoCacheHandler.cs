@@ -212,10 +212,6 @@ namespace BuCoClient.Data
             asyncDownloadThread.Start();
         }
 
-        /// <summary>
-        /// When no download thread is alive, the abort event is reset so the next thread starts
-        /// unsignalled. Without waiting, the old thread may still run briefly after this returns.
-        /// </summary>
         private void StopDownloadCacheDataAsync(bool waitForTread2End)
         {
             if (asyncDownloadThread != null && asyncDownloadThread.IsAlive)
@@ -226,18 +222,15 @@ namespace BuCoClient.Data
                     asyncDownloadThread.Join();
                 }
             }
-            else
-                abortThread.Reset();
         }
 
-        /// <param name="abortThread">This download's own abort event; it hides the field.</param>
-        private void DownloadCacheData(ManualResetEvent abortThread)
+        private void DownloadCacheData(ManualResetEvent abort)
         {
             try
             {
                 // The download starts only after 10 s. If an abort is signalled during the wait,
                 // it stops without doing anything.
-                if (abortThread.WaitOne(10000))
+                if (abort.WaitOne(10000))
                     return;
 
                 if (bucoID == null) // Configuration has been deselected while we were waiting
@@ -263,7 +256,7 @@ namespace BuCoClient.Data
                         downloadActive.Reset();
                     }
 
-                    if (abortThread.WaitOne(0))
+                    if (abort.WaitOne(0))
                         return;
 
                     // Any new lines that are received will be handled by "Monitor_AppLogsReceived"
@@ -290,7 +283,7 @@ namespace BuCoClient.Data
                         {
                             BuCoStateMonitor.pause.WaitOne();
 
-                            if (abortThread.WaitOne(0))
+                            if (abort.WaitOne(0))
                                 return;
 
                             Sensor sensor = Configuration.BuCo.Sensors.FirstOrDefault(st => st.ID == status.SensorID);
@@ -311,7 +304,7 @@ namespace BuCoClient.Data
                                 { /* Don't ReadSensorLog 48000 sec. at a time! If log rows are missing in the middle they would not be readable */
                                     BuCoStateMonitor.pause.WaitOne();
 
-                                    if (abortThread.WaitOne(0))
+                                    if (abort.WaitOne(0))
                                         return;
 
                                     if (sensorLogRow.LastTime.HasValue)
@@ -368,7 +361,7 @@ namespace BuCoClient.Data
                     cacheDB.SaveChanges();
                 downloadActive.Set(); // Enable reception new app log lines (on yet another thread)
 
-                if (abortThread.WaitOne(0))
+                if (abort.WaitOne(0))
                     return;
 
                 /* Board 1.10 fix with strict daily log */

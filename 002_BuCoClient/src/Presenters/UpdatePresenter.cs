@@ -295,9 +295,8 @@ namespace BuCoClient.Presenters
 
 		private void View_ShowBuCoDetails(object sender, EventArgs e)
 		{
-			if (View.BuCoSupportsUpdates)
+			if (View.BuCoSupportsUpdates && Configuration.Controller.GetBucoVersion(out Version version, out string qualification, out _, out string platform))
 			{
-				Configuration.Controller.GetBucoVersion(out Version version, out string qualification, out _, out string platform);
 				View.ShowFirmwareDetails(string.Format("Version: {0}\nQualification: {1}\nPlatform: {2}\n\n{3}",
 					version, qualification, platform, Configuration.Controller.FirmwareGetInfo()));
 			}

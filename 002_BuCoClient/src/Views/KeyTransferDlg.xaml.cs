@@ -1,4 +1,3 @@
-using System.Windows;
 using System.Windows.Media.Animation;
 using ZalnoTo.DomainModel;
 

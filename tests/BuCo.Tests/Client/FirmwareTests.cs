@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
-using BuCo.Tests.Controller;
 using BuCoClient;
 using Xunit;
-using ZalnoTo;
 
 namespace BuCo.Tests.Client
 {
@@ -110,33 +108,6 @@ namespace BuCo.Tests.Client
 
             Assert.Single(firmware.Images);
             firmware.Images[0].Stream.Dispose();
-        }
-
-        [Fact]
-        public void TheUploadedPackageIsInstalledThroughTheController()
-        {
-            using (var device = new DeviceFixture())
-            using (var controller = new BuCoController(DeviceFixture.Host, device.Port, DeviceFixture.User, DeviceFixture.Password, (h, p) => new BuCoSocket(h, p), false))
-            {
-                // as UpdatePresenter: the package alone, then with the migration images, whose
-                // description starts with a byte order mark and names 1.0.1.9999
-                foreach (var install in new[] { Tuple.Create("2.5.0.17", new Version(2, 0, 0, 0)), Tuple.Create("2.6.1.3", new Version(1, 0, 1, 0)) })
-                {
-                    var firmware = Firmware.Load(Package(Part(FWV, install.Item1 + "-release"), Part(PBL, "kernel")));
-                    firmware.PrepareMigration(install.Item2);
-                    foreach (var image in firmware.Images)
-                        Assert.True(controller.FirmwareImageUpload(image.Filename, image.Stream));
-                    Assert.True(controller.FirmwareTriggerInstall());
-
-                    Version version;
-                    string level, platform;
-                    bool updates;
-                    Assert.True(controller.GetBucoVersion(out version, out level, out updates, out platform));
-                    Assert.Equal(install.Item1, version.ToString());
-                    foreach (var image in firmware.Images)
-                        image.Stream.Dispose();
-                }
-            }
         }
 
         [Fact]

@@ -80,6 +80,20 @@ namespace BuCo.Tests.Utilities
         }
 
         [Fact]
+        public void ADownloadReplacesAnExistingFile()
+        {
+            var target = Path.Combine(dir, "text.txt");
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(target, "old and longer content than the new one has");
+            File.WriteAllText(target + ".part", "left from a broken download");
+
+            new Downloader().DownloadFile(baseUrl + "text", target);
+
+            Assert.Equal("hello from the test server", File.ReadAllText(target));
+            Assert.False(File.Exists(target + ".part"));
+        }
+
+        [Fact]
         public void AWebRequestReturnsTheText()
         {
             Assert.Equal("hello from the test server", new Downloader().MakeWebRequest(baseUrl + "text"));

@@ -41,7 +41,7 @@ namespace BuCoClient.Views.Wizard
         #endregion
 
         #region IConnectBuCoView implementation
-        public new string Header
+        public string Header
         {
             get { return "Connect to the BuCo"; }
         }

@@ -19,7 +19,7 @@ namespace BuCoClient.Views.Wizard
         }
 
         #region IDiscoverActuatorsView implementation
-        public new string Header
+        public string Header
         {
             get { return "Motors - Motors that are not discovered"; }
         }

@@ -98,7 +98,7 @@ namespace BuCoClient.Views.Wizard
         #endregion
 
         #region IDiscoverView implementation
-        public new string Header
+        public string Header
         {
             get { return Catalog["Header"].Text; }
         }

@@ -24,7 +24,7 @@ namespace BuCoClient.Views.Wizard
         }
 
         #region IEndlimitsAreSetView implementation
-        public new string Header
+        public string Header
         {
             get { return Catalog["Header"].Text; }
         }

@@ -19,7 +19,7 @@ namespace BuCoClient.Views.Wizard
             LayoutRoot.DataContext = this;
         }
 
-        public new string Header
+        public string Header
         {
             get { return "Select SubCo"; }
         }

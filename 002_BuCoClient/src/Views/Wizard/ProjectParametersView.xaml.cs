@@ -24,7 +24,7 @@ namespace BuCoClient.Views.Wizard
         }
 
         #region IProjectParametersView implementation
-        public new string Header
+        public string Header
         {
             get { return "Project parameters"; }
         }

@@ -26,7 +26,7 @@ namespace BuCoClient.Views.Wizard
             LayoutRoot.DataContext = this;
         }
 
-        public new string Header { get { return "Remote configuration"; } }
+        public string Header { get { return "Remote configuration"; } }
 
         /// Current user choice displayed by radio buttons; None checks no radio.
         public RemoteViewAction Action

@@ -20,7 +20,7 @@ namespace BuCoClient.Views.Wizard
             LayoutRoot.DataContext = this;
         }
 
-        public new string Header
+        public string Header
         {
             get { return Catalog["Header"].Text; }
         }

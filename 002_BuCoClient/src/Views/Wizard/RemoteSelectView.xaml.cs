@@ -18,7 +18,7 @@ namespace BuCoClient.Views.Wizard
             LayoutRoot.DataContext = this;
         }
 
-        public new string Header
+        public string Header
         {
             get { return "Select remote"; }
         }

@@ -13,7 +13,7 @@ namespace BuCoClient.Views.Wizard
             LayoutRoot.DataContext = this;
         }
 
-        public new string Header
+        public string Header
         {
             get { return "Replace the BuCo"; }
         }

@@ -14,7 +14,7 @@ namespace BuCoClient.Views.Wizard
             InitializeComponent();
         }
 
-        public new string Header
+        public string Header
         {
             get { return Catalog["Header"].Text; }
         }

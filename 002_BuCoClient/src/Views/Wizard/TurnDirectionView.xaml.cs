@@ -42,7 +42,7 @@ namespace BuCoClient.Views.Wizard
         #endregion
 
         #region ITurnDirectionView implementation
-        public new string Header
+        public string Header
         {
             get { return "Motors - Turn direction"; }
         }
