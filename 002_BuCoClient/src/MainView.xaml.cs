@@ -351,11 +351,6 @@ namespace BuCoClient
             e.CanExecute = IsOnline;
         }
 
-        private void Loaded_CanExecute(object sender, CanExecuteRoutedEventArgs e)
-        {
-            e.CanExecute = configuration != null && configuration.IsLoaded;
-        }
-
         private void HasConfiguration_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
             e.CanExecute = HasConfiguration;
