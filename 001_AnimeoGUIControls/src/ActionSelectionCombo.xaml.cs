@@ -63,9 +63,9 @@ namespace AnimeoGUIControls
             {
                 if (IntIsPositionGeneric)
                 {
-                    // Positions must be non-null whenever this branch runs, because querying a
+                    // A null Positions is treated as empty, because querying a
                     // null sequence throws.
-                    var pos = (from p in this.Positions where p.ID == this.PositionName select p).FirstOrDefault();
+                    var pos = (from p in this.Positions ?? Enumerable.Empty<GenericPosition>() where p.ID == this.PositionName select p).FirstOrDefault();
                     // If no position's ID matches, the raw PositionName is shown. Example:
                     // PositionName "P1" with no match, Position 50 and Angle 30 gives "P1 (50%
                     // 30%)". The other branch gives "Goto 50% 30%".
@@ -78,13 +78,14 @@ namespace AnimeoGUIControls
 
         public ActionSelectionCombo()
         {
-            // These four properties are the ones ActionText reads. The hooks are added before
+            // These five properties are the ones ActionText reads. The hooks are added before
             // InitializeComponent so that values assigned from XAML also raise the ActionText
             // notification.
             DependencyPropertyDescriptor.FromProperty(ActionSelectionCombo.IsPositionGenericProperty, typeof(ActionSelectionCombo)).AddValueChanged(this, UpdateActionText);
             DependencyPropertyDescriptor.FromProperty(ActionSelectionCombo.PositionProperty, typeof(ActionSelectionCombo)).AddValueChanged(this, UpdateActionText);
             DependencyPropertyDescriptor.FromProperty(ActionSelectionCombo.AngleProperty, typeof(ActionSelectionCombo)).AddValueChanged(this, UpdateActionText);
             DependencyPropertyDescriptor.FromProperty(ActionSelectionCombo.PositionNameProperty, typeof(ActionSelectionCombo)).AddValueChanged(this, UpdateActionText);
+            DependencyPropertyDescriptor.FromProperty(ActionSelectionCombo.PositionsProperty, typeof(ActionSelectionCombo)).AddValueChanged(this, UpdateActionText);
             InitializeComponent();
         }
 
