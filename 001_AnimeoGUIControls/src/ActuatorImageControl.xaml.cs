@@ -26,6 +26,7 @@ using ZalnoTo.DomainModel;
         int lastPosition;
 
         Actuator actuator;
+        Action detachState;
         public Actuator Actuator
         {
             get { return (Actuator)GetValue(ActuatorProperty); }
@@ -54,16 +55,13 @@ using ZalnoTo.DomainModel;
             if (Actuator != null)
             {
                 ((ModelObject)Actuator).PropertyChanged += Actuator_PropertyChanged;
-                if (Actuator.State != null)
-                    Actuator.State.PropertyChanged += State_PropertyChanged;
             }
+            HookState();
             // The previous actuator is kept in the field so its handlers can be detached once the
             // new one is attached.
             if (actuator != null)
             {
                 ((ModelObject)actuator).PropertyChanged -= Actuator_PropertyChanged;
-                if (actuator.State != null)
-                    actuator.State.PropertyChanged -= State_PropertyChanged;
             }
             actuator = Actuator;
         }
@@ -85,10 +83,23 @@ using ZalnoTo.DomainModel;
                 case "State":
                     Dispatch(() =>
                     {
+                        HookState();
                         RebuildLayout();
                     });
                     break;
             }
+        }
+
+        private void HookState()
+        {
+            if (detachState != null)
+                detachState();
+            detachState = null;
+            if (Actuator == null || Actuator.State == null)
+                return;
+            var state = Actuator.State;
+            state.PropertyChanged += State_PropertyChanged;
+            detachState = () => { state.PropertyChanged -= State_PropertyChanged; };
         }
 
         private void RebuildLayout()
