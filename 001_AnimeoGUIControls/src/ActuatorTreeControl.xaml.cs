@@ -54,9 +54,9 @@ namespace AnimeoGUIControls
             Actuator
         }
 
-        public static readonly DependencyProperty BuCoProperty = DependencyProperty.Register("BuCo", typeof(BuCo), typeof(ActuatorTreeControl), new UIPropertyMetadata(null));
+        public static readonly DependencyProperty BuCoProperty = DependencyProperty.Register("BuCo", typeof(BuCo), typeof(ActuatorTreeControl), new UIPropertyMetadata(null, OnViewChanged));
         /// <summary>
-        /// The callback fires only when View changes value. Setting BuCo alone does not refill
+        /// The callback fires only when View changes value. BuCo uses the same callback to refill
         /// ItemsSource.
         /// </summary>
         public static readonly DependencyProperty ViewProperty = DependencyProperty.Register("View", typeof(ViewLevel), typeof(ActuatorTreeControl), new UIPropertyMetadata(ViewLevel.Facade, OnViewChanged));
