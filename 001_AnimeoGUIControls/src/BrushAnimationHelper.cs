@@ -36,7 +36,7 @@ namespace AnimeoGUIControls
         private static void BrushChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             // This compares references, so assigning the same brush instance starts nothing.
-            if (e.NewValue != e.OldValue)
+            if (e.NewValue != e.OldValue && e.NewValue != null)
             {
                 DoubleAnimationUsingKeyFrames kf = new DoubleAnimationUsingKeyFrames();
                 kf.KeyFrames.Add(new SplineDoubleKeyFrame(1, KeyTime.FromTimeSpan(TimeSpan.FromSeconds(0))));
