@@ -22,21 +22,21 @@ namespace AnimeoGUIControls
             "Groups",
             typeof(List<CellGroup>),
             typeof(CellGridControl),
-            new UIPropertyMetadata(null)
+            new UIPropertyMetadata(null, Layout_Changed)
         );
 
         public static readonly DependencyProperty RowsProperty = DependencyProperty.Register(
             "Rows",
             typeof(List<List<Cell>>),
             typeof(CellGridControl),
-            new UIPropertyMetadata(null)
+            new UIPropertyMetadata(null, Layout_Changed)
         );
 
         public static readonly DependencyProperty CellTemplateProperty = DependencyProperty.Register(
             "CellTemplate",
             typeof(DataTemplate),
             typeof(CellGridControl),
-            new UIPropertyMetadata(null)
+            new UIPropertyMetadata(null, Layout_Changed)
         );
 
         public static readonly DependencyProperty DrawLinesProperty = DependencyProperty.Register(
@@ -190,6 +190,20 @@ namespace AnimeoGUIControls
         {
             CellGridControl control = sender as CellGridControl;
             if (control != null)
+                control.Updated();
+        }
+
+        /// <summary>
+        /// Rebuilds the grid when Rows or CellTemplate change, and redraws the group lines when
+        /// Groups changes, however they are set. Rows set to null leaves the grid as it is,
+        /// matching the Rows setter.
+        /// </summary>
+        private static void Layout_Changed(DependencyObject sender, DependencyPropertyChangedEventArgs e)
+        {
+            CellGridControl control = sender as CellGridControl;
+            if (control != null && e.Property == GroupsProperty)
+                control.DrawGroupLines();
+            else if (control != null && (e.Property != RowsProperty || e.NewValue != null))
                 control.Updated();
         }
 
@@ -376,7 +390,7 @@ namespace AnimeoGUIControls
                 return;
 
             ClearGroupLines();
-            if (Groups == null)
+            if (Groups == null || Rows == null)
                 return;
 
             if (DoubleExtensions.IsNaN(RowHeight))
