@@ -12,6 +12,7 @@ namespace AnimeoGUIControls
     {
         TextBox textBox;
         ContentPresenter readOnlyContent;
+        bool cancelling;
 
         static EditableLabel()
         {
@@ -59,7 +60,7 @@ namespace AnimeoGUIControls
                 {
                     myControl.StartEdit();
                 }
-                else
+                else if (!myControl.cancelling)
                 {
                     myControl.StopEdit(false);
                 }
@@ -168,6 +169,9 @@ namespace AnimeoGUIControls
             else if (e.Key == Key.Escape)
             {
                 this.StopEdit(true);
+                cancelling = true;
+                IsEditing = false;
+                cancelling = false;
                 e.Handled = true;
             }
         }
