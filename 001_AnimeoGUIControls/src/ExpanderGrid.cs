@@ -28,7 +28,9 @@ namespace AnimeoGUIControls
 
 		void ExpandedOrCollapsed(object sender, RoutedEventArgs e)
 		{
-			ExpandedOrCollapsed(e.OriginalSource as Expander);
+			var expander = e.OriginalSource as Expander;
+			if (expander == null || !this.Children.Contains(expander)) return;
+			ExpandedOrCollapsed(expander);
 		}
 		void ExpandedOrCollapsed(Expander expander)
 		{
