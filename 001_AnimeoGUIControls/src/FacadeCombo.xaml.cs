@@ -16,6 +16,8 @@ namespace AnimeoGUIControls
         public static readonly DependencyProperty SelectedFacadeProperty = DependencyProperty.Register("SelectedFacade", typeof(Facade), typeof(FacadeCombo), new UIPropertyMetadata(null));
 
         CompositeCollection combinedCollection;
+        bool listening;
+        ICollection<Facade> detachedFacades;
         public ICollection<Facade> Facades
         {
             get { return (ICollection<Facade>)GetValue(FacadesProperty); }
@@ -46,6 +48,32 @@ namespace AnimeoGUIControls
 
             DependencyPropertyDescriptor prop2 = System.ComponentModel.DependencyPropertyDescriptor.FromProperty(System.Windows.Controls.Primitives.Selector.SelectedItemProperty, typeof(FacadeCombo));
             prop2.AddValueChanged(this, SelectedItem_Changed);
+            listening = true;
+
+            Loaded += (s, e) => AttachListeners();
+            Unloaded += (s, e) => DetachListeners();
+        }
+
+        private void AttachListeners()
+        {
+            if (listening)
+                return;
+            DependencyPropertyDescriptor.FromProperty(FacadesProperty, typeof(FacadeCombo)).AddValueChanged(this, Facades_Changed);
+            DependencyPropertyDescriptor.FromProperty(System.Windows.Controls.Primitives.Selector.SelectedItemProperty, typeof(FacadeCombo)).AddValueChanged(this, SelectedItem_Changed);
+            listening = true;
+            if (Facades != detachedFacades)
+                Facades_Changed(this, EventArgs.Empty);
+            SelectedItem_Changed(this, EventArgs.Empty);
+        }
+
+        private void DetachListeners()
+        {
+            if (!listening)
+                return;
+            DependencyPropertyDescriptor.FromProperty(FacadesProperty, typeof(FacadeCombo)).RemoveValueChanged(this, Facades_Changed);
+            DependencyPropertyDescriptor.FromProperty(System.Windows.Controls.Primitives.Selector.SelectedItemProperty, typeof(FacadeCombo)).RemoveValueChanged(this, SelectedItem_Changed);
+            listening = false;
+            detachedFacades = Facades;
         }
 
         void Facades_Changed(object sender, EventArgs e)
