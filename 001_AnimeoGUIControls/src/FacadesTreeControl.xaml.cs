@@ -29,11 +29,10 @@ namespace AnimeoGUIControls
         #region Dependency Properties
 
         /// <summary>
-        /// No change callback here. The constructor subscribes through a property descriptor
-        /// instead, and that handler reloads ItemsSource.
+        /// Changing BuCo reloads ItemsSource through the same callback as View.
         /// </summary>
         public static readonly DependencyProperty BuCoProperty = DependencyProperty.Register(
-            "BuCo", typeof(BuCo), typeof(FacadesTreeControl), new UIPropertyMetadata(null));
+            "BuCo", typeof(BuCo), typeof(FacadesTreeControl), new UIPropertyMetadata(null, OnViewChanged));
 
         public BuCo BuCo
         {
@@ -69,6 +68,8 @@ namespace AnimeoGUIControls
                     // Clears the single selection on every item, marks the items whose DataContext
                     // is in value, and expands each item along with its parents.
                     foreach (var item in this.Descendants().Cast<MultiSelectTreeViewItem>())
+                        item.IsSelected = false;
+                    foreach (var item in this.Descendants().Cast<MultiSelectTreeViewItem>())
                     {
                         item.IsSelected = false;
                         item.IsMultiSelected = value.Contains(item.DataContext as IModelObject);
@@ -96,9 +97,6 @@ namespace AnimeoGUIControls
 
         public FacadesTreeControl()
         {
-            DependencyPropertyDescriptor descriptor = DependencyPropertyDescriptor.FromProperty(BuCoProperty, typeof(FacadesTreeControl));
-            descriptor.AddValueChanged(this, BuCo_PropertyChanged);
-
             InitializeComponent();
         }
 
@@ -169,11 +167,6 @@ namespace AnimeoGUIControls
             this.EnsureVisible(e.OriginalSource);
         }
         
-        private void BuCo_PropertyChanged(object sender, EventArgs args)
-        {
-            this.SetDataSource();
-        }
-
         protected override void OnSelectedItemChanged(RoutedPropertyChangedEventArgs<object> e)
         {
             base.OnSelectedItemChanged(e);
