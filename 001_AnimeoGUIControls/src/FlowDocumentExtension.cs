@@ -22,7 +22,7 @@ namespace AnimeoGUIControls
         private static void onBoundTextChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var r = (BindableRun)d;
-            r.Text = r.BoundText;
+            r.Text = DocumentExtensions.GetVisible(r) ? r.BoundText : "";
         }
     }
 
