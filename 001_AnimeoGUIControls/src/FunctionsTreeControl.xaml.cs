@@ -67,6 +67,24 @@ namespace AnimeoGUIControls
 			DependencyPropertyDescriptor dependencyPropertyDescriptor = DependencyPropertyDescriptor.FromProperty(FunctionsTreeControl.LibraryProperty,
 						typeof(FunctionsTreeControl));
 			dependencyPropertyDescriptor.AddValueChanged(this, Library_Changed);
+			this.Loaded += FunctionsTreeControl_Loaded;
+			this.Unloaded += FunctionsTreeControl_Unloaded;
+		}
+
+		private void FunctionsTreeControl_Loaded(object sender, RoutedEventArgs e)
+		{
+			DependencyPropertyDescriptor dependencyPropertyDescriptor = DependencyPropertyDescriptor.FromProperty(FunctionsTreeControl.LibraryProperty,
+						typeof(FunctionsTreeControl));
+			dependencyPropertyDescriptor.RemoveValueChanged(this, Library_Changed);
+			dependencyPropertyDescriptor.AddValueChanged(this, Library_Changed);
+			Library_Changed(this, System.EventArgs.Empty);
+		}
+
+		private void FunctionsTreeControl_Unloaded(object sender, RoutedEventArgs e)
+		{
+			DependencyPropertyDescriptor dependencyPropertyDescriptor = DependencyPropertyDescriptor.FromProperty(FunctionsTreeControl.LibraryProperty,
+						typeof(FunctionsTreeControl));
+			dependencyPropertyDescriptor.RemoveValueChanged(this, Library_Changed);
 		}
 
 		/// <summary>
