@@ -59,7 +59,9 @@ namespace AnimeoGUIControls
                         if (ItemTemplate != null)
                         {
                             ItemTemplate.DataContext = item;
-                            Blocks.Add(ItemTemplate);
+                            var copy = (Block)XamlReader.Parse(XamlWriter.Save(ItemTemplate));
+                            copy.DataContext = item;
+                            Blocks.Add(copy);
                         }
                         else
                         {
