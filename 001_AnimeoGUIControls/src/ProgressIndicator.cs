@@ -116,6 +116,7 @@ namespace AnimeoGUIControls
      
             waitThread.Start();
             wa.Loaded += new RoutedEventHandler(wa_Loaded);
+            pi = this;
             // Blocks the caller until the window is closed.
             wa.ShowDialog();
         }
