@@ -130,7 +130,7 @@ namespace AnimeoGUIControls
         /// </summary>
         void OutsideSensors_Changed(object sender, EventArgs e)
         {
-            ICollectionView view = CollectionViewSource.GetDefaultView(OutsideList);
+            ICollectionView view = CollectionViewSource.GetDefaultView(OutsideSensors);
             if (view != null && view.SortDescriptions.Count < 1)
             {
                 view.SortDescriptions.Add(new SortDescription { PropertyName = "Name" });
@@ -144,7 +144,7 @@ namespace AnimeoGUIControls
 
         void InsideSensors_Changed(object sender, EventArgs e)
         {
-            ICollectionView view = CollectionViewSource.GetDefaultView(InsideList);
+            ICollectionView view = CollectionViewSource.GetDefaultView(InsideSensors);
             if (view != null && view.SortDescriptions.Count < 1)
             {
                 view.SortDescriptions.Add(new SortDescription { PropertyName = "Name" });
@@ -156,7 +156,7 @@ namespace AnimeoGUIControls
 
         void LocalSensors_Changed(object sender, EventArgs e)
         {
-            ICollectionView view = CollectionViewSource.GetDefaultView(LocalList);
+            ICollectionView view = CollectionViewSource.GetDefaultView(LocalSensors);
             if (view != null && view.SortDescriptions.Count < 1)
             {
                 view.SortDescriptions.Add(new SortDescription { PropertyName = "Name" });
