@@ -117,6 +117,11 @@ namespace AnimeoGUIControls
             var param = Parameter;
             if (param != null)
             {
+                var suntrackPositions = this.SuntrackPositions;
+                if (suntrackPositions != null)
+                {
+                    this.SuntrackPosition = suntrackPositions.FirstOrDefault(p => p.ID == param.SuntrackName);
+                }
                 // The suntrack kind is set before the position kind. Checking Generic runs
                 // SuntrackPosition_Changed, which copies the selected profile's limits into the
                 // new parameter.
