@@ -30,7 +30,8 @@ namespace AnimeoGUIControls
             set
             {
                 ICollectionView cl = CollectionViewSource.GetDefaultView(this.ItemsSource);
-                cl.Filter = value;
+                if (cl != null)
+                    cl.Filter = value;
             }
         }
 
