@@ -139,6 +139,8 @@ namespace AnimeoGUIControls
 			TimeSetPeriodControl control = (TimeSetPeriodControl)sender;
 
 			FunctionParameter param = control.Parameter;
+			control.Changed("PeriodStartHourIndex");
+			control.Changed("PeriodStopHourIndex");
 			if (param == null) return;
 
 			// Checking a radio fires its Checked handler, which writes the flags back. If both
