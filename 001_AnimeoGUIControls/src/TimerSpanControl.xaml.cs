@@ -40,6 +40,9 @@ namespace AnimeoGUIControls
 
             DependencyPropertyDescriptor IsCollidedDescriptor = DependencyPropertyDescriptor.FromProperty(IsCollidedProperty, typeof(TimerSpanControl));
             IsCollidedDescriptor.AddValueChanged(this, IsCollided_Changed);
+            descriptorsAttached = true;
+            Loaded += (s, e) => AttachDescriptors(true);
+            Unloaded += (s, e) => AttachDescriptors(false);
 
             InitializeComponent();
             // Only two Borders exist. The centre and right slots start on RightArea, and the left
@@ -66,6 +69,32 @@ namespace AnimeoGUIControls
             // This runs after InitializeComponent because the column definitions and areas exist
             // only from that point.
             UpdateSizeGrid();
+        }
+
+        private bool descriptorsAttached;
+
+        private void AttachDescriptors(bool attach)
+        {
+            if (attach == descriptorsAttached)
+                return;
+            descriptorsAttached = attach;
+            DependencyPropertyDescriptor startD = DependencyPropertyDescriptor.FromProperty(StartTimeProperty, typeof(TimerSpanControl));
+            DependencyPropertyDescriptor stopD = DependencyPropertyDescriptor.FromProperty(StopTimeProperty, typeof(TimerSpanControl));
+            DependencyPropertyDescriptor collidedD = DependencyPropertyDescriptor.FromProperty(IsCollidedProperty, typeof(TimerSpanControl));
+            if (attach)
+            {
+                startD.AddValueChanged(this, StartTime_Changed);
+                stopD.AddValueChanged(this, StopTime_Changed);
+                collidedD.AddValueChanged(this, IsCollided_Changed);
+                UpdateSizeGrid();
+                IsCollided_Changed(this, EventArgs.Empty);
+            }
+            else
+            {
+                startD.RemoveValueChanged(this, StartTime_Changed);
+                stopD.RemoveValueChanged(this, StopTime_Changed);
+                collidedD.RemoveValueChanged(this, IsCollided_Changed);
+            }
         }
         #endregion
         #region AM/PM
