@@ -111,7 +111,10 @@ namespace AnimeoGUIControls {
             if(SelectionChanged != null) {
                 SelectionChanged(this, e);
             }
-            // A selection change turns off rename mode on the first selected item.
+            // A selection change turns off rename mode on the deselected items and the first selected item.
+            foreach(IModelObject removedItem in e.RemovedItems.OfType<IModelObject>()) {
+                removedItem.IsRenaming = false;
+            }
             IModelObject firstSelectedItem = SelectedItems.FirstOrDefault();
             if(firstSelectedItem != null) {
                 firstSelectedItem.IsRenaming = false;
