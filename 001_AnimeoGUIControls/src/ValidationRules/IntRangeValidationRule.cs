@@ -26,7 +26,7 @@ namespace AnimeoGUIControls.ValidationRules
                 if (val < Min.Value)
                 {
                     return new ValidationResult(false, string.Format("Value {0} is outside range. "+
-                                                                     "Value must be between {1} and {2}.",val,Min.Value,Max.Value));
+                                                                     "Value must be between {1} and {2}.",val,Min,Max));
                 }
             }
 
@@ -35,7 +35,7 @@ namespace AnimeoGUIControls.ValidationRules
                 if (val > Max.Value)
                 {
                     return new ValidationResult(false, string.Format("Value {0} is outside range. " +
-                                                                     "Value must be between {1} and {2}.", val, Min.Value, Max.Value));
+                                                                     "Value must be between {1} and {2}.", val, Min, Max));
                 }
             }
             return new ValidationResult(true, null);
