@@ -31,7 +31,13 @@ namespace AnimeoGUIControls {
             // control's own DataContext stays the item that Subscribe reads.
             LayoutRoot.DataContext = this;
             this.Loaded += WindowAnimationCtrl_Loaded;
+            this.Unloaded += WindowAnimationCtrl_Unloaded;
             changedHandler = new PropertyChangedEventHandler(changed_PropertyChanged);
+        }
+
+        void WindowAnimationCtrl_Unloaded(object sender, RoutedEventArgs e) {
+            if (actuator != null && actuator.State != null)
+                actuator.State.PropertyChanged -= changedHandler;
         }
 
 
@@ -39,8 +45,14 @@ namespace AnimeoGUIControls {
         /// Nothing is resolved or subscribed when the control loads without a DataContext.
         /// </summary>
         void WindowAnimationCtrl_Loaded(object sender, RoutedEventArgs e) {
-            if (this.DataContext != null)
+            if (this.DataContext != null) {
+                if (animationClock != null && actuator != null && actuator.State != null) {
+                    actuator.State.PropertyChanged -= changedHandler;
+                    actuator.State.PropertyChanged += changedHandler;
+                    changed_PropertyChanged(actuator.State, new PropertyChangedEventArgs("MovingDirection"));
+                }
                 Subscribe();
+            }
         }
         /// <summary>
         /// This runs only while actuator is null. A UIOpening yields its opening's actuator;
