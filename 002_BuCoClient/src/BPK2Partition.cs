@@ -84,12 +84,12 @@ namespace BuCoClient
                         realoffset = base.Position;
                         break;
                 }
-                // The target is clamped to absolute [Offset, Offset+Size-1], so a seek never
-                // leaves the partition. With the example values the range is 100 to 149.
+                // The target is clamped to absolute [Offset, Offset+Size], so a seek never
+                // leaves the partition. With the example values the range is 100 to 150.
                 if (realoffset < Offset)
                     realoffset = Offset;
-                else if (realoffset > Offset + Size - 1)
-                    realoffset = Offset + Size - 1;
+                else if (realoffset > Offset + Size)
+                    realoffset = Offset + Size;
                 base.Seek(realoffset, SeekOrigin.Begin);
                 // Returns the relative position, not the absolute one.
                 return Position;
