@@ -80,9 +80,8 @@ namespace BuCoClient.Catalogs
             // Safety function messages naming the motor the function acted on.
             this.AddProperty(new TextProperty("FIRE", "Fire function has been activated on motor {0}.", "#actuator_name"));
             this.AddProperty(new TextProperty("KEYLOCK", "Building Key Lock function has been activated on motor {0}.", "#actuator_name"));
-            // This registers a second entry under the key "KEYLOCK", the same key as the line
-            // above.
-            this.AddProperty(new TextProperty("KEYLOCK", "Major Error function has been activated on motor {0}.", "#actuator_name"));
+            // This registers the major error entry under its own key.
+            this.AddProperty(new TextProperty("MAJOR_ERROR", "Major Error function has been activated on motor {0}.", "#actuator_name"));
             // Heartbeat messages are filled from the SubCo name.
             this.AddProperty(new TextProperty("HEARTBEAT_ERROR", "Connection to SubCo {0} lost.", "#ipio_name"));
             this.AddProperty(new TextProperty("HEARTBEAT_RESET", "Connection to SubCo {0} re-established.", "#ipio_name"));
