@@ -56,6 +56,9 @@ namespace BuCoClient.Controls
                 typeof(FunctionParametersControl));
             d.AddValueChanged(this, Parameters_Changed);
 
+            this.Loaded += (s, e) => { SetDescriptorHandlers(true); Parameters_Changed(this, EventArgs.Empty); };
+            this.Unloaded += (s, e) => SetDescriptorHandlers(false);
+
             // Bindings in the layout and the list resolve against this control's own properties,
             // such as Parameters, Directions and HasNoUnselectedSensors.
             this.LayoutRoot.DataContext = this;
@@ -110,6 +113,7 @@ namespace BuCoClient.Controls
                 foreach (var p in subscribed)
                     p.PropertyChanged += Parameter_PropertyChanged;
                 subscribedParameters = subscribed;
+                Changed("HasNoUnselectedSensors");
             }
         }
 
@@ -251,6 +255,19 @@ namespace BuCoClient.Controls
         void SensorSelectionControl_SensorsUpdated(object sender, EventArgs e)
         {
             Changed("HasNoUnselectedSensors");
+        }
+
+        private void SetDescriptorHandlers(bool attach)
+        {
+            var b = DependencyPropertyDescriptor.FromProperty(BuCoProperty, typeof(FunctionParametersControl));
+            var p = DependencyPropertyDescriptor.FromProperty(ParametersProperty, typeof(FunctionParametersControl));
+            b.RemoveValueChanged(this, BuCo_Changed);
+            p.RemoveValueChanged(this, Parameters_Changed);
+            if (attach)
+            {
+                b.AddValueChanged(this, BuCo_Changed);
+                p.AddValueChanged(this, Parameters_Changed);
+            }
         }
 
         private void UnsubscribeParameters()
