@@ -104,7 +104,7 @@ namespace BuCoClient.EventHandlers
                         {
                             if (ActuatorDropped(ref targetGroup, s as Actuator, ref supressMessage))
                                 somethingDone = true;
-                            else if (supressMessage)
+                            else if (supressMessage && s is Actuator)
                                 return DragDropEffects.None;
                             // Remotes in a list are associated without opening a window for each
                             // one.
