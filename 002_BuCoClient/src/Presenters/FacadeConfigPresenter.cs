@@ -426,7 +426,7 @@ namespace BuCoClient.Presenters
                 if (comfZone == null)
                     return;
 
-                foreach (var a in actuators)
+                foreach (var a in comfZones.SelectMany(c => c.Actuators).ToList())
                 {
                     comfZone.AddActuator(a, true);
                 }
