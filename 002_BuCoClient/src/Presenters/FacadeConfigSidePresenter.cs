@@ -95,6 +95,10 @@ namespace BuCoClient.Presenters
                 // list without it. The insert then lands directly above the reference.
                 funcs.Remove(function);
                 var index = funcs.IndexOf(referenceFunction);
+                if (index < 0)
+                {
+                    return;
+                }
                 funcs.Insert(index, function);
 
                 int newOrdinal = 1;
@@ -126,7 +130,7 @@ namespace BuCoClient.Presenters
             base.OnConfigurationChanged(conf);
             View.Configuration = Configuration;
             // Actuators not yet bound to a group come from the unassigned group.
-            View.UnbindedActuators = Configuration.BuCo.UnassingedGroup.Actuators;
+            View.UnbindedActuators = Configuration.BuCo != null ? Configuration.BuCo.UnassingedGroup.Actuators : null;
             View.DropHandler = new ModelObjectDropHandler() { Configuration = conf };
         }
     }
