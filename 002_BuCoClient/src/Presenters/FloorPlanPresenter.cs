@@ -67,7 +67,20 @@ namespace BuCoClient.Presenters
                 Thread t = new Thread(
                     () =>
                     {
-                        XElement fp = Configuration.Controller.DownloadFloorplans();
+                        XElement fp;
+                        try
+                        {
+                            fp = Configuration.Controller.DownloadFloorplans();
+                        }
+                        catch (Exception)
+                        {
+                            ((Views.ViewBase)View).BeginDispatch(
+                                () =>
+                                {
+                                    View.IsDownloading = false;
+                                });
+                            return;
+                        }
                         ((Views.ViewBase)View).BeginDispatch(
                             () =>
                             {
