@@ -55,7 +55,7 @@ namespace BuCoClient.Presenters
 			// An empty proxy user means default credentials are used.
 			View.UseDefaultCredentials = string.IsNullOrEmpty(BuCoClient.Settings.Default.ProxyUser);
 			View.ProxyUser = BuCoClient.Settings.Default.ProxyUser;
-			View.ProxyPassword = BuCoClient.Settings.Default.ProxyPassword;
+			View.ProxyPassword = BuCoClient.Settings.Default.ProxyPassword.Decrypt();
 
 			View.UseDHCP = Configuration.UseDHCP;
 			View.IPAddress = Configuration.IPAddress;
