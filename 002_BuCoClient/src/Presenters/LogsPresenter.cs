@@ -231,12 +231,15 @@ namespace BuCoClient.Presenters
         {
             // A new configuration invalidates groups, functions and sensors, so both logs are
             // rebuilt rather than patched.
-            if (e.PropertyName == "Configuration")
+            ((WindowBase)View).BeginDispatch(() =>
             {
-                SetupAppLog();
-                SetupSensorLog();
-            }
-            else if (e.PropertyName == "IsDownloadingCache") View.IsDownloadingCache = App.MainPresenter.Cache.IsDownloadingCache;
+                if (e.PropertyName == "Configuration")
+                {
+                    SetupAppLog();
+                    SetupSensorLog();
+                }
+                else if (e.PropertyName == "IsDownloadingCache") View.IsDownloadingCache = App.MainPresenter.Cache.IsDownloadingCache;
+            });
         }
 
         private void SetupSensorLog()
