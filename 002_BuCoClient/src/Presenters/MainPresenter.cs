@@ -315,6 +315,7 @@ namespace BuCoClient.Presenters
             if (Configuration.BuCo == null)
             {
                 View.DisplayError(ClientErrorType.ErrorSaveConfigNotValid, "");
+                ProgressIndicator.Hide();
                 return;
             }
 
@@ -1226,8 +1227,7 @@ namespace BuCoClient.Presenters
                 View.WaitCursor = false;
                 if (pres.ShowDialog(View))
                 {
-                    Controller = pres.NewConfiguration.Controller;
-                    SetController(Controller);
+                    SetController(pres.NewConfiguration.Controller);
                     SetApplicationMode(ApplicationMode.Configuration);
                 }
                 else if (Controller != pres.NewConfiguration.Controller)
@@ -1263,8 +1263,7 @@ namespace BuCoClient.Presenters
                 {
                     LocalController localController = new LocalController(path);
                     var runningConfig = localController.RunningConfig;
-                    Controller = localController;
-                    SetController(Controller);
+                    SetController(localController);
                     SetApplicationMode(ApplicationMode.Configuration);
                 }
                 catch (FormatParserException ex)
@@ -1294,7 +1293,10 @@ namespace BuCoClient.Presenters
                     if (Controller.RunningConfig.MACAddress != config.BuCo.MACAddress)
                     {
                         if (!View.WarnUploadBuCoIDMissmatch())
+                        {
+                            Controller.Monitor.ResumeThreads();
                             return;
+                        }
                         checkCommitNumbers = false;
                     }
 
@@ -1328,8 +1330,7 @@ namespace BuCoClient.Presenters
             View.WaitCursor = false;
             if (wiz.ShowDialog(View))
             {
-                Controller = wiz.NewConfiguration.Controller;
-                SetController(Controller);
+                SetController(wiz.NewConfiguration.Controller);
                 SetApplicationMode(ApplicationMode.Configuration);
             }
             wiz.Dispose();
