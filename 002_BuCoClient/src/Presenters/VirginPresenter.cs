@@ -42,7 +42,7 @@ namespace BuCoClient.Presenters
         /// </summary>
         public bool Show()
         {
-            if (Controller == null || Configuration == null || !Configuration.IsLoaded)
+            if (Configuration == null || Controller == null || !Configuration.IsLoaded)
             {
                 View.StatusMessage = Resources.strStatusConnectMessage;
                 return true;
