@@ -155,10 +155,12 @@ namespace BuCoClient.Presenters.Wizard
             // controller's running config, so the running config is left alone until the wizard
             // commits.
             NewConfiguration = new Configuration(oldConfiguration.Controller.RunningConfig.Clone(), oldConfiguration.Controller);
-            // Only connection changes are subscribed. Monitor_ControllersRestarted has no
-            // subscription here, so nothing in this class attaches it.
+            // Connection changes and controller restarts are subscribed.
             if (NewConfiguration.Controller.Monitor != null)
+            {
                 NewConfiguration.Controller.Monitor.ControllerConnectionStatusChanged += Monitor_ControllerConnectionStatusChanged;
+                NewConfiguration.Controller.Monitor.ControllersRestarted += Monitor_ControllersRestarted;
+            }
 
 
             DiscoverP.ShowDiff = true;
@@ -798,7 +800,10 @@ namespace BuCoClient.Presenters.Wizard
 			if (NewConfiguration.Controller != null)
             {
                 if (NewConfiguration.Controller.Monitor != null)
+                {
                     NewConfiguration.Controller.Monitor.ControllerConnectionStatusChanged -= Monitor_ControllerConnectionStatusChanged;
+                    NewConfiguration.Controller.Monitor.ControllersRestarted -= Monitor_ControllersRestarted;
+                }
 
                 // This runs on every close, whether cancelled or finished. It releases
                 // configuration blocks and clears the controller's pending configuration and
