@@ -91,7 +91,7 @@ namespace BuCoClient.Presenters.Wizard
             Wizard.Header = View.Header;
 
             View.TestRunning = false;
-            // Handlers subscribed here are removed in NextPressed and Dispose, so each Show must
+            // Handlers subscribed here are removed in NextPressed, PreviousPressed and Dispose, so each Show must
             // be matched by one of them.
             Controller.Monitor.IPIOStatesUpdated += new BuCoStateMonitorIPIOEvent(Monitor_IPIOStatesUpdated);
             Wizard.NextEnabled = false;
@@ -116,6 +116,7 @@ namespace BuCoClient.Presenters.Wizard
 
         public override bool PreviousPressed()
         {
+            Controller.Monitor.IPIOStatesUpdated -= new BuCoStateMonitorIPIOEvent(Monitor_IPIOStatesUpdated);
             if (Controller.Monitor.IsMonitoring)
             {
                 Controller.Monitor.PauseThreads();
