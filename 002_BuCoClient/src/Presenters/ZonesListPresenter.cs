@@ -14,6 +14,7 @@ namespace BuCoClient.Presenters
             : base(view)
         {
             this.events = events;
+            this.events.ApplicationModeChanged += events_ApplicationModeChanged;
         }
 
         public override void OnConfigurationChanged(ZalnoTo.DomainModel.Configuration conf)
