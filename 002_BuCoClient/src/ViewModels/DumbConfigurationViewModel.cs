@@ -141,7 +141,7 @@ namespace BuCoClient.ViewModels
                                         {
                                             foreach (int i in type)
                                             {
-                                                var orgname = headers[i];
+                                                var orgname = headers != null ? headers[i] : type.Key.ToString();
                                                 if (!string.IsNullOrEmpty(orgname))
                                                     element.Add(new XElement(type.Key.ToString(), new XAttribute("orgname", orgname), cs[i]));
                                             }
@@ -557,6 +557,9 @@ namespace BuCoClient.ViewModels
 
         void Save()
         {
+            if (Actuators == null)
+                return;
+
             SaveFileDialog dlg = new SaveFileDialog();
             dlg.Filter = string.Format("{0} (*.csv)|*.csv|{1} (*.*)|*.*",
                                 AnimeoGUIControls.Properties.Resources.strCommaSeparatedFileFilter,
