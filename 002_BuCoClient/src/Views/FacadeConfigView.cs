@@ -1355,11 +1355,11 @@ namespace BuCoClient.Views
         #endregion
 
         /// <summary>
-        /// A side change only redraws the groups. It does not rebuild the grid.
+        /// A side change rebuilds the grid so that the side flag is applied.
         /// </summary>
         private void InsideOutside_Checked(object sender, RoutedEventArgs e)
         {
-            RebuildFacadeLayout(true);
+            RebuildFacadeLayout(false);
         }
 
         /// <summary>
