@@ -264,10 +264,10 @@ namespace BuCoClient.Views
 
                 foreach (var i in selItems)
                 {
+                    var removed = new[] { i.DataContext }.OfType<Actuator>().ToList();
                     CurrentFloorPlan.canvas.RemoveItem(i);
-                    // This is raised once per removed item with the selection as it is at that
-                    // moment.
-                    SelectionEvents.TriggerActuatorRemovedFromFloorPlan(this, SelectedItems.OfType<Actuator>());
+                    // This is raised once per removed item with that item's actuator.
+                    SelectionEvents.TriggerActuatorRemovedFromFloorPlan(this, removed);
                 }
             }
         }
