@@ -49,7 +49,7 @@ namespace BuCoClient.Views
                 {
                     // With an abbreviation of "V", the value 3.14159 is shown as "3.14 V" and 2 is
                     // shown as "2 V".
-                    return ( string.Format( "0.## {0}", u.Abbreviation ) );
+                    return ( string.Format( "0.## {0}", string.Concat( ( u.Abbreviation ?? "" ).Select( c => "\\" + c ) ) ) );
                 }
                 else
                 {
@@ -633,12 +633,13 @@ namespace BuCoClient.Views
             get { return ( selectedFunction ); }
             set
             {
-                // Unlike SelectedGroup, no IsNoGroupFilter notice is raised here, although the
+                // As with SelectedGroup, an IsNoGroupFilter notice is raised here, because the
                 // getter reads this value.
                 if ( selectedFunction != value )
                 {
                     selectedFunction = value;
                     this.Changed( "SelectedFunction" );
+                    this.Changed( "IsNoGroupFilter" );
                 }
             }
         }
