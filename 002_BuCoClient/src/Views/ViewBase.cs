@@ -77,6 +77,8 @@ namespace BuCoClient.Views
             set
             {
                 userLevel = value;
+                Changed("UserLevel");
+                Changed("IsReadOnly");
             }
         }
 
