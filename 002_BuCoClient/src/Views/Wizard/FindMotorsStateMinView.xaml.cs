@@ -98,7 +98,7 @@ namespace BuCoClient.Views.Wizard
         }
         public Visibility FindErrorVisible
         {
-            get { return Blocked || Error ? Visibility.Visible : Visibility.Collapsed; }
+            get { return Blocked || Error || IpioLost ? Visibility.Visible : Visibility.Collapsed; }
         }
         /// <summary>
         /// Order decides which text wins: Completed, then SecureMotors, then TestStarted, then
@@ -204,11 +204,11 @@ namespace BuCoClient.Views.Wizard
             }
         }
         /// <summary>
-        /// Shows Errors while Error is set, otherwise Blocks.
+        /// Shows Errors while Error or IpioLost is set, otherwise Blocks.
         /// </summary>
         public IEnumerable<string> ErrorBlocks
         {
-            get { return Error ? Errors : Blocks; }
+            get { return Error || IpioLost ? Errors : Blocks; }
         }
         /// <summary>
         /// IpioLost takes precedence over Error, and Error over Blocked. numErrorActuators holds
