@@ -167,7 +167,8 @@ namespace BuCoClient.Views.Wizard
             {
                 // The array length sets the floor count first; values are then assigned in
                 // collection order, top row first.
-                NumFloors = value.Count();
+                RebuildFloors(value.Count());
+                Changed("NumFloors");
 
                 int i = 0;
                 foreach (FloorMotors mpf in MotorsPerFloor)
@@ -190,7 +191,8 @@ namespace BuCoClient.Views.Wizard
             set
             {
                 // Same rule as NumPerFloor: length sets the count, names follow collection order.
-                NumFloors = value.Count();
+                RebuildFloors(value.Count());
+                Changed("NumFloors");
 
                 int i = 0;
                 foreach (FloorMotors mpf in MotorsPerFloor)
