@@ -473,6 +473,7 @@ namespace BuCoClient.Views.Wizard
             {
                 method = value;
                 Changed("Method");
+                Changed("Header");
 
                 // Re-runs the Facade setter so the grid is rebuilt with the outside flag for the
                 // new method.
