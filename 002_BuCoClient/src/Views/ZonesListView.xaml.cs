@@ -128,7 +128,7 @@ namespace BuCoClient.Views
         }
         public ModelObjectDropHandler DropHandler
         {
-            set { dropHandler = value; Changed("DropHandler"); }
+            set { dropHandler = value; Changed("DropHandler"); Changed("IsConfigurationDisabled"); }
             get { return dropHandler; }
         }
 
