@@ -20,26 +20,43 @@ namespace Utilities
       {
         req.Proxy.Credentials = ProxyCredentials;
       }
-      // Errors from the request propagate, and the response and file are closed only on the
-      // success path.
+      // Errors from the request propagate, and the response and file are closed on every
+      // path.
       var resp = (HttpWebResponse)req.GetResponse();
-      var responseStream = resp.GetResponseStream();
-
-      string folder = Path.GetDirectoryName(localPath);
-      Directory.CreateDirectory(folder);
+      Stream responseStream = null;
+      Stream file = null;
       try
       {
-        // Writes go to a ".part" file so the target path never holds a half-written download.
-        File.Delete(localPath + ".part");
+        responseStream = resp.GetResponseStream();
+
+        string folder = Path.GetDirectoryName(localPath);
+        if (!string.IsNullOrEmpty(folder))
+        {
+          Directory.CreateDirectory(folder);
+        }
+        try
+        {
+          // Writes go to a ".part" file so the target path never holds a half-written download.
+          File.Delete(localPath + ".part");
+        }
+        catch { /* ignore */ }
+        file = new FileStream(localPath + ".part", FileMode.Create, FileAccess.Write);
+
+        // ContentLength is -1 when the server sends no length.
+        responseStream.WriteStream(file, resp.ContentLength, progress);
       }
-      catch { /* ignore */ }
-      Stream file = new FileStream(localPath + ".part", FileMode.Create, FileAccess.Write);
-
-      // ContentLength is -1 when the server sends no length.
-      responseStream.WriteStream(file, resp.ContentLength, progress);
-
-      responseStream.Close();
-      file.Close();
+      finally
+      {
+        if (responseStream != null)
+        {
+          responseStream.Close();
+        }
+        if (file != null)
+        {
+          file.Close();
+        }
+        resp.Close();
+      }
 
       try
       {
