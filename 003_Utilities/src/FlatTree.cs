@@ -51,6 +51,9 @@ namespace Utilities
                 lock (collection)
                 {
                     T item = (sender as T);
+                    int parentIndex = ItemIndex(item.Parent);
+                    if (item.Parent != "" && (parentIndex < 0 || IsItemParentOf(collection[parentIndex], item, false)))
+                        throw new ArgumentException("Parent with id \"" + item.Parent + "\" does not exist or lies inside the item's own subtree.");
                     // The subtree is gathered before anything is removed, because once the item is
                     // gone its descendants can no longer be found under it.
                     List<T> children = ChildItems(item.ID, true).ToList();
