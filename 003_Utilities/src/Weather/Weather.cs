@@ -102,7 +102,7 @@ namespace Utilities.Weather
             XDocument doc = null;
             try
             {
-                using (StreamReader reader = new StreamReader(client.OpenRead(apiUri), Encoding.UTF7))
+                using (StreamReader reader = new StreamReader(client.OpenRead(apiUri), Encoding.UTF8))
                 {
                     doc = XDocument.Load(reader);
                     reader.Close();
@@ -153,7 +153,7 @@ namespace Utilities.Weather
             XDocument doc = null;
             try
             {
-                using (StreamReader reader = new StreamReader(client.OpenRead(forecastUri), Encoding.UTF7))
+                using (StreamReader reader = new StreamReader(client.OpenRead(forecastUri), Encoding.UTF8))
                 {
                     doc = XDocument.Load(reader);
                     reader.Close();
@@ -212,7 +212,7 @@ namespace Utilities.Weather
             XDocument doc = null;
             try
             {
-                using (StreamReader reader = new StreamReader(client.OpenRead(sunriseUri), Encoding.UTF7))
+                using (StreamReader reader = new StreamReader(client.OpenRead(sunriseUri), Encoding.UTF8))
                 {
                     doc = XDocument.Load(reader);
                     reader.Close();
@@ -242,7 +242,7 @@ namespace Utilities.Weather
             XDocument doc = null;
             try
             {
-                using (StreamReader reader = new StreamReader(client.OpenRead(sunriseUri), Encoding.UTF7))
+                using (StreamReader reader = new StreamReader(client.OpenRead(sunriseUri), Encoding.UTF8))
                 {
                     doc = XDocument.Load(reader);
                     reader.Close();
