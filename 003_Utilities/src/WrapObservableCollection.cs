@@ -98,11 +98,27 @@ namespace Utilities
         }
 
         /// <summary>
-        /// Adds are handled before removes. Moves and replaces therefore become a remove plus an
-        /// add of the same item.
+        /// Adds are handled before removes. A move moves the item's wrapper, and a reset rebuilds
+        /// every wrapper from the source.
         /// </summary>
         void originalCollection_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
+            if (e.Action == NotifyCollectionChangedAction.Reset)
+            {
+                internalCollection.Clear();
+                if (originalCollection != null)
+                {
+                    foreach (var item in originalCollection)
+                        WrapAdd(item, -1);
+                }
+                return;
+            }
+            if (e.Action == NotifyCollectionChangedAction.Move)
+            {
+                internalCollection.Move(e.OldStartingIndex, e.NewStartingIndex);
+                return;
+            }
+
             int newIndex = e.NewStartingIndex;
             foreach (TOrig item in e.GetAdded<TOrig>())
             {
