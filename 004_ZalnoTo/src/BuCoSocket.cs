@@ -96,7 +96,7 @@ namespace ZalnoTo
             byte[] bytes = new byte[RequestPacketHeaderSize + Encoding.UTF8.GetByteCount(path) + packet.Payload.Length];
 
             WriteHeaderInt(packet.Version, bytes, 0);
-            WriteHeaderInt(path.Length + packet.Payload.Length, bytes, 4);
+            WriteHeaderInt(Encoding.UTF8.GetByteCount(path) + packet.Payload.Length, bytes, 4);
             WriteHeaderInt((int)packet.Type, bytes, 8);
             WriteHeaderInt(packet.Flags, bytes, 12);
             // This header field is always sent as 32768, whatever the packet holds.
@@ -138,10 +138,17 @@ namespace ZalnoTo
                     return null;
                 }
 
-                // A partial header yields null without disconnecting.
-                if (length < ResponcePacketHeaderSize)
+                // A partial header is completed by further reads; a closed peer drops the socket.
+                while (length < ResponcePacketHeaderSize)
                 {
-                    return null;
+                    int more = Connection.Receive(bytes, length, ResponcePacketHeaderSize - length, SocketFlags.None);
+                    if (more <= 0)
+                    {
+                        Disconnect();
+                        return null;
+                    }
+
+                    length += more;
                 }
 
                 // Each header int arrives big-endian and is reversed in place before conversion.
@@ -296,12 +303,24 @@ namespace ZalnoTo
                 // The callback runs on a thread-pool thread once the send completes.
                 Connection.BeginSend(bytes, 0, bytes.Length, SocketFlags.None, delegate (IAsyncResult ar)
                 {
-                    if (ar.IsCompleted)
+                    bool sent = false;
+                    try
+                    {
+                        sent = Connection.EndSend(ar) > 0;
+                    }
+                    catch (Exception ex)
+                    {
+                        ErrorMsg = ex.Message;
+                        log.Error("SendPacket()", ex);
+                    }
+
+                    if (!sent)
                         Disconnect();
 
-                    resultCallback(ar.IsCompleted);
+                    resultCallback(sent);
 
                 }, null);
+                return true;
             }
             catch (Exception ex)
             {
@@ -340,7 +359,7 @@ namespace ZalnoTo
             ResponsePacket responsePacket;
             do
             {
-                if (!Connection.Connected)
+                if (!Connected)
                     return null;
 
                 responsePacket = ReceivePacket();
