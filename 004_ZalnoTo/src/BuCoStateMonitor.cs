@@ -615,6 +615,7 @@ namespace ZalnoTo
             List<CommandState> result = new List<CommandState>();
             if( f != null )
             {
+                lock( this.commandStates )
                 foreach( CommandState state in this.commandStates.Values )
                 {
                     var function = state.Function;
