@@ -562,7 +562,7 @@ namespace ZalnoTo
                 }
 
                 // The default period with 0000 to 2359 reuses tp_default instead of a new array.
-                if (periodName == TP_DEFAULT && predefinedStartTime == -1 && predefinedStopTime == -1)
+                if (periodName == TP_DEFAULT && !twilight && predefinedStartTime == -1 && predefinedStopTime == -1)
                 {
                     // Default period with unmodified time parameters. Use the default timeperiod array.
                     // tp_default
