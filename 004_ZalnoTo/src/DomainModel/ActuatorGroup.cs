@@ -56,7 +56,13 @@ namespace ZalnoTo.DomainModel
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 23 + (ActuatorID != null ? ActuatorID.GetHashCode() : 0);
+                hash = hash * 23 + (GroupID != null ? GroupID.GetHashCode() : 0);
+                return hash;
+            }
         }
         #endregion
 
