@@ -158,7 +158,10 @@ namespace ZalnoTo.DomainModel
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                return ((ActuatorID ?? "").GetHashCode() * 397) ^ (HardwareID ?? "").GetHashCode();
+            }
         }
         #endregion
 
