@@ -40,7 +40,11 @@ namespace ZalnoTo.DomainModel
         public int CurrentPosition
         {
             get { return currentPosition; }
-            set { Changed<int>("CurrentPosition", ref currentPosition, value); }
+            set
+            {
+                if (Changed<int>("CurrentPosition", ref currentPosition, value))
+                    UpdateMovingDirection(false);
+            }
         }
 
         public int TargetPosition
