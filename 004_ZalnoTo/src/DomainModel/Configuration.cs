@@ -89,6 +89,22 @@ namespace ZalnoTo.DomainModel
                     Changed("SmtpPassword");
                     Changed("SetOSBpolling");
                     Changed("IsMaster");
+                    Changed("FromEmail");
+                    Changed("SmtpAuthMethod");
+                    Changed("InstallerCompany");
+                    Changed("InstallerContact");
+                    Changed("InstallerPhone");
+                    Changed("InstallerEMail");
+                    Changed("ConfiguredBy");
+                    Changed("UseDHCP");
+                    Changed("IPAddress");
+                    Changed("SubnetMask");
+                    Changed("DefaultGateway");
+                    Changed("PrimaryDNS");
+                    Changed("SecondaryDNS");
+                    Changed("NtpServer");
+                    Changed("UseAngle");
+                    Changed("SmallAngleRange");
                 }
             }
         }
@@ -742,11 +758,12 @@ namespace ZalnoTo.DomainModel
         {
             StreamReader reader = File.OpenText(filename);
 
-            // Also bypasses the BuCo property: no notifications are raised and the Remotes
-            // subscription still points at the previous object. With no controller set, Monitor
+            // The new BuCo is parsed first and then set through the BuCo property, which raises
+            // notifications and moves the Remotes subscription. With no controller set, Monitor
             // comes from a fresh mock.
-            this.buCo = new BuCo(this.Controller.Monitor);
-            this.buCo.ParseXML(reader.ReadToEnd());
+            BuCo loaded = new BuCo(this.Controller.Monitor);
+            loaded.ParseXML(reader.ReadToEnd());
+            this.BuCo = loaded;
 
             reader.Close();
         }
@@ -779,7 +796,8 @@ namespace ZalnoTo.DomainModel
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            // Distinct BuCos can be equal, and a BuCo hashes by reference, so all configurations share one hash.
+            return 0;
         }
 
         public override string ToString()
