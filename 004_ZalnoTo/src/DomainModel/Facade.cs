@@ -277,11 +277,15 @@ namespace ZalnoTo.DomainModel
             }
 
             {
-                if (actCom.Any())
+                if (actSec.Any() || actCom.Any())
                 {
-                    log.Debug("Added new SecurityZone to Facade: " + Name);
-                    var groupName = BuCo.GenerateGroupID(Name + " " + "Security");
-                    CreateSecurityZone(actSec, groupName);
+                    string groupName;
+                    if (actSec.Any())
+                    {
+                        log.Debug("Added new SecurityZone to Facade: " + Name);
+                        groupName = BuCo.GenerateGroupID(Name + " " + "Security");
+                        CreateSecurityZone(actSec, groupName);
+                    }
                     // Each pass removes at least the first actuator, so the loop ends.
                     while (actCom.Count > 0)
                     {
