@@ -48,9 +48,12 @@ namespace ZalnoTo.DomainModel
             get { return timerID; }
             set 
             { 
+                List<FunctionCommandTimer> formerPartners = collidedCommandTimers.ToList();
                 timerID = value; 
                 Changed("TimerID");
                 Changed("ActionEnabled");
+                CheckCollide();
+                foreach (FunctionCommandTimer commandTimer in formerPartners) commandTimer.CheckCollide();
             }
         }
 
@@ -201,6 +204,7 @@ namespace ZalnoTo.DomainModel
                 // StopTime is raised because its getter depends on IsOneshot. The stored stop time
                 // is kept, so leaving oneshot brings back the earlier value.
                 Changed("StopTime");
+                CheckCollide();
             }
         }
 
