@@ -111,7 +111,9 @@ namespace ZalnoTo.DomainModel
 
                 case FunctionParameterType.TimeSpan:
                 // The comparison is in seconds, so "2;m" checks 120 against min and max.
-                int seconds = GetSecondsFromTimeSpanString(val);                    
+                int seconds;
+                try { seconds = GetSecondsFromTimeSpanString(val); }
+                catch (FormatException) { return false; }
                 if (seconds < min || seconds > max)
                     return false;
                 break;
@@ -1155,7 +1157,7 @@ namespace ZalnoTo.DomainModel
                         // A twilight start is written like "DAWNplus15". The '#' format prints
                         // nothing for zero, so a zero offset yields "DAWNplus".
                         if (PeriodTwilight)
-                            return string.Format("{0}{1}{2:#######}", PeriodDawn ? "DAWN" : "DUSK", PeriodTwilightOnOffset < 0 ? "minus" : "plus", PeriodTwilightOnOffset);
+                            return string.Format("{0}{1}{2:#######}", PeriodDawn ? "DAWN" : "DUSK", PeriodTwilightOnOffset < 0 ? "minus" : "plus", Math.Abs(PeriodTwilightOnOffset));
                         // Fixed times are zero-padded to "HH:mm", e.g. hour 8 and minute 5 give
                         // "08:05". The form inside Value is unpadded.
                         return PeriodStartHour.ToString().PadLeft(2, '0') + ":" + PeriodStartMinute.ToString().PadLeft(2, '0');
@@ -1166,7 +1168,7 @@ namespace ZalnoTo.DomainModel
                         if (PeriodWholeDay)
                             return "23:59";
                         if (PeriodTwilight)
-                            return string.Format("{0}{1}{2:#######}", PeriodDawn ? "DAWN" : "DUSK", PeriodTwilightOffOffset < 0 ? "minus" : "plus", PeriodTwilightOffOffset);
+                            return string.Format("{0}{1}{2:#######}", PeriodDawn ? "DAWN" : "DUSK", PeriodTwilightOffOffset < 0 ? "minus" : "plus", Math.Abs(PeriodTwilightOffOffset));
                         return PeriodStopHour.ToString().PadLeft(2, '0') + ":" + PeriodStopMinute.ToString().PadLeft(2, '0');
                     }
                 }
@@ -1343,7 +1345,7 @@ namespace ZalnoTo.DomainModel
             // The field is passed by ref so the existing collection is refilled in place and
             // anything bound to it sees the new items. The setter above runs only when there was
             // no list yet.
-            FillSensors(value, ref sensors);            
+            FillSensors(value ?? "", ref sensors);            
             // FillSensors bypasses the property setter, so the change is raised here.
             Changed("Sensors");
         }
