@@ -299,7 +299,7 @@ namespace ZalnoTo.DomainModel
         private void Initialize(BuCo buCo, string id)
         {
             this.BuCo = buCo;
-            // ID is set before the collections exist; see the ID setter.
+            // ID is set before the collections exist and again once they exist; see the ID setter.
             this.ID = id;
             // With no BuCo, the group keeps no collections and subscribes to no events, so most
             // members will fail on it.
@@ -314,6 +314,7 @@ namespace ZalnoTo.DomainModel
             Functions = new SortableObservableCollection<Function>();
             ConfigurableFunctions = new SortableObservableCollection<Function>();
             Functions.CollectionChanged += Functions_CollectionChanged;
+            this.ID = id;
 
         }
 
