@@ -373,6 +373,13 @@ namespace ZalnoTo.DomainModel
 			foreach (Actuator a in grp.Actuators)
 			{
 				ActuatorState st = a.State;
+				if (st == null)
+				{
+					isLocallyControlled = false;
+					isManuallyBlocked = false;
+					isLocalControlDisabled = false;
+					continue;
+				}
 
 				if (st.CommandStates != null)
 				{
