@@ -277,10 +277,11 @@ namespace ZalnoTo.DomainModel {
             // metadata format layered onto the same object.
             HardwareFormat format = new HardwareFormat(true);
             string nonMetadata = format.Generate(this);
-            // A null newBuco is allowed here, but setting an ID during parsing then reads
-            // BuCo.Sensors.
+            // A null newBuco is allowed here; the copy then has no sensor collection, and the
+            // metadata step, which looks the ID up in the new BuCo, is skipped.
             Hardware newHw = new Hardware(newBuco);
             newHw = format.Parse(nonMetadata, newHw);
+            if (newBuco == null) { return newHw; }
             HardwareMetadataFormat metaFormat = new HardwareMetadataFormat();
             nonMetadata = metaFormat.Generate(this);
             return metaFormat.Parse(nonMetadata, newHw);
@@ -306,6 +307,7 @@ namespace ZalnoTo.DomainModel {
 
         public override string ID { get { return base.ID; } set { 
             base.ID = value;
+            if (BuCo == null) { return; }
             string id = ID;
             // Sensors is rebuilt for each new ID; the ID is captured in a local so the filter
             // keeps the value from this assignment. It requeries when a sensor's HardwareID
