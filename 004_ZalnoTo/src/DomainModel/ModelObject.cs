@@ -136,7 +136,7 @@ namespace ZalnoTo.DomainModel
 
                 if( columnName == "Name" )
                 {
-                    if( Name.Length == 0 )
+                    if( string.IsNullOrEmpty(Name) )
                     {
                         result = "Cannot be empty";
                     }
