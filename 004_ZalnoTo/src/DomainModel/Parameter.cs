@@ -33,9 +33,10 @@ namespace ZalnoTo.DomainModel {
         }
 
         public override int GetHashCode() {
-            // Not derived from Key and Value, so equal parameters can hash differently and
-            // hash-based lookups may miss them.
-            return base.GetHashCode();
+            // Derived from Key and Value, so equal parameters hash alike.
+            unchecked {
+                return ((Key == null ? 0 : Key.GetHashCode()) * 397) ^ (Value == null ? 0 : Value.GetHashCode());
+            }
         }
 
         public override string ToString() {
