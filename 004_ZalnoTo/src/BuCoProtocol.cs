@@ -149,7 +149,7 @@ namespace ZalnoTo
         }
 
         /// <summary>
-        /// The records of a list text (each keeps a trailing comma, which the name=value formats skip).
+        /// The records of a list text.
         /// </summary>
         public static IEnumerable<string> FromLines(string text)
         {

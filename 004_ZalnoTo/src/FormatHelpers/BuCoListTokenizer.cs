@@ -96,8 +96,8 @@ namespace ZalnoTo.FormatHelpers
             {
                 throw new ArgumentException("Hash is not correct.");
             }
-            // Strips the length field, leaving "payload," with its trailing comma.
-            withoutHMAC = withoutHMAC.Substring(commaPos + 1);
+            // Strips the length field and the trailing comma, leaving the payload.
+            withoutHMAC = withoutHMAC.Substring(commaPos + 1, Math.Max(0, lastCommaPos - commaPos - 1));
 
             // The length counts the whole line including the hash, checked after the hash.
             if (length != tempLine.Length)

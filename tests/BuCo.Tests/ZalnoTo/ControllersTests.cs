@@ -164,9 +164,9 @@ namespace BuCo.Tests.ZalnoTo
             Assert.StartsWith("000F,a=1,b=2,", text);
             Assert.StartsWith("0134,", text.Split('\n')[1]);
             Assert.False(text.EndsWith("\n"));
-            Assert.Equal(lines.Select(l => l + ","), tokenizer.Tokenize(text));
+            Assert.Equal(lines, tokenizer.Tokenize(text));
             using (var stream = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(text)))
-                Assert.Equal(lines.Select(l => l + ","), tokenizer.Tokenize(stream).ToList());
+                Assert.Equal(lines, tokenizer.Tokenize(stream).ToList());
         }
 
         [Theory]
