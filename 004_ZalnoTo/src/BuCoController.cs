@@ -1246,7 +1246,6 @@ namespace ZalnoTo
 
         private IEnumerable<DomainModel.FileInfo> ReadDirectory(string directory)
         {
-            // A new format each line: FileInfoFormat sets the entry type only on its first entry.
             return ReadList(RequestPacketType.msg_opkg_file_dir, directory, l => new FileInfoFormat().Parse(l, new DomainModel.FileInfo()));
         }
 

@@ -28,8 +28,7 @@ namespace ZalnoTo.Formats
 
         /// <summary>
         /// The parameter list is shared across calls. The first entry seen adds "dir" or "file" to
-        /// it, and the Type is set only at that moment. Later objects of the same kind keep the
-        /// default Type.
+        /// it. The Type is set for every entry.
         /// </summary>
         public override void Parsing(Dictionary<string, string> parameters, ref FileInfo obj)
         {
@@ -40,12 +39,15 @@ namespace ZalnoTo.Formats
                 {
                     // Directories and files both fill Name, but from different keys.
                     Parameters.Add(new Parameter<FileInfo>("dir", "Name", FormatParameterType.String) { Default = null, Required = false });
-                    obj.Type = FileInfo.FileInfoType.Directory;
                 }
+                obj.Type = FileInfo.FileInfoType.Directory;
             }
-            else if (!Parameters.Any((p) => { return p.Name == "file"; }))
+            else
             {
-                Parameters.Add(new Parameter<FileInfo>("file", "Name", FormatParameterType.String) { Default = null, Required = false });
+                if (!Parameters.Any((p) => { return p.Name == "file"; }))
+                {
+                    Parameters.Add(new Parameter<FileInfo>("file", "Name", FormatParameterType.String) { Default = null, Required = false });
+                }
                 obj.Type = FileInfo.FileInfoType.File;
             }
         }
