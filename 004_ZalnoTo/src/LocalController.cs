@@ -75,6 +75,8 @@ namespace ZalnoTo
             }
             else if (db == ConfigDatabase.Temporary)
             {
+                if (temporary == null)
+                    return false;
                 buCo.Parse(temporary.Generate());
             }
             return true;
