@@ -258,7 +258,7 @@ namespace Sydera.Milania.FloorPlans
                 }
                 else
                 {
-                    if (!this.IsSelected)
+                    if (!this.IsSelected && designerCanvas != null)
                     {
                         designerCanvas.DeselectAll();
                         designerCanvas.AutoLayout = false;
