@@ -175,7 +175,7 @@ namespace Sydera.Milania.FloorPlans
                 zoomThumb.Width = ScrollViewer.ViewportWidth * scale;
                 zoomThumb.Height = ScrollViewer.ViewportHeight * scale;
                 Canvas.SetLeft(zoomThumb, xOffset + ScrollViewer.HorizontalOffset * scale);
-                Canvas.SetTop(zoomThumb, ScrollViewer.VerticalOffset * scale);
+                Canvas.SetTop(zoomThumb, yOffset + ScrollViewer.VerticalOffset * scale);
             }
         }
 
