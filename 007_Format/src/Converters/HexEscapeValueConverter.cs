@@ -60,9 +60,9 @@ namespace Format.Converters
         {
             string value = invalue;
             int index = value.IndexOf('\\');
-            // Sized by the input length; each escape of three characters yields one byte and each
-            // other character its UTF-8 bytes.
-            byte[] buffer = new byte[invalue.Length];
+            // Sized by the UTF-8 byte count of the input; each escape of three characters yields one
+            // byte and each other character its UTF-8 bytes.
+            byte[] buffer = new byte[Encoding.UTF8.GetByteCount(invalue)];
             int length = 0;
             System.Text.Encoding encoding = Encoding.UTF8;
             while (index >= 0)
