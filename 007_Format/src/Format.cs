@@ -347,11 +347,12 @@ namespace Format
         }
 
         /// <summary>
-        /// Uses the object's own hash, not the per-parameter comparison used by Equals.
+        /// Returns the same hash for every object so that objects equal per Equals always share a
+        /// hash; Equals decides the comparison.
         /// </summary>
         public int GetHashCode(T obj)
         {
-            return obj.GetHashCode();
+            return 0;
         }
     }
 }
