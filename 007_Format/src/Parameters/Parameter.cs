@@ -361,8 +361,14 @@ namespace Format.Parameters
 
         public int GetHashCode(T obj)
         {
-            // Hashes the whole object, not the compared property.
-            return obj.GetHashCode();
+            // Hashes the compared property, so objects that compare equal hash alike.
+            InitPropInfo(obj.GetType());
+            if (propInfo != null)
+            {
+                object value = propInfo.GetValue(obj, null);
+                return value == null ? 0 : value.GetHashCode();
+            }
+            return 0;
         }
 
         #endregion
