@@ -42,8 +42,8 @@ namespace Format.Tokenizers
 
             foreach (int length in Lengths)
             {
-                string strval = FindValue(index.ToString(), keyValues);
-                // A missing key writes nothing, so later fields shift left in the output.
+                string strval = FindValue(index.ToString(), keyValues) ?? "";
+                // A missing key is written as an empty value, padded to the field width.
                 if (strval != null)
                 {
                     if (strval.Length > length)
@@ -81,7 +81,7 @@ namespace Format.Tokenizers
 
                 foreach (int length in Lengths)
                 {
-                    string strval = FindValue(index.ToString(), keyValues);
+                    string strval = FindValue(index.ToString(), keyValues) ?? "";
                     if (strval != null)
                     {
                         if (strval.Length > length)
