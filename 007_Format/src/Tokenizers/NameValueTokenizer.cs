@@ -86,9 +86,11 @@ namespace Format.Tokenizers
                 // keyValues is enumerated a second time here.
                 if (keyValues.Count() > 0)
                 {
-                    // The stream is stepped back one byte so the writer's later bytes land over
+                    // The stream is stepped back one byte and cut there to drop
                     // the trailing separator.
+                    wr.Flush();
                     stream.Seek(-1, SeekOrigin.Current);
+                    stream.SetLength(stream.Position);
                 }
             }
         }
