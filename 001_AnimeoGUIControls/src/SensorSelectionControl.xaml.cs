@@ -21,7 +21,7 @@ namespace AnimeoGUIControls
         /// </summary>
         public static readonly DependencyProperty BuCoProperty = DependencyProperty.Register("BuCo",
         typeof(BuCo), typeof(SensorSelectionControl),
-        new UIPropertyMetadata(null));
+        new UIPropertyMetadata(null, (d, e) => ((SensorSelectionControl)d).BuCo_Changed(d, EventArgs.Empty)));
 
         /// <summary>
         /// Identifies the SensorType dependency property.
@@ -35,7 +35,9 @@ namespace AnimeoGUIControls
         /// </summary>
         public static readonly DependencyProperty SelectedProperty = DependencyProperty.Register("Selected",
             typeof(ICollection<SensorParameter>), typeof(SensorSelectionControl),
-            new UIPropertyMetadata(null));
+            // This only fires when the collection itself is replaced, not when items are added or
+            // removed.
+            new UIPropertyMetadata(null, (d, e) => ((SensorSelectionControl)d).Selected_Changed(d, EventArgs.Empty)));
 
         /// <summary>
         /// Gets or sets the BuCo object that the control works with.
@@ -92,13 +94,6 @@ namespace AnimeoGUIControls
             // Only the list is bound to this control, so the UserControl's own DataContext stays
             // with the host.
             SelectedCtrl.DataContext = this;
-            DependencyPropertyDescriptor prop = DependencyPropertyDescriptor.FromProperty(SelectedProperty, typeof(SensorSelectionControl));
-            // This only fires when the collection itself is replaced, not when items are added or
-            // removed.
-            prop.AddValueChanged(this, Selected_Changed);
-
-            prop = DependencyPropertyDescriptor.FromProperty(BuCoProperty, typeof(SensorSelectionControl));
-            prop.AddValueChanged(this, BuCo_Changed);
         }
         /// <summary>
         /// Shows a SensorSelection dialog and updates the Selected property.
