@@ -14,26 +14,26 @@ namespace AnimeoGUIControls
     public partial class SensorAllocationControl : UserControl, INotifyPropertyChanged
     {
         /// <summary>
-        /// The three sensor lists default to null, which hides their tab. Changes are picked up by
-        /// the handlers hooked in the constructor.
+        /// The three sensor lists default to null, which hides their tab. Changes run the
+        /// matching _Changed handler.
         /// </summary>
         public static readonly DependencyProperty OutsideSensorsProperty = DependencyProperty.Register(
                                                                                                     "OutsideSensors",
                                                                                                     typeof(IEnumerable<Sensor>),
                                                                                                     typeof(SensorAllocationControl),
-                                                                                                    new UIPropertyMetadata(null));
+                                                                                                    new UIPropertyMetadata(null, (d, e) => ((SensorAllocationControl)d).OutsideSensors_Changed(d, EventArgs.Empty)));
 
         public static readonly DependencyProperty InsideSensorsProperty = DependencyProperty.Register(
                                                                                                     "InsideSensors",
                                                                                                     typeof(IEnumerable<Sensor>),
                                                                                                     typeof(SensorAllocationControl),
-                                                                                                    new UIPropertyMetadata(null));
+                                                                                                    new UIPropertyMetadata(null, (d, e) => ((SensorAllocationControl)d).InsideSensors_Changed(d, EventArgs.Empty)));
 
         public static readonly DependencyProperty LocalSensorsProperty = DependencyProperty.Register(
                                                                                                     "LocalSensors",
                                                                                                     typeof(IEnumerable<Sensor>),
                                                                                                     typeof(SensorAllocationControl),
-                                                                                                    new UIPropertyMetadata(null));
+                                                                                                    new UIPropertyMetadata(null, (d, e) => ((SensorAllocationControl)d).LocalSensors_Changed(d, EventArgs.Empty)));
 
         public static readonly DependencyProperty SensorTemplateProperty = DependencyProperty.Register(
                                                                                                     "SensorTemplate",
@@ -111,17 +111,6 @@ namespace AnimeoGUIControls
             // Only the inner grid gets this control as its data context, so bindings the parent
             // sets on the control itself still resolve against the parent's context.
             this.LayoutRoot.DataContext = this;
-
-            // No PropertyChangedCallback is registered for these properties, so value changes are
-            // observed through property descriptors instead.
-            DependencyPropertyDescriptor outsidesProp = DependencyPropertyDescriptor.FromProperty(OutsideSensorsProperty, typeof(SensorAllocationControl));
-            outsidesProp.AddValueChanged(this, OutsideSensors_Changed);
-
-            DependencyPropertyDescriptor insideProp = DependencyPropertyDescriptor.FromProperty(InsideSensorsProperty, typeof(SensorAllocationControl));
-            insideProp.AddValueChanged(this, InsideSensors_Changed);
-
-            DependencyPropertyDescriptor localProp = DependencyPropertyDescriptor.FromProperty(LocalSensorsProperty, typeof(SensorAllocationControl));
-            localProp.AddValueChanged(this, LocalSensors_Changed);
         }
 
         /// <summary>
