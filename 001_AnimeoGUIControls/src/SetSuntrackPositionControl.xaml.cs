@@ -22,7 +22,7 @@ namespace AnimeoGUIControls
                         DependencyProperty.Register("SuntrackPositions",
                                                        typeof(ICollection<SuntrackPosition>),
                                                        typeof(SetSuntrackPositionControl),
-                                                       new UIPropertyMetadata(null));
+                                                       new UIPropertyMetadata(null, (d, e) => ((SetSuntrackPositionControl)d).SuntrackPositions_Changed(d, EventArgs.Empty)));
                                                        
         public ICollection<GenericPosition> Positions
         {
@@ -40,7 +40,7 @@ namespace AnimeoGUIControls
             DependencyProperty.Register("Parameter",
                                         typeof(FunctionParameter),
                                         typeof(SetSuntrackPositionControl),
-                                        new UIPropertyMetadata(null));
+                                        new UIPropertyMetadata(null, (d, e) => ((SetSuntrackPositionControl)d).Parameter_Changed(d, EventArgs.Empty)));
 
         public FunctionParameter Parameter
         {
@@ -64,7 +64,7 @@ namespace AnimeoGUIControls
              DependencyProperty.Register("SuntrackPosition",
                                          typeof(SuntrackPosition),
                                          typeof(SetSuntrackPositionControl),
-                                         new UIPropertyMetadata(null));
+                                         new UIPropertyMetadata(null, (d, e) => ((SetSuntrackPositionControl)d).SuntrackPosition_Changed(d, EventArgs.Empty)));
 
         public SuntrackPosition SuntrackPosition
         {
@@ -83,21 +83,8 @@ namespace AnimeoGUIControls
         #endregion
 
 
-        /// <summary>
-        /// The value-changed handlers are attached before InitializeComponent, so values already
-        /// applied to the control are handled the same way as later changes.
-        /// </summary>
         public SetSuntrackPositionControl()
         {            
-            DependencyPropertyDescriptor dpd = DependencyPropertyDescriptor.FromProperty(ParameterProperty, typeof(SetSuntrackPositionControl));
-            dpd.AddValueChanged(this, Parameter_Changed);
-
-            DependencyPropertyDescriptor dpd2 = DependencyPropertyDescriptor.FromProperty(SuntrackPositionProperty, typeof(SetSuntrackPositionControl));
-            dpd2.AddValueChanged(this, SuntrackPosition_Changed);
-
-            DependencyPropertyDescriptor dpd3 = DependencyPropertyDescriptor.FromProperty(SuntrackPositionsProperty, typeof(SetSuntrackPositionControl));
-            dpd3.AddValueChanged(this, SuntrackPositions_Changed);
-
             InitializeComponent();
             
             // Only the inner grid binds to the control itself. The control's own DataContext stays
