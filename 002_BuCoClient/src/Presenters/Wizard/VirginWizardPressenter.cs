@@ -275,6 +275,7 @@ namespace BuCoClient.Presenters.Wizard
                 if (ctrl.Monitor != null)
                 {
                     ctrl.Monitor.ControllerConnectionStatusChanged += Monitor_ControllerConnectionStatusChanged;
+                    ctrl.Monitor.ControllersRestarted += Monitor_ControllersRestarted;
                 }
 
                 NewConfiguration = new Configuration(ctrl.RunningConfig, ctrl);
@@ -363,6 +364,7 @@ namespace BuCoClient.Presenters.Wizard
                     // Next on ConnectBuCo subscribes again. Unsubscribing here keeps a
                     // back-and-forth from adding a second handler.
                     ctrl.Monitor.ControllerConnectionStatusChanged -= Monitor_ControllerConnectionStatusChanged;
+                    ctrl.Monitor.ControllersRestarted -= Monitor_ControllersRestarted;
                 }
 
                 return ConnectBuCo;
@@ -1026,6 +1028,7 @@ namespace BuCoClient.Presenters.Wizard
             if (this.NewConfiguration.Controller != null && this.NewConfiguration.Controller.Monitor != null)
             {
                 this.NewConfiguration.Controller.Monitor.ControllerConnectionStatusChanged -= Monitor_ControllerConnectionStatusChanged;
+                this.NewConfiguration.Controller.Monitor.ControllersRestarted -= Monitor_ControllersRestarted;
             }
 
             if (!this.Successful)
