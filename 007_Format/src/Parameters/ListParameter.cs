@@ -317,9 +317,9 @@ namespace Format.Parameters
 
         public int GetHashCode(ObjT obj)
         {
-            // Uses the object's own hash, not the property, so equal-by-property objects can hash
-            // differently.
-            return obj.GetHashCode();
+            // Hashes the item count, so objects whose lists compare equal hash alike.
+            ICollection<ListT> collection = propInfo.GetValue(obj, null) as ICollection<ListT>;
+            return collection == null ? 0 : collection.Count;
         }
 
         #endregion
