@@ -189,6 +189,20 @@ namespace BuCo.Tests.Utilities
         }
 
         [Fact]
+        public void WrappedCollectionFollowsAMoveAndAClearOfItsSource()
+        {
+            var source = new ObservableCollection<string> { "a", "b", "c" };
+            var wrapped = new WrapObservableCollection<string, Wrapper, ObservableCollection<string>>(
+                source, s => new Wrapper { Orig = s }, w => w.Orig);
+
+            source.Move(2, 0);
+            Assert.Equal(new[] { "c", "a", "b" }, wrapped.Select(w => w.Orig));
+
+            source.Clear();
+            Assert.Empty(wrapped);
+        }
+
+        [Fact]
         public void FlatTreeKeepsItemsInDepthFirstOrder()
         {
             var tree = new FlatTree<Item>();
@@ -239,6 +253,17 @@ namespace BuCo.Tests.Utilities
             var e = Assert.Throws<ArgumentException>(() => tree.Add(I(id, parent)));
             Assert.Equal(message, e.Message);
             Assert.Single(tree);
+        }
+
+        [Fact]
+        public void FlatTreeKeepsAnItemGivenAMissingParentOrItsOwnChild()
+        {
+            Item a = I("a"), a1 = I("a1", "a"), b = I("b");
+            var tree = new FlatTree<Item> { a, a1, b };
+
+            Assert.Throws<ArgumentException>(() => a.Parent = "missing");
+            Assert.Throws<ArgumentException>(() => a.Parent = "a1");
+            Assert.Equal(new[] { "a", "a1", "b" }, tree.Select(i => i.ID));
         }
 
         [Fact]
