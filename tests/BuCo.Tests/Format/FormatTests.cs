@@ -86,6 +86,12 @@ namespace BuCo.Tests.Format
         }
 
         [Fact]
+        public void HexEscapeConverterReadsUnescapedNonAsciiText()
+        {
+            Assert.Equal("café", ProtocolItem().Parse("name=café,count=1", new Item()).Name);
+        }
+
+        [Fact]
         public void ParseFillsDefaultOfAbsentOptionalParameter()
         {
             var back = ProtocolItem().Parse("name=x,count=2", new Item { On = true });
