@@ -86,6 +86,23 @@ namespace BuCo.Tests.ZalnoTo
         }
 
         [Fact]
+        public void ScriptGeneratorTimesATwilightTimerOfTheDefaultPeriodByDawnOrDusk()
+        {
+            var buco = SmallConfiguration();
+            var sun = buco.ComfortGroups.Single().Functions.Single();
+            sun.Parameters.Add(new FunctionParameter { ID = "Period", Type = FunctionParameterType.TimePeriod, Value = ";0:0;23:59;2;1;15:m;15:m" });
+            sun.Timers.Single().Period = "Period.Period";
+            sun.Timers.Single().StartTime = "Period.Start";
+            sun.Timers.Single().StopTime = "Period.Stop";
+
+            string script = new ConfigScriptGenerator().GenerateScript(buco, 8);
+
+            // The timer reads a period of its own whose times are the dawn variables, not tp_default.
+            Assert.Contains("tp__dawnplus15_dawnplus15 = {\n\tdawnplus15,dawnplus15_1,\t// Start/End time\n", script);
+            Assert.Contains("c = execute_function_group(func_sun_m1, \"North_Comfort\", cmd_sun_c1, tp__dawnplus15_dawnplus15, 1);\n", script);
+        }
+
+        [Fact]
         public void LocalControllerKeepsTheCommittedConfigurationInItsFile()
         {
             string file = Path.GetTempFileName();
