@@ -92,8 +92,7 @@ namespace BuCoDevice
         }
 
         /// <summary>
-        /// The Length field counts the path in chars and the payload in bytes, so the bytes of a
-        /// non-ASCII path beyond its char count are read on top of Length.
+        /// The Length field counts the bytes of the path (with its NUL) and of the payload.
         /// </summary>
         private static bool ReadBody(Stream stream, int length, out string path, out byte[] payload)
         {
@@ -102,34 +101,15 @@ namespace BuCoDevice
             if (length <= 0)
                 return length == 0;
 
-            var body = new MemoryStream();
-            byte[] part = ReadExactly(stream, length);
-            if (part == null)
+            byte[] bytes = ReadExactly(stream, length);
+            if (bytes == null)
                 return false;
-            body.Write(part, 0, part.Length);
 
-            int nul;
-            while ((nul = Array.IndexOf(body.GetBuffer(), (byte)0, 0, (int)body.Length)) < 0)
-            {
-                part = ReadExactly(stream, 1);
-                if (part == null)
-                    return false;
-                body.Write(part, 0, 1);
-            }
-
-            byte[] bytes = body.ToArray();
+            int nul = Array.IndexOf(bytes, (byte)0);
+            if (nul < 0)
+                return false;
             path = Encoding.UTF8.GetString(bytes, 0, nul);
-            int total = nul + 1 + (length - (path.Length + 1));
-            if (total > bytes.Length)
-            {
-                part = ReadExactly(stream, total - bytes.Length);
-                if (part == null)
-                    return false;
-                body.Write(part, 0, part.Length);
-                bytes = body.ToArray();
-            }
-
-            payload = new byte[total - nul - 1];
+            payload = new byte[length - nul - 1];
             Buffer.BlockCopy(bytes, nul + 1, payload, 0, payload.Length);
             return true;
         }
