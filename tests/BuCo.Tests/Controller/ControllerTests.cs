@@ -163,6 +163,20 @@ namespace BuCo.Tests.Controller
         }
 
         [Fact]
+        public void AScriptWithANonAsciiNameIsFramedInBytes()
+        {
+            using (var c = Connect())
+            {
+                var script = new Script(c.RunningConfig) { Name = "K\u00fcche", Text = "line 1" };
+                Assert.True(c.UploadScript(script));
+
+                Script back;
+                Assert.True(c.DownloadScript(script.Name, out back));
+                Assert.Equal(script.Text, back.Text);
+            }
+        }
+
+        [Fact]
         public void UploadsStatsRenamesDownloadsAndDeletesFiles()
         {
             using (var c = Connect())
