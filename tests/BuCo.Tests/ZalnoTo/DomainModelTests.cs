@@ -291,5 +291,27 @@ namespace BuCo.Tests.ZalnoTo
             Assert.Equal("4", buco.GetParameter("NextFunctionExecuteID"));
             Assert.Same(function, buco.GetFunction(null, null, 3, "", 0, CommandStateType.Auto));
         }
+
+        [Fact]
+        public void ZonesAreCompletedOnlyWhereAnActuatorLacksThem()
+        {
+            var buco = new BuCoConfig(null);
+            var north = Model.AddFacade(buco, "North", 2);
+            var a1 = Model.AddActuator(buco, north, "A1", 0, 0);
+            var a2 = Model.AddActuator(buco, north, "A2", 0, 1);
+            var sec = north.CreateSecurityZone(new[] { a1 }, "Sec");
+            north.CreateComfortZone(sec, new[] { a1, a2 }, "Com");
+            var south = Model.AddFacade(buco, "South", 1);
+            var b1 = Model.AddActuator(buco, south, "B1", 0, 0);
+            south.CreateSecurityZone(new[] { b1 }, "South Sec");
+
+            north.EnsureAllActuatorsAreInSecurityComfortGroups();
+            south.EnsureAllActuatorsAreInSecurityComfortGroups();
+
+            Assert.NotNull(a2.SecurityZone);
+            Assert.NotNull(b1.ComfortZone);
+            Assert.All(buco.SecurityGroups, g => Assert.NotEmpty(g.Actuators));
+        }
+
     }
 }
