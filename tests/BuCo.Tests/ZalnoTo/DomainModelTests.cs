@@ -313,5 +313,19 @@ namespace BuCo.Tests.ZalnoTo
             Assert.All(buco.SecurityGroups, g => Assert.NotEmpty(g.Actuators));
         }
 
+        [Fact]
+        public void TwilightOffsetsTakeOneSignAndANonNumericTimeSpanIsInvalid()
+        {
+            var period = new FunctionParameter { Type = FunctionParameterType.TimePeriod, Value = "Eve;0:0;0:0;2;1;-30:m;15:m" };
+
+            Assert.Equal("DAWNminus30", period.GetValue("Start"));
+            Assert.Equal("DAWNplus15", period.GetValue("Stop"));
+
+            var delay = new FunctionParameter { Type = FunctionParameterType.TimeSpan, Min = 0, Max = 600, Value = "abc;m" };
+
+            Assert.False(delay.HasValidValue);
+            Assert.True(new FunctionParameter { Type = FunctionParameterType.TimeSpan, Min = 0, Max = 600, Value = "2;m" }.HasValidValue);
+        }
+
     }
 }
