@@ -327,5 +327,25 @@ namespace BuCo.Tests.ZalnoTo
             Assert.True(new FunctionParameter { Type = FunctionParameterType.TimeSpan, Min = 0, Max = 600, Value = "2;m" }.HasValidValue);
         }
 
+        private class ConfigController : global::ZalnoTo.MockedBuCoController
+        {
+            private readonly BuCoConfig buco;
+            public ConfigController(BuCoConfig buco) { this.buco = buco; }
+            public override BuCoConfig RunningConfig { get { return buco; } }
+        }
+
+        [Fact]
+        public void GroupStatusTakesCommandStatesWhileAnActuatorHasNoStateYet()
+        {
+            var buco = new BuCoConfig(null);
+            var facade = Model.AddFacade(buco, "North", 1);
+            Model.AddActuator(buco, facade, "A1", 0, 0);
+            var status = new GroupStatus(facade.ID, new ConfigController(buco));
+
+            status.CommandStates = new CommandState[0];
+
+            Assert.False(status.IsLocallyControlled);
+            Assert.False(status.IsBlocked);
+        }
     }
 }
