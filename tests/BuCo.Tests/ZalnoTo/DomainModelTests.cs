@@ -291,5 +291,61 @@ namespace BuCo.Tests.ZalnoTo
             Assert.Equal("4", buco.GetParameter("NextFunctionExecuteID"));
             Assert.Same(function, buco.GetFunction(null, null, 3, "", 0, CommandStateType.Auto));
         }
+
+        [Fact]
+        public void ZonesAreCompletedOnlyWhereAnActuatorLacksThem()
+        {
+            var buco = new BuCoConfig(null);
+            var north = Model.AddFacade(buco, "North", 2);
+            var a1 = Model.AddActuator(buco, north, "A1", 0, 0);
+            var a2 = Model.AddActuator(buco, north, "A2", 0, 1);
+            var sec = north.CreateSecurityZone(new[] { a1 }, "Sec");
+            north.CreateComfortZone(sec, new[] { a1, a2 }, "Com");
+            var south = Model.AddFacade(buco, "South", 1);
+            var b1 = Model.AddActuator(buco, south, "B1", 0, 0);
+            south.CreateSecurityZone(new[] { b1 }, "South Sec");
+
+            north.EnsureAllActuatorsAreInSecurityComfortGroups();
+            south.EnsureAllActuatorsAreInSecurityComfortGroups();
+
+            Assert.NotNull(a2.SecurityZone);
+            Assert.NotNull(b1.ComfortZone);
+            Assert.All(buco.SecurityGroups, g => Assert.NotEmpty(g.Actuators));
+        }
+
+        [Fact]
+        public void TwilightOffsetsTakeOneSignAndANonNumericTimeSpanIsInvalid()
+        {
+            var period = new FunctionParameter { Type = FunctionParameterType.TimePeriod, Value = "Eve;0:0;0:0;2;1;-30:m;15:m" };
+
+            Assert.Equal("DAWNminus30", period.GetValue("Start"));
+            Assert.Equal("DAWNplus15", period.GetValue("Stop"));
+
+            var delay = new FunctionParameter { Type = FunctionParameterType.TimeSpan, Min = 0, Max = 600, Value = "abc;m" };
+
+            Assert.False(delay.HasValidValue);
+            Assert.True(new FunctionParameter { Type = FunctionParameterType.TimeSpan, Min = 0, Max = 600, Value = "2;m" }.HasValidValue);
+        }
+
+        private class ConfigController : global::ZalnoTo.MockedBuCoController
+        {
+            private readonly BuCoConfig buco;
+            public ConfigController(BuCoConfig buco) { this.buco = buco; }
+            public override BuCoConfig RunningConfig { get { return buco; } }
+        }
+
+        [Fact]
+        public void GroupStatusTakesCommandStatesWhileAnActuatorHasNoStateYet()
+        {
+            var buco = new BuCoConfig(null);
+            var facade = Model.AddFacade(buco, "North", 1);
+            Model.AddActuator(buco, facade, "A1", 0, 0);
+            var status = new GroupStatus(facade.ID, new ConfigController(buco));
+
+            status.CommandStates = new CommandState[0];
+
+            Assert.False(status.IsLocallyControlled);
+            Assert.False(status.IsBlocked);
+        }
     }
 }
