@@ -9,14 +9,12 @@ using System.Security;
 using System.Text;
 using ZalnoTo;
 using ZalnoTo.DomainModel;
-using P = ZalnoTo.BuCoProtocol;
-using T = ZalnoTo.RequestPacketType;
 
 namespace BuCoDevice
 {
     public class Device
     {
-        public const int ProtocolVersion = P.CurrentProtocolVersion;
+        public const int ProtocolVersion = BuCoProtocol.CurrentProtocolVersion;
         public const string DefaultUser = "<default-user>";
         public const string DefaultPassword = "<default-password>";
         private const int MaxSamples = 10000;
@@ -28,22 +26,22 @@ namespace BuCoDevice
             this.state = state;
         }
 
-        public Reply Handle(Session session, T type, string path, byte[] payload, int offset)
+        public Reply Handle(Session session, RequestPacketType type, string path, byte[] payload, int offset)
         {
             string text = Encoding.UTF8.GetString(payload);
             lock (state.Lock)
             {
                 switch (type)
                 {
-                    case T.msg_nop:
-                    case T.msg_presence:
+                    case RequestPacketType.msg_nop:
+                    case RequestPacketType.msg_presence:
                         return Reply.Done();
-                    case T.msg_login_plain:
-                        return Login(session, P.Login.Parse(text));
-                    case T.msg_logout:
+                    case RequestPacketType.msg_login_plain:
+                        return Login(session, BuCoProtocol.Login.Parse(text));
+                    case RequestPacketType.msg_logout:
                         session.User = null;
                         return Reply.Done();
-                    case T.msg_get_buco_type:
+                    case RequestPacketType.msg_get_buco_type:
                         return Reply.Text(state.DeviceType);
                 }
 
@@ -52,180 +50,180 @@ namespace BuCoDevice
 
                 switch (type)
                 {
-                    case T.msg_get_configmode:
+                    case RequestPacketType.msg_get_configmode:
                         return Reply.Text(state.ConfigMode);
-                    case T.msg_set_configmode:
+                    case RequestPacketType.msg_set_configmode:
                         state.ConfigMode = text;
                         return Reply.Done();
 
-                    case T.msg_download_running_config:
-                    case T.msg_download_tmp_config:
-                    case T.msg_download_commissioning_config:
-                        return Download(state.Store(type), type == T.msg_download_running_config, path);
-                    case T.msg_upload_running_config:
-                    case T.msg_upload_tmp_config:
+                    case RequestPacketType.msg_download_running_config:
+                    case RequestPacketType.msg_download_tmp_config:
+                    case RequestPacketType.msg_download_commissioning_config:
+                        return Download(state.Store(type), type == RequestPacketType.msg_download_running_config, path);
+                    case RequestPacketType.msg_upload_running_config:
+                    case RequestPacketType.msg_upload_tmp_config:
                         return Upload(state.Store(type), path, text);
-                    case T.msg_clear_running_config:
-                    case T.msg_clear_tmp_config:
-                    case T.msg_clear_commissioning_config:
-                        state.Store(type).Clear(Flag(P.ClearOrCommit.Parse(text), "floorplans", true));
-                        if (type == T.msg_clear_running_config)
+                    case RequestPacketType.msg_clear_running_config:
+                    case RequestPacketType.msg_clear_tmp_config:
+                    case RequestPacketType.msg_clear_commissioning_config:
+                        state.Store(type).Clear(Flag(BuCoProtocol.ClearOrCommit.Parse(text), "floorplans", true));
+                        if (type == RequestPacketType.msg_clear_running_config)
                             state.SyncDevices();
                         return Reply.Done();
-                    case T.msg_clear_stored_data:
+                    case RequestPacketType.msg_clear_stored_data:
                         return ClearStoredData(path);
-                    case T.msg_commit_tmp_config:
-                    case T.msg_commit_commissioning_config:
-                        return Commit(state.Store(type), Flag(P.ClearOrCommit.Parse(text), "floorplans", true));
-                    case T.msg_config_write:
+                    case RequestPacketType.msg_commit_tmp_config:
+                    case RequestPacketType.msg_commit_commissioning_config:
+                        return Commit(state.Store(type), Flag(BuCoProtocol.ClearOrCommit.Parse(text), "floorplans", true));
+                    case RequestPacketType.msg_config_write:
                         return Reply.Done();
 
-                    case T.msg_script_upload:
+                    case RequestPacketType.msg_script_upload:
                         state.Scripts[path] = text;
                         return Reply.Done();
-                    case T.msg_script_download:
+                    case RequestPacketType.msg_script_download:
                         return state.Scripts.ContainsKey(path) ? Reply.Text(state.Scripts[path]) : Reply.Error("no such script");
-                    case T.msg_commit_scripts:
+                    case RequestPacketType.msg_commit_scripts:
                         state.ActiveScripts = new Dictionary<string, string>(state.Scripts);
                         state.AddLog("CONFIG_SCRIPT", "scripts=" + state.Scripts.Count + ";");
                         return Reply.Done();
 
-                    case T.msg_file_upload:
+                    case RequestPacketType.msg_file_upload:
                         return UploadFile(state.Files, path, payload, offset);
-                    case T.msg_file_download:
+                    case RequestPacketType.msg_file_download:
                         return state.Files.ContainsKey(path) ? Reply.Bytes(state.Files[path].Data) : Reply.Error("no such file");
-                    case T.msg_file_delete:
+                    case RequestPacketType.msg_file_delete:
                         return Reply.If(state.Files.Remove(path), "no such file");
-                    case T.msg_file_info:
+                    case RequestPacketType.msg_file_info:
                         return Reply.Text(FileInfoRecord(path, state.Files).ToString());
-                    case T.msg_file_rename:
+                    case RequestPacketType.msg_file_rename:
                         return Rename(state.Files, path, text);
 
-                    case T.msg_get_time:
+                    case RequestPacketType.msg_get_time:
                         return GetTime();
-                    case T.msg_set_time:
-                        return SetTime(P.SetTime.Parse(text));
+                    case RequestPacketType.msg_set_time:
+                        return SetTime(BuCoProtocol.SetTime.Parse(text));
 
-                    case T.msg_admin_user_list:
-                        return Reply.Text(P.ToLines(state.Users.Select(u => UserRecord(u.Name, u.Level))));
-                    case T.msg_admin_user_add:
-                        return AddUser(P.AddUser.Parse(text), path);
-                    case T.msg_admin_user_del:
+                    case RequestPacketType.msg_admin_user_list:
+                        return Reply.Text(BuCoProtocol.ToLines(state.Users.Select(u => UserRecord(u.Name, u.Level))));
+                    case RequestPacketType.msg_admin_user_add:
+                        return AddUser(BuCoProtocol.AddUser.Parse(text), path);
+                    case RequestPacketType.msg_admin_user_del:
                         return Reply.If(state.Users.RemoveAll(u => u.Name == path) > 0, "no such user");
-                    case T.msg_set_password:
-                        return SetPassword(P.SetPassword.Parse(text), path);
+                    case RequestPacketType.msg_set_password:
+                        return SetPassword(BuCoProtocol.SetPassword.Parse(text), path);
 
-                    case T.msg_block:
-                        return path == "" && text == "" ? Reply.Text(P.ToLines(state.Blocks.Select(b => b.Record.ToString()))) : Block(path, text);
-                    case T.msg_block_reset:
-                        return BlockReset(path, P.BlockReset.Parse(text));
-                    case T.msg_command_list:
-                        return Reply.Text(P.ToLines(CommandStates()));
+                    case RequestPacketType.msg_block:
+                        return path == "" && text == "" ? Reply.Text(BuCoProtocol.ToLines(state.Blocks.Select(b => b.Record.ToString()))) : Block(path, text);
+                    case RequestPacketType.msg_block_reset:
+                        return BlockReset(path, BuCoProtocol.BlockReset.Parse(text));
+                    case RequestPacketType.msg_command_list:
+                        return Reply.Text(BuCoProtocol.ToLines(CommandStates()));
 
-                    case T.msg_wink_actuator:
+                    case RequestPacketType.msg_wink_actuator:
                         return Reply.If(state.Actuators.Any(a => a.ID == path), "no such actuator");
 
-                    case T.msg_detect_hardware:
+                    case RequestPacketType.msg_detect_hardware:
                         return DetectHardware();
-                    case T.msg_discover:
+                    case RequestPacketType.msg_discover:
                         return Discover(path);
-                    case T.msg_discover_actuator:
+                    case RequestPacketType.msg_discover_actuator:
                         return Reply.If(AddToCommissioning(path) != null, "no such actuator");
-                    case T.msg_find_actuator_single:
-                        return FindActuator(path, Flag(P.FindActuator.Parse(text), "update", false));
+                    case RequestPacketType.msg_find_actuator_single:
+                        return FindActuator(path, Flag(BuCoProtocol.FindActuator.Parse(text), "update", false));
 
-                    case T.msg_detect_remote:
+                    case RequestPacketType.msg_detect_remote:
                         return DetectRemote();
-                    case T.msg_find_remote:
+                    case RequestPacketType.msg_find_remote:
                         return FindRemote(path);
-                    case T.msg_show_remote_list:
-                        return Reply.Text(P.ToLines(state.RemoteEvents.Select(r => r.ToString())));
-                    case T.msg_remote_send:
-                        return RemoteSend(path, P.RemoteSend.Parse(text));
-                    case T.msg_set_remote_timeout:
-                        return SetRemoteTimeout(path, P.RemoteTimeout.Parse(text));
-                    case T.msg_remote_disable:
+                    case RequestPacketType.msg_show_remote_list:
+                        return Reply.Text(BuCoProtocol.ToLines(state.RemoteEvents.Select(r => r.ToString())));
+                    case RequestPacketType.msg_remote_send:
+                        return RemoteSend(path, BuCoProtocol.RemoteSend.Parse(text));
+                    case RequestPacketType.msg_set_remote_timeout:
+                        return SetRemoteTimeout(path, BuCoProtocol.RemoteTimeout.Parse(text));
+                    case RequestPacketType.msg_remote_disable:
                         return ResetLocal(path);
-                    case T.msg_remote_reconfigure:
+                    case RequestPacketType.msg_remote_reconfigure:
                         return ReplaceRecord("remote", "remote_id", path, Record.Parse(text));
 
-                    case T.msg_generate_2w_key:
+                    case RequestPacketType.msg_generate_2w_key:
                         state.Key2w = new Random().Next(0x10000).ToString("X4");
                         foreach (var store in state.Stores)
                             store.SetParameter("ioKey2w", state.Key2w);
                         return Reply.Text(state.Key2w);
-                    case T.msg_share_2w_key:
-                        return Reply.Text(Flag(P.KeyTransfer.Parse(text), "mode", false) ? "key transfer mode on" : "key transfer mode off");
-                    case T.msg_ipio_register:
-                        return RemoveIPIO(path, Flag(P.RemoveIPIO.Parse(text), "remove", false));
+                    case RequestPacketType.msg_share_2w_key:
+                        return Reply.Text(Flag(BuCoProtocol.KeyTransfer.Parse(text), "mode", false) ? "key transfer mode on" : "key transfer mode off");
+                    case RequestPacketType.msg_ipio_register:
+                        return RemoveIPIO(path, Flag(BuCoProtocol.RemoveIPIO.Parse(text), "remove", false));
 
-                    case T.msg_hardware_status:
-                        return Reply.Text(P.ToLines(state.Running.Table("hardware").Select(h => new Record("hardware_id", h.Get("hardware_id"),
+                    case RequestPacketType.msg_hardware_status:
+                        return Reply.Text(BuCoProtocol.ToLines(state.Running.Table("hardware").Select(h => new Record("hardware_id", h.Get("hardware_id"),
                             "port_initiated", 1, "hw_initiated", 1, "busy_time", 0, "expected_busy_time", 0, "error", 0).ToString())));
-                    case T.msg_actuator_status:
+                    case RequestPacketType.msg_actuator_status:
                         return ActuatorStatus(path);
-                    case T.msg_all_sensor_values:
-                        return Reply.Text(P.ToLines(state.Sensors.Select(s => SensorRecord(s).ToString())));
-                    case T.msg_set_sensor_value:
-                        return SetSensorValue(path, P.SensorValue.Parse(text));
+                    case RequestPacketType.msg_all_sensor_values:
+                        return Reply.Text(BuCoProtocol.ToLines(state.Sensors.Select(s => SensorRecord(s).ToString())));
+                    case RequestPacketType.msg_set_sensor_value:
+                        return SetSensorValue(path, BuCoProtocol.SensorValue.Parse(text));
 
-                    case T.msg_update_actuator_groups:
+                    case RequestPacketType.msg_update_actuator_groups:
                         return UpdateActuatorGroups(path, text);
-                    case T.msg_actuator_virgin:
+                    case RequestPacketType.msg_actuator_virgin:
                         // a virgin motor forgets what was programmed into it: its groups and end limit
                         UpdateActuatorGroups(path, "");
                         return Reply.If(ChangeActuator(path, r => r.Set("down_limit", "0")), "no such actuator");
-                    case T.msg_set_actuator_turn_direction:
-                        return SetActuatorField(path, "direction", P.TurnDirection.Parse(text), "direction");
-                    case T.msg_actuator_endlimits:
-                        var limits = P.EndLimits.Parse(text);
+                    case RequestPacketType.msg_set_actuator_turn_direction:
+                        return SetActuatorField(path, "direction", BuCoProtocol.TurnDirection.Parse(text), "direction");
+                    case RequestPacketType.msg_actuator_endlimits:
+                        var limits = BuCoProtocol.EndLimits.Parse(text);
                         if (Flag(limits, "delete", false))
                             limits["down_limit"] = "0";
                         return SetActuatorField(path, "down_limit", limits, "down_limit");
-                    case T.msg_actuator_label:
-                        var label = P.NodeLabel.Parse(text);
+                    case RequestPacketType.msg_actuator_label:
+                        var label = BuCoProtocol.NodeLabel.Parse(text);
                         var labelled = SetActuatorField(path, "actuator_name", label, "actuator_name");
                         return labelled.Ok ? Reply.Text(label["actuator_name"]) : labelled;
-                    case T.msg_actuator_ip:
-                        return SetIpPositions(path, P.IpPositions.Parse(text));
+                    case RequestPacketType.msg_actuator_ip:
+                        return SetIpPositions(path, BuCoProtocol.IpPositions.Parse(text));
 
-                    case T.msg_log_read:
-                        return ReadLog(P.LogRead.Parse(text), offset);
-                    case T.msg_sensor_log_read:
-                        return ReadSensorLog(path, P.SensorLogRead.Parse(text));
-                    case T.msg_sensor_log_info:
-                        return Reply.Text(P.ToLines(state.Sensors.Select(s => new Record("sensor_id", s.ID,
+                    case RequestPacketType.msg_log_read:
+                        return ReadLog(BuCoProtocol.LogRead.Parse(text), offset);
+                    case RequestPacketType.msg_sensor_log_read:
+                        return ReadSensorLog(path, BuCoProtocol.SensorLogRead.Parse(text));
+                    case RequestPacketType.msg_sensor_log_info:
+                        return Reply.Text(BuCoProtocol.ToLines(state.Sensors.Select(s => new Record("sensor_id", s.ID,
                             "first", s.Log.Count > 0 ? s.Log.First().Key : 0, "last", s.Log.Count > 0 ? s.Log.Last().Key : 0,
                             "exists", s.Log.Count > 0 ? 1 : 0, "error", 0).ToString())));
 
-                    case T.msg_get_maintanence_mode:
-                        return Reply.Text(P.Maintenance.Generate("mode", state.Maintenance, "exit_action", state.MaintenanceExitAction, "message", state.MaintenanceMessage));
-                    case T.msg_set_maintanence_mode:
-                        var mode = P.Maintenance.Parse(text);
+                    case RequestPacketType.msg_get_maintanence_mode:
+                        return Reply.Text(BuCoProtocol.Maintenance.Generate("mode", state.Maintenance, "exit_action", state.MaintenanceExitAction, "message", state.MaintenanceMessage));
+                    case RequestPacketType.msg_set_maintanence_mode:
+                        var mode = BuCoProtocol.Maintenance.Parse(text);
                         state.Maintenance = Flag(mode, "mode", false);
                         state.MaintenanceExitAction = Int(mode, "exit_action", 0);
                         state.MaintenanceMessage = mode.ContainsKey("message") ? mode["message"] : "";
                         return Reply.Done();
 
-                    case T.msg_opkg_list_installed:
-                        return Reply.Text(P.ToLines(state.InstalledPackages.Select(r => r.ToString())));
-                    case T.msg_opkg_install:
+                    case RequestPacketType.msg_opkg_list_installed:
+                        return Reply.Text(BuCoProtocol.ToLines(state.InstalledPackages.Select(r => r.ToString())));
+                    case RequestPacketType.msg_opkg_install:
                         return InstallPackage(path);
-                    case T.msg_opkg_install_test:
+                    case RequestPacketType.msg_opkg_install_test:
                         return Reply.If(state.PackageFiles.ContainsKey(path), "no such package file");
-                    case T.msg_opkg_upload:
+                    case RequestPacketType.msg_opkg_upload:
                         return UploadFile(state.PackageFiles, path, payload, offset);
-                    case T.msg_opkg_file_dir:
-                        var dir = path == P.DumpDirectory ? state.Dumps : state.PackageFiles;
-                        return Reply.Text(P.ToLines(dir.Keys.Select(f => FileInfoRecord(f, dir).ToString())));
-                    case T.msg_opkg_file_delete:
+                    case RequestPacketType.msg_opkg_file_dir:
+                        var dir = path == BuCoProtocol.DumpDirectory ? state.Dumps : state.PackageFiles;
+                        return Reply.Text(BuCoProtocol.ToLines(dir.Keys.Select(f => FileInfoRecord(f, dir).ToString())));
+                    case RequestPacketType.msg_opkg_file_delete:
                         return Reply.If(state.PackageFiles.Remove(path) || state.Dumps.Remove(path), "no such file");
-                    case T.msg_opkg_file_download:
+                    case RequestPacketType.msg_opkg_file_download:
                         return DownloadPackageFile(path);
 
-                    case T.msg_firmware_info_get:
+                    case RequestPacketType.msg_firmware_info_get:
                         return Reply.Text(FirmwareInfo());
-                    case T.msg_firmware_install:
+                    case RequestPacketType.msg_firmware_install:
                         return InstallFirmware();
                 }
                 return Reply.Error("unknown message " + (int)type);
@@ -256,16 +254,16 @@ namespace BuCoDevice
 
         private static string UserRecord(string name, int level)
         {
-            return P.LoginReply.Generate(new AdminUser { Username = name, Level = (UserLevel)level });
+            return BuCoProtocol.LoginReply.Generate(new AdminUser { Username = name, Level = (UserLevel)level });
         }
 
         private Reply Download(ConfigStore store, bool running, string path)
         {
-            if (path == P.ConfigWhole)
+            if (path == BuCoProtocol.ConfigWhole)
                 return Reply.Text(store.Text);
-            if (path == P.Metadata)
+            if (path == BuCoProtocol.Metadata)
                 return Reply.Text(store.Metadata);
-            if (path == P.Floorplans)
+            if (path == BuCoProtocol.Floorplans)
                 return Reply.Text(store.Floorplans);
             if (!Enum.GetNames(typeof(ConfigDatabaseList)).Contains(path))
                 return Reply.Error("no such table");
@@ -280,11 +278,11 @@ namespace BuCoDevice
 
         private Reply Upload(ConfigStore store, string path, string text)
         {
-            if (path == P.ConfigWhole)
+            if (path == BuCoProtocol.ConfigWhole)
                 store.Text = text;
-            else if (path == P.Metadata)
+            else if (path == BuCoProtocol.Metadata)
                 store.Metadata = text;
-            else if (path == P.Floorplans)
+            else if (path == BuCoProtocol.Floorplans)
                 store.Floorplans = text;
             else if (path == ConfigDatabaseList.parameter.ToString())
             {
@@ -394,7 +392,7 @@ namespace BuCoDevice
             catch (Exception)
             {
             }
-            return Reply.Text(P.Time.Generate("utc", DeviceState.Unix(utc), "local", DeviceState.Unix(utc + zone), "timezone", state.TimeZone, "location", state.Location));
+            return Reply.Text(BuCoProtocol.Time.Generate("utc", DeviceState.Unix(utc), "local", DeviceState.Unix(utc + zone), "timezone", state.TimeZone, "location", state.Location));
         }
 
         private Reply SetTime(Dictionary<string, string> time)
@@ -637,8 +635,8 @@ namespace BuCoDevice
 
         private Reply ActuatorStatus(string path)
         {
-            if (path == P.ActuatorsAll)
-                return Reply.Text(P.ToLines(state.Actuators.Select(a => ActuatorRecord(a).ToString())));
+            if (path == BuCoProtocol.ActuatorsAll)
+                return Reply.Text(BuCoProtocol.ToLines(state.Actuators.Select(a => ActuatorRecord(a).ToString())));
             var actuator = state.Actuators.FirstOrDefault(a => a.ID == path);
             return actuator == null ? Reply.Error("no such actuator") : Reply.Text(ActuatorRecord(actuator).ToString());
         }
@@ -677,7 +675,7 @@ namespace BuCoDevice
 
         private Reply SetIpPositions(string actuatorID, Dictionary<string, string> values)
         {
-            var bytes = P.IpPositionList.Tokenize(Value(values, "ip_positions") ?? "").Select(p => ((byte)int.Parse(p)).ToString("X2"));
+            var bytes = BuCoProtocol.IpPositionList.Tokenize(Value(values, "ip_positions") ?? "").Select(p => ((byte)int.Parse(p)).ToString("X2"));
             string escaped = new Format.Tokenizers.HexEscapeValueTokenizer().UnTokenize(bytes);
             return Reply.If(ChangeActuator(actuatorID, r => r.SetRaw("ip_positions", escaped)), "no such actuator");
         }
@@ -699,7 +697,7 @@ namespace BuCoDevice
 
         private Reply UpdateActuatorGroups(string actuatorID, string text)
         {
-            var links = P.FromLines(text).Select(l => P.ActuatorGroup.Parse(l)).ToList();
+            var links = BuCoProtocol.FromLines(text).Select(l => BuCoProtocol.ActuatorGroup.Parse(l)).ToList();
             foreach (var store in state.Stores)
             {
                 if (store.Find("actuator", "actuator_id", actuatorID) == null)
@@ -735,7 +733,7 @@ namespace BuCoDevice
                 if (time >= from && time <= to)
                     lines.Add(line);
             }
-            return new Reply { Ok = true, Payload = Encoding.UTF8.GetBytes(string.Join(P.LogLineSeparator, lines)), Offset = state.Log.Count };
+            return new Reply { Ok = true, Payload = Encoding.UTF8.GetBytes(string.Join(BuCoProtocol.LogLineSeparator, lines)), Offset = state.Log.Count };
         }
 
         private Reply ReadSensorLog(string sensorID, Dictionary<string, string> range)
@@ -784,7 +782,7 @@ namespace BuCoDevice
 
         private Reply DownloadPackageFile(string file)
         {
-            if (file == P.PackagesInfo)
+            if (file == BuCoProtocol.PackagesInfo)
             {
                 var packages = state.InstalledPackages.Select(r => "<package name=\"" + SecurityElement.Escape(r.Get("package")) + "\" version=\"" +
                     SecurityElement.Escape(r.Get("version")) + "\" filename=\"" + SecurityElement.Escape(r.Get("filename")) + "\" action=\"0\" />");
