@@ -6,7 +6,7 @@ using Xunit;
 using ZalnoTo;
 using ZalnoTo.DomainModel;
 using ZalnoTo.Formats;
-using Config = ZalnoTo.DomainModel.BuCo;
+using BuCoConfig = ZalnoTo.DomainModel.BuCo;
 
 namespace BuCo.Tests.Client
 {
@@ -35,7 +35,7 @@ namespace BuCo.Tests.Client
         [Fact]
         public void FunctionLibraryOnAZoneWritesEachFunctionsCommandThePeriodAndTheSuntrack()
         {
-            var buco = new Config(null);
+            var buco = new BuCoConfig(null);
             foreach (var period in TimePeriodCollection.Load(Shipped("TimePeriods/DefaultPeriods.xml")).TimePeriods)
                 buco.TimePeriods.Add(period);
             foreach (var position in GenericPositionCollection.Load(Shipped("Positions/DefaultPositions.xml")).Positions)
@@ -67,7 +67,7 @@ namespace BuCo.Tests.Client
         [Fact]
         public void ATwilightPeriodTimesOnlyTheTimerThatReadsIt()
         {
-            var buco = new Config(null);
+            var buco = new BuCoConfig(null);
             foreach (var period in TimePeriodCollection.Load(Shipped("TimePeriods/DefaultPeriods.xml")).TimePeriods)
                 buco.TimePeriods.Add(period);
             var function = FunctionLibrary.Load(Shipped("Functions/Default.xml")).Functions.Cast<Function>().First(f => f.Name == "Default");
@@ -84,7 +84,7 @@ namespace BuCo.Tests.Client
         [Fact]
         public void RemoteScriptsGiveAScriptForRemotesAndSmartSwitches()
         {
-            var buco = new Config(null);
+            var buco = new BuCoConfig(null);
             var format = new ScriptMetadataFormat();
             foreach (var pair in new XmlTokenizer("Scripts").Tokenize(File.ReadAllText(Shipped("Data/RemoteScripts.xml"))))
                 buco.Scripts.Add(format.Parse(pair.Value, new Script(buco)));

@@ -5,7 +5,7 @@ using Format;
 using Xunit;
 using ZalnoTo.DomainModel;
 using ZalnoTo.Formats;
-using Config = ZalnoTo.DomainModel.BuCo;
+using BuCoConfig = ZalnoTo.DomainModel.BuCo;
 using FileInfo = ZalnoTo.DomainModel.FileInfo;
 
 namespace BuCo.Tests.ZalnoTo
@@ -66,7 +66,7 @@ namespace BuCo.Tests.ZalnoTo
         [Fact]
         public void GroupsAreReadIntoTheirTypesAndLinked()
         {
-            var buco = new Config(null);
+            var buco = new BuCoConfig(null);
             buco.ParseXML(Configuration);
 
             var facade = Assert.IsType<Facade>(buco.Groups["North"]);
@@ -99,7 +99,7 @@ namespace BuCo.Tests.ZalnoTo
         [Fact]
         public void ConfigurationIsReadAndWrittenBackInTheFileAndTheBuCoForm()
         {
-            var buco = new Config(null);
+            var buco = new BuCoConfig(null);
             buco.ParseXML(Configuration);
             Assert.Equal(Xml(Configuration), Xml(buco.GenerateXML()));
             Assert.True(buco.Equals(buco.Clone()));
@@ -107,20 +107,20 @@ namespace BuCo.Tests.ZalnoTo
             string device = buco.Generate();
             Assert.StartsWith("!parameter\n", device);
             // The BuCo keeps the metadata apart from the configuration, as the controller downloads it.
-            var fromDevice = new Config(null);
+            var fromDevice = new BuCoConfig(null);
             fromDevice.Parse(device);
             new BuCoMetadataFormat().Parse(new BuCoMetadataFormat().Generate(buco), fromDevice);
             Assert.Equal(device, fromDevice.Generate());
             Assert.Equal("Kitchen", fromDevice.Actuators["A1"].Name);
 
             // A line whose checksum does not match its content is refused.
-            Assert.Throws<FormatParserException>(() => new Config(null).Parse(device.Replace("group_name=Comfort", "group_name=Comfurt")));
+            Assert.Throws<FormatParserException>(() => new BuCoConfig(null).Parse(device.Replace("group_name=Comfort", "group_name=Comfurt")));
         }
 
         [Fact]
         public void ActuatorStateCharacteristicsAndMetadataReadAndWriteBack()
         {
-            var buco = new Config(null);
+            var buco = new BuCoConfig(null);
             const string payload = "actuator_id=A1,actuator_name=Kitchen\\2C left,hardware_id=HW1,secure_position=100," +
                 "oActuatorInfo=\\01\\00\\00\\0A\\00\\00\\00\\00\\03\\00\\02\\00\\00\\00\\00\\00\\00\\00\\00\\00,emulated=0,motor_type=3,product_type=2," +
                 "sdn_nodetype=0,voltage=24,torque=50,speed_rpm_max=100,speed_rpm_min=10,speed_rpm_up=80,speed_rpm_down=70,speed_rpm_slow=20," +
@@ -157,7 +157,7 @@ namespace BuCo.Tests.ZalnoTo
         [Fact]
         public void SensorValuesLogsAndLogStatusReadAndWriteBack()
         {
-            var buco = new Config(null);
+            var buco = new BuCoConfig(null);
             const string payload = "sensor_id=S1,sensor_name=Wind 1,sensor_ndx=2,sensor_type=3,oActuatorInfo=\\01\\A0,hardware_id=HW1,emulated=1,use_sensor=0,subtype=17";
             var format = new SensorFormat(false);
             var sensor = format.Parse(payload, new Sensor(buco));
@@ -201,7 +201,7 @@ namespace BuCo.Tests.ZalnoTo
         [Fact]
         public void RemoteReadAndWriteBack()
         {
-            var buco = new Config(null);
+            var buco = new BuCoConfig(null);
             const string payload = "remote_id=R1,remote_name=Door,hardware_id=HW1,script_id=remote_3btn,group_id=Door_local," +
                 "oActuatorInfo=\\01\\00\\00\\0B\\00\\00\\00\\00\\04\\00\\02\\00\\00\\00\\00\\00\\00\\00\\00\\00,remote_type=4,emulated=0,timeout=1800";
             var format = new RemoteFormat(false);
@@ -239,7 +239,7 @@ namespace BuCo.Tests.ZalnoTo
         [Fact]
         public void MetadataTimePeriodsAndPositionsReadAndWriteBack()
         {
-            var buco = new Config(null);
+            var buco = new BuCoConfig(null);
             string metadata = Xml("<Metadata><TimePeriods>" +
                 "<timeperiod ID=\"Summer\" Name=\"Summer\" TypeString=\"Yearly\" YearlyTypeString=\"SpecificDay\" DayOfWeekString=\"Monday\" DayOfWeekNum=\"2\" Months=\"June;July\" SpecificDate=\"0\" />" +
                 "<timeperiod ID=\"Work\" Name=\"Work days\" TypeString=\"Weekly\" YearlyTypeString=\"EveryDay\" DayOfWeekString=\"Sunday\" DayOfWeekNum=\"0\" Weekdays=\"Monday;Tuesday\" SpecificDate=\"0\" />" +
