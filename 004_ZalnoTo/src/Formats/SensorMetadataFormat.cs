@@ -41,8 +41,8 @@ namespace ZalnoTo.Formats
 
     #region methods
     /// <summary>
-    /// The base parsing step is never called here, so no parameter values are written onto the
-    /// sensor.
+    /// Format.Parse writes the parameter values onto obj after this step. With copy, the parsed ID
+    /// is overwritten so obj keeps its own.
     /// </summary>
     public override void Parsing(Dictionary<string, string> parameters, ref Sensor obj)
     {
