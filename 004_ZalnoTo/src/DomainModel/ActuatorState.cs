@@ -283,7 +283,7 @@ namespace ZalnoTo.DomainModel
             get
             {
                 var cs = ActiveCommandState;
-                return ((cs != null) && (cs.Priority <= 13500) && (cs.Priority >= 12501));
+                return ((cs != null) && (cs.Priority <= CommandState.FIRST_MANU_PRIORITY) && (cs.Priority >= CommandState.LAST_MANU_PRIORITY));
             }
         }
 
@@ -292,7 +292,7 @@ namespace ZalnoTo.DomainModel
             get
             {
                 var cs = ActiveCommandState;
-                return ((cs != null) && (cs.Priority <= 16500) && (cs.Priority >= 13501));
+                return ((cs != null) && (cs.Priority <= CommandState.FIRST_LOCAL_PRIORITY) && (cs.Priority >= CommandState.LAST_LOCAL_PRIORITY));
             }
         }
 
@@ -301,7 +301,7 @@ namespace ZalnoTo.DomainModel
             get
             {
                 var cs = ActiveCommandState;
-                return ((cs != null) && (cs.Priority <= 12500) && (cs.Priority >= 2501));
+                return ((cs != null) && (cs.Priority <= CommandState.FIRST_SECURITY_PRIORITY) && (cs.Priority >= CommandState.LAST_SECURITY_PRIORITY));
             }
         }
 
@@ -310,7 +310,7 @@ namespace ZalnoTo.DomainModel
             get
             {
                 var cs = ActiveCommandState;
-                return ((cs != null) && (cs.Priority <= 2500) && (cs.Priority >= 0));
+                return ((cs != null) && (cs.Priority <= CommandState.FIRST_CRITICAL_PRIORITY) && (cs.Priority >= CommandState.LAST_CRITICAL_PRIORITY));
             }
         }
 
@@ -319,7 +319,7 @@ namespace ZalnoTo.DomainModel
             get
             {
                 var cs = ActiveCommandState;
-                return ((cs != null) && (cs.Priority <= 32000) && (cs.Priority >= 16501));
+                return ((cs != null) && (cs.Priority <= CommandState.FIRST_COMFORT_PRIORITY) && (cs.Priority >= CommandState.LAST_COMFORT_PRIORITY));
             }
         }
 
