@@ -1306,11 +1306,11 @@ namespace ZalnoTo
         {
             // -2 selects the actuator's secure position. Any other negative position means "stay",
             // so the target becomes the current position.
-            if( pos == -2 )
+            if( pos == Actuator.PositionSecure )
             {
                 pos = act.SecurePosition;
             }
-            else if( pos == -1 )
+            else if( pos == Actuator.PositionStop )
             {
                 pos = act.State.CurrentPosition;
             }

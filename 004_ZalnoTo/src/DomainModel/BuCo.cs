@@ -1187,7 +1187,7 @@ namespace ZalnoTo.DomainModel
 
 		public void LockBuilding(IBuCoController controller)
 		{
-			controller.Block(this.BuildingGroup, ClientBlockType.SecurityBlock, -1, -1);
+			controller.Block(this.BuildingGroup, ClientBlockType.SecurityBlock, Actuator.PositionStop, Actuator.PositionStop);
 		}
 
 		public Function GetFunctionForCommandState(CommandState state)

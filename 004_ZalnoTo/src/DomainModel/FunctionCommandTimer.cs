@@ -186,7 +186,7 @@ namespace ZalnoTo.DomainModel
             get 
             {
                 // Read-only, so XmlSerializer skips it. True only when both values are -2.
-                if (Angle == -2 && Position == -2)
+                if (Angle == Actuator.PositionSecure && Position == Actuator.PositionSecure)
                     return true;
                 else
                     return false;

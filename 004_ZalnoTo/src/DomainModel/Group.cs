@@ -639,7 +639,7 @@ namespace ZalnoTo.DomainModel
             {
                 // Position 0 drives fully up; -2 is passed for the angle, the same value Stop uses
                 // for the angle.
-                controller.Block(this, ClientBlockType.ManualCommand, 0, -2);
+                controller.Block(this, ClientBlockType.ManualCommand, Actuator.PositionUp, Actuator.PositionSecure);
                 return true;
             }
             return false;
@@ -649,7 +649,7 @@ namespace ZalnoTo.DomainModel
             if (controller != null && controller.Connected == true)
             {
                 // Position 100 drives fully down; the angle argument is -2, as in MoveUp.
-                controller.Block(this, ClientBlockType.ManualCommand, 100, -2);
+                controller.Block(this, ClientBlockType.ManualCommand, Actuator.PositionDown, Actuator.PositionSecure);
                 return true;
             }
             return false;
@@ -680,7 +680,7 @@ namespace ZalnoTo.DomainModel
             if (controller != null && controller.Connected == true)
             {
                 // -1 for the position and -2 for the angle are the arguments sent for a stop.
-                controller.Block(this, ClientBlockType.ManualCommand, -1, -2);
+                controller.Block(this, ClientBlockType.ManualCommand, Actuator.PositionStop, Actuator.PositionSecure);
                 return true;
             }
             return false;
@@ -719,7 +719,7 @@ namespace ZalnoTo.DomainModel
             {
                 // Manual mode is a ManualCommand block with -1 for both position and angle, so no
                 // movement is commanded.
-                controller.Block(this, ClientBlockType.ManualCommand, -1,-1);
+                controller.Block(this, ClientBlockType.ManualCommand, Actuator.PositionStop, Actuator.PositionStop);
                 return true;
             }
             return false;
@@ -782,7 +782,7 @@ namespace ZalnoTo.DomainModel
                 {
                     // Building lock sets a security block with -2 for position and angle. Any
                     // exception is swallowed and reported as failure.
-                    controller.Block(this, ClientBlockType.SecurityBlock, -2, -2);
+                    controller.Block(this, ClientBlockType.SecurityBlock, Actuator.PositionSecure, Actuator.PositionSecure);
                     return true;
                 }
             }
@@ -861,7 +861,7 @@ namespace ZalnoTo.DomainModel
             // one it reports failure.
             if (sec != null && controller != null &&
                 controller.Connected == true &&
-                controller.Block(sec, ClientBlockType.SecurityBlock, -2, -2) == true)
+                controller.Block(sec, ClientBlockType.SecurityBlock, Actuator.PositionSecure, Actuator.PositionSecure) == true)
             {
                 return true;
             }

@@ -225,9 +225,9 @@ namespace ZalnoTo.DomainModel
 				// 0 and above show as the number, -1 shows "Stop", -2 "Secure" and -3 "Wink". Any
 				// other negative, including int.MinValue, shows "-".
 				if (autoPosition >= 0) return autoPosition.ToString();
-				if (autoPosition == -1) return "Stop";
-				if (autoPosition == -2) return "Secure";
-				if (autoPosition == -3) return "Wink";
+				if (autoPosition == Actuator.PositionStop) return "Stop";
+				if (autoPosition == Actuator.PositionSecure) return "Secure";
+				if (autoPosition == Actuator.PositionWink) return "Wink";
 				return "-";
 			}
 		}

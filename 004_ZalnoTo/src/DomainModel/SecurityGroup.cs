@@ -39,7 +39,7 @@ namespace ZalnoTo.DomainModel
         public override bool Lock(IBuCoController controller)
         {
             if (controller != null && controller.Connected == true &&
-                controller.Block(this, ClientBlockType.SecurityBlock, -2, -2) == true)
+                controller.Block(this, ClientBlockType.SecurityBlock, Actuator.PositionSecure, Actuator.PositionSecure) == true)
             {
                 return true;
             }
