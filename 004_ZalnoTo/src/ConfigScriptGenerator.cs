@@ -922,10 +922,10 @@ namespace ZalnoTo
                                     case FunctionConditionComposition.Max:
                                         // More than one sensor is combined in a nested call: for
                                         // a, b and c this builds f(f(b,c),a).
-                                        sensorStr = BuildNestedCall2("emax", valueVars);
+                                        sensorStr = BuildNestedCall("emax", valueVars);
                                         break;
                                     case FunctionConditionComposition.Min:
-                                        sensorStr = BuildNestedCall2("min", valueVars);
+                                        sensorStr = BuildNestedCall("min", valueVars);
                                         break;
                                     case FunctionConditionComposition.Average:
                                         string sep = "";
@@ -940,7 +940,7 @@ namespace ZalnoTo
                                         break;
                                     case FunctionConditionComposition.MaxOfAvailable:
                                     default:
-                                        sensorStr = BuildNestedCall2("max", valueVars);
+                                        sensorStr = BuildNestedCall("max", valueVars);
                                         break;
                                 }
                             }
@@ -1028,7 +1028,7 @@ namespace ZalnoTo
         /// <summary>
         /// Needs at least two values, and removes items from the given list as it recurses.
         /// </summary>
-        private string BuildNestedCall2(string nestFunction, List<string> values)
+        private string BuildNestedCall(string nestFunction, List<string> values)
         {
             if (values.Count < 2)
             {
@@ -1043,7 +1043,7 @@ namespace ZalnoTo
             string res = values[0];
             values.RemoveAt(0);
 
-            return nestFunction + "(" + BuildNestedCall2(nestFunction, values) + "," + res + ")";
+            return nestFunction + "(" + BuildNestedCall(nestFunction, values) + "," + res + ")";
         }
 
         private string GetParameterValue(Function function, string parameter, string def)
