@@ -232,7 +232,7 @@ namespace ZalnoTo
             return packet;
         }
 
-        #region IZalnoTo Members
+        #region IBuCoSocket Members
 
         public void Connect()
         {
