@@ -1103,8 +1103,7 @@ namespace ZalnoTo
 
             if (funcParam.Sensors != null)
             {
-                List<SensorParameter> ret = funcParam.Sensors.ToList();
-                return ret;
+                return funcParam.Sensors.ToList();
             }
 
             return null;

@@ -107,8 +107,7 @@ namespace Format.Converters
                 position--;
             }
 
-            var ret = Encoding.UTF8.GetString(buffer, 0, position);
-            return ret;
+            return Encoding.UTF8.GetString(buffer, 0, position);
         }
 
         private string ToBinaryString(string value)

@@ -77,8 +77,7 @@ namespace Format.Parameters
         {
             if (EqualityCallback != null)
             {
-                var test = EqualityCallback(obj1, obj2);
-                return test;
+                return EqualityCallback(obj1, obj2);
             }
 
             // Equality needs the callback; Format.Equals then throws for every comparison.

@@ -108,8 +108,7 @@ namespace Format.Tokenizers
             {
                 if(kv.Key == index)
                 {
-                    var value = kv.Value;
-                    return value;
+                    return kv.Value;
                 }
             }
             return null;
