@@ -322,7 +322,7 @@ namespace ZalnoTo.DomainModel
         public bool Wink(IBuCoController controller)
         {
             LocalGroup group = FindLocalGroup();
-            return group != null && controller.Wink((Group)group);
+            return group != null && controller.Wink(group);
         }
 
         #endregion
