@@ -18,7 +18,6 @@ using System.Collections;
 using AnimeoGUIControls;
 using System.ComponentModel;
 using System.Windows.Threading;
-using DisplayInActuatorView = ZalnoTo.DomainModel.Actuator;
 using Cell = AnimeoGUIControls.Cell;
 
 namespace BuCoClient.Views
@@ -195,8 +194,8 @@ namespace BuCoClient.Views
                 var list = e.Obj.Object as IEnumerable<IModelObject>;
                 // A list counts as a motor drop only when it holds exactly one motor. Zero motors,
                 // or two or more, fall through to the remote checks.
-                if (e.Obj.Object is DisplayInActuatorView ||
-                    (list != null && list.OfType<DisplayInActuatorView>().Count() == 1))
+                if (e.Obj.Object is Actuator ||
+                    (list != null && list.OfType<Actuator>().Count() == 1))
                 {
                     if (System.Windows.Input.Keyboard.Modifiers == ModifierKeys.Control)
                         return DragDropEffects.Link;
@@ -238,10 +237,10 @@ namespace BuCoClient.Views
                     // decides both copyMode and the effect that is returned.
                     bool copyMode = System.Windows.Input.Keyboard.Modifiers == ModifierKeys.Control;
 
-                    var source = e.Obj.Object as DisplayInActuatorView;
+                    var source = e.Obj.Object as Actuator;
                     var list = e.Obj.Object as IEnumerable<IModelObject>;
-                    if (list != null && list.OfType<DisplayInActuatorView>().Count() == 1)
-                        source = list.OfType<DisplayInActuatorView>().FirstOrDefault();
+                    if (list != null && list.OfType<Actuator>().Count() == 1)
+                        source = list.OfType<Actuator>().FirstOrDefault();
 
                     if (source != null)
                         {
@@ -729,7 +728,7 @@ namespace BuCoClient.Views
                     HighlightGroups(true, opening,
                                     FunctionType2ViewLevel(function.Type));
                 }
-                else if (obj.Object is DisplayInActuatorView)
+                else if (obj.Object is Actuator)
                 {
                     HighlightGroups(true, opening, ViewLevel.Actuator);
                 }
@@ -767,7 +766,7 @@ namespace BuCoClient.Views
                     HighlightGroups(false, opening,
                                     FunctionType2ViewLevel(function.Type));
                 }
-                else if (obj.Object is DisplayInActuatorView)
+                else if (obj.Object is Actuator)
                 {
                     HighlightGroups(false, opening, ViewLevel.Actuator);
                 }
