@@ -117,13 +117,13 @@ namespace AnimeoGUIControls
 
                     case "Up":
                         // Up and Down differ only in the position argument, 0 versus 100.
-                        Controller.Block(ClientBlockType.ManualCommand, 0, -2, items);
+                        Controller.Block(ClientBlockType.ManualCommand, Actuator.PositionUp, Actuator.PositionSecure, items);
                         break;
                     case "Down":
-                        Controller.Block(ClientBlockType.ManualCommand, 100, -2, items);
+                        Controller.Block(ClientBlockType.ManualCommand, Actuator.PositionDown, Actuator.PositionSecure, items);
                         break;
                     case "My":
-                        Controller.Block(ClientBlockType.ManualCommand, -1, -1, items);
+                        Controller.Block(ClientBlockType.ManualCommand, Actuator.PositionStop, Actuator.PositionStop, items);
                         break;
                     case "Wink":
                         // Wink acts on the first selected item only. An empty selection does
@@ -154,7 +154,7 @@ namespace AnimeoGUIControls
                         }
                         else
                         {
-                            Controller.Block(ClientBlockType.ManualCommand, -1, -1,
+                            Controller.Block(ClientBlockType.ManualCommand, Actuator.PositionStop, Actuator.PositionStop,
                                 items, act);
                         }
                         break;
@@ -167,7 +167,7 @@ namespace AnimeoGUIControls
                         }
                         else
                         {
-                            Controller.Block(ClientBlockType.SecurityBlock, -2, -2,
+                            Controller.Block(ClientBlockType.SecurityBlock, Actuator.PositionSecure, Actuator.PositionSecure,
                                 items, act);
                         }
                         break;

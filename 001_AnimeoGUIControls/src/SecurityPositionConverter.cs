@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Data;
 using System.Globalization;
+using ZalnoTo.DomainModel;
 
 namespace AnimeoGUIControls
 {
@@ -11,7 +12,7 @@ namespace AnimeoGUIControls
             // The value must be a boxed int, or the cast throws. Only -2 is replaced by the
             // resource text, and every other value passes through unchanged.
             int s = (int)value;
-            if (s == -2)
+            if (s == Actuator.PositionSecure)
                 return Properties.Resources.strSecurityPosition;
 
             return value;

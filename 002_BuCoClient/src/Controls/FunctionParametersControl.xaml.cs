@@ -220,7 +220,7 @@ namespace BuCoClient.Controls
                 // Timer-type functions get Position and Angle set to -2; all other functions keep
                 // the FunctionCommandTimer defaults.
                 if (par.Function.Type == FunctionType.Timer)
-                    par.Function.CommandTimers.Add(new FunctionCommandTimer { TimerID = par.ID, Position = -2, Angle = -2 });
+                    par.Function.CommandTimers.Add(new FunctionCommandTimer { TimerID = par.ID, Position = Actuator.PositionSecure, Angle = Actuator.PositionSecure });
                 else
                     par.Function.CommandTimers.Add(new FunctionCommandTimer { TimerID = par.ID });
             }

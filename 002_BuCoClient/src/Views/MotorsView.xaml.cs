@@ -145,7 +145,7 @@ namespace BuCoClient.Views
             // Does nothing when no motor is selected or no controller has been assigned yet.
             if (actuator != null && Controller != null)
             {
-                Controller.Block(actuator, ClientBlockType.ManualCommand, 100, -2);
+                Controller.Block(actuator, ClientBlockType.ManualCommand, Actuator.PositionDown, Actuator.PositionSecure);
             }
         }
 
@@ -155,7 +155,7 @@ namespace BuCoClient.Views
             actuator = this.MotorsList.SelectedItem as Actuator;
             if (actuator != null && Controller != null)
             {
-                Controller.Block(actuator, ClientBlockType.ManualCommand, -1, -1);
+                Controller.Block(actuator, ClientBlockType.ManualCommand, Actuator.PositionStop, Actuator.PositionStop);
             }
         }
 
@@ -178,7 +178,7 @@ namespace BuCoClient.Views
             actuator = this.MotorsList.SelectedItem as Actuator;
             if (actuator != null && Controller != null)
             {
-                Controller.Block(actuator, ClientBlockType.ManualCommand, 0, -2);
+                Controller.Block(actuator, ClientBlockType.ManualCommand, Actuator.PositionUp, Actuator.PositionSecure);
             }
         }
 

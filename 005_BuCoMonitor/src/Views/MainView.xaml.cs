@@ -220,7 +220,7 @@ namespace BuCoMonitor.Views
 					if (this.CommandWrongPos)
 					{
 						// A target of -2 with a current position of 0 also counts as in position.
-						if (c.Position == c.CurrentPosition || (c.Position == -2 && c.CurrentPosition == 0))
+						if (c.Position == c.CurrentPosition || (c.Position == Actuator.PositionSecure && c.CurrentPosition == Actuator.PositionUp))
 						{
 							return false;
 						}

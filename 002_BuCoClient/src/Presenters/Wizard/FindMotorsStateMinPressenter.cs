@@ -168,7 +168,7 @@ namespace BuCoClient.Presenters.Wizard
             this.FirstNextClick = true;
             // Passing null moves every candidate motor to position 0, so none looks active at the
             // start.
-            MoveAllActuators(active, 0, 0, false);
+            MoveAllActuators(active, Actuator.PositionUp, Actuator.PositionUp, false);
             Wizard.NextEnabled = false;
             this.Wizard.AltNextVisible = true;
             this.Wizard.AltNextEnabled = false;
@@ -262,7 +262,7 @@ namespace BuCoClient.Presenters.Wizard
                     {
                         this.hadErrorBefore = false;
                         this.Wizard.AltNextEnabled = true;
-                        MoveAllActuators(this.active, 50, 0, false);
+                        MoveAllActuators(this.active, Actuator.PositionStateMin, Actuator.PositionUp, false);
                     }
                     else if (actuators_with_error > 0)
                     {
@@ -280,11 +280,11 @@ namespace BuCoClient.Presenters.Wizard
                     {
                     if (this.active == null || !this.active.Contains(actuator))
                         {
-                        Controller.Block(actuator, ClientBlockType.WizardBlock, -2, -2);
+                        Controller.Block(actuator, ClientBlockType.WizardBlock, Actuator.PositionSecure, Actuator.PositionSecure);
                         }
                     else
                         {
-                        Controller.Block(actuator, ClientBlockType.WizardBlock, 50, -2);
+                        Controller.Block(actuator, ClientBlockType.WizardBlock, Actuator.PositionStateMin, Actuator.PositionSecure);
                         }
                     }
                 }
@@ -395,7 +395,7 @@ namespace BuCoClient.Presenters.Wizard
                 this.Wizard.AltNextVisible = false;
                 Wizard.NextEnabled = true;
                 active = null;
-                MoveAllActuators(active, 0, 0, false);
+                MoveAllActuators(active, Actuator.PositionUp, Actuator.PositionUp, false);
                 View.ShowDone();
                 }
 
@@ -441,7 +441,7 @@ namespace BuCoClient.Presenters.Wizard
                         active = activeActuators = finder.SuggestActiveObjects();
                         View.IterationStarted();
                         Wizard.AltNextEnabled = false;
-                        MoveAllActuators(active, 50, 0, true);
+                        MoveAllActuators(active, Actuator.PositionStateMin, Actuator.PositionUp, true);
                         Wizard.AltNextEnabled = true;
                         View.IterationMoving();
                         WaitForAllActuators();
@@ -494,7 +494,7 @@ namespace BuCoClient.Presenters.Wizard
             this.FirstNextClick = true;
             this.Wizard.AltNextEnabled = false;
             this.Wizard.AltNextVisible = true;
-            MoveAllActuators(active, 0, 0, false);
+            MoveAllActuators(active, Actuator.PositionUp, Actuator.PositionUp, false);
             // Re-enabled so that the restart begins with one more click, the same as the first
             // step.
             this.Wizard.AltNextEnabled = true;
@@ -522,7 +522,7 @@ namespace BuCoClient.Presenters.Wizard
             active = list;
             View.IterationStarted();
             Wizard.AltNextEnabled = false;
-            MoveAllActuators(active, 50, 0, true);
+            MoveAllActuators(active, Actuator.PositionStateMin, Actuator.PositionUp, true);
             Wizard.AltNextEnabled = true;
             View.IterationMoving();
             WaitForAllActuators();

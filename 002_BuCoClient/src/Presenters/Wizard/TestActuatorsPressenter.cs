@@ -106,7 +106,7 @@ namespace BuCoClient.Presenters.Wizard
             Thread run = new Thread(new ThreadStart(() => {
                 // Runs on its own thread so the wizard moves on without waiting for the controller
                 // call.
-                Controller.Block(ClientBlockType.WizardBlock, 0, -2, Discovered.Where( a => a.IsMotor).ToList(), null);
+                Controller.Block(ClientBlockType.WizardBlock, Actuator.PositionUp, Actuator.PositionSecure, Discovered.Where( a => a.IsMotor).ToList(), null);
             }));
 
             run.Start();

@@ -17,7 +17,7 @@ namespace BuCoClient.Presenters.Wizard
     /// </summary>
     public class TurnDirectionPresenter : WizardPagePresenterBase<ITurnDirectionView>
     {
-        private const int UpPosition = 0;
+        private const int UpPosition = Actuator.PositionUp;
 
         private List<UIOpening> openings;
 
