@@ -61,7 +61,7 @@ namespace AnimeoGUIControls
         /// Defaults to true, so the grid is drawn as seen from outside until this is set otherwise.
         /// </summary>
         public static readonly DependencyProperty SeenFromOutsideProperty = DependencyProperty.Register(
-            "SeenFromOutside", typeof(bool), typeof(FacadeObjectHighLightControl), new UIPropertyMetadata((bool)true, new PropertyChangedCallback(FacadeChangedCallback)));
+            "SeenFromOutside", typeof(bool), typeof(FacadeObjectHighLightControl), new UIPropertyMetadata(true, new PropertyChangedCallback(FacadeChangedCallback)));
 
         public Boolean SeenFromOutside
         {

@@ -140,7 +140,7 @@ namespace AnimeoGUIControls
         /// <summary>
         /// 23.99 is the upper end of the bar everywhere in this control.
         /// </summary>
-        public static readonly DependencyProperty StopTimeProperty = DependencyProperty.Register("StopTime", typeof(double), typeof(TimerSpanControl), new UIPropertyMetadata((double)23.99));
+        public static readonly DependencyProperty StopTimeProperty = DependencyProperty.Register("StopTime", typeof(double), typeof(TimerSpanControl), new UIPropertyMetadata(23.99));
 
         private DateTime Stop
         {
@@ -353,7 +353,7 @@ namespace AnimeoGUIControls
         /// <summary>
         /// The default step is a quarter hour.
         /// </summary>
-        public static readonly DependencyProperty StepProperty = DependencyProperty.Register("Step", typeof(double), typeof(TimerSpanControl), new UIPropertyMetadata((double)0.25));
+        public static readonly DependencyProperty StepProperty = DependencyProperty.Register("Step", typeof(double), typeof(TimerSpanControl), new UIPropertyMetadata(0.25));
         #endregion
         #region HalfHourLines
         public System.Windows.Visibility HalfHourLinesVisibility

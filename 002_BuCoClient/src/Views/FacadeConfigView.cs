@@ -1229,7 +1229,7 @@ namespace BuCoClient.Views
         public static readonly DependencyProperty ZoomLevelProperty =
             DependencyProperty.Register("ZoomLevel",
                                         typeof(int), typeof(FacadeConfigView),
-                                        new UIPropertyMetadata((int)100, 
+                                        new UIPropertyMetadata(100, 
                                                                (DependencyObject d, DependencyPropertyChangedEventArgs e) =>
                                                                {
                                                                    var v = (FacadeConfigView)d;

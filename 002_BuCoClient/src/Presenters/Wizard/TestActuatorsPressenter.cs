@@ -166,7 +166,7 @@ namespace BuCoClient.Presenters.Wizard
 
                         ipioLostBox.Closed += new EventHandler(ipioLostBox_Closed);
 
-                        ipioLostBox.Owner = (SystemWindows.Window)(object)this.Wizard;
+                        ipioLostBox.Owner = (SystemWindows.Window)this.Wizard;
                         ipioLostBox.Show();
                     }
                     ipioLostBox.Focus();
