@@ -506,8 +506,7 @@ namespace BuCoClient
             // The prefix and project name both come from the caller. Characters invalid in file
             // names are removed after formatting, so "A/B" with prefix "auto" becomes "auto
             // AB.buco". Two names that differ only in such characters map to the same file.
-            var backupPathAndFile = Path.Combine(backupPath, backupFile.RemoveChars(Path.GetInvalidFileNameChars()));
-            return backupPathAndFile;
+            return Path.Combine(backupPath, backupFile.RemoveChars(Path.GetInvalidFileNameChars()));
         }
 
         /// <summary>

@@ -136,8 +136,7 @@ namespace BuCoClient.Views.Wizard
 			var result = dlg.ShowDialog();
 			if (result == true)
 			{
-				string filename = dlg.FileName;
-				return filename;
+				return dlg.FileName;
 			}
 			// Cancelling or closing the dialog returns null.
 			return null;
