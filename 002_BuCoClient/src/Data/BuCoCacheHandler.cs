@@ -248,11 +248,11 @@ namespace BuCoClient.Data
 
                 if (configuration.Controller.Monitor != null)
                 {   /* As some data may have been retrieved, try once first, then follow up 2 seconds later */
-                    Log mutexerLog = configuration.Controller.Monitor.GetSynchedLogHistory(lastTime, ref cookie);
-                    if (mutexerLog != null)
+                    Log syncedLog = configuration.Controller.Monitor.GetSynchedLogHistory(lastTime, ref cookie);
+                    if (syncedLog != null)
                     {
                         downloadActive.Set(); // Block "simultaneous" reception of new app log lines on another thread
-                        Monitor_AppLogsReceived(Configuration.Controller.Monitor, Configuration.Controller, mutexerLog.Lines, cookie);
+                        Monitor_AppLogsReceived(Configuration.Controller.Monitor, Configuration.Controller, syncedLog.Lines, cookie);
                         downloadActive.Reset();
                     }
 
