@@ -139,10 +139,10 @@ namespace AnimeoGUIControls
                     case "GoToPos":
                         // The parameter must be a boxed double, and the cast truncates it, so 42.7
                         // becomes 42. Any other boxed type throws InvalidCastException.
-                        Controller.Block(ClientBlockType.ManualCommand, (int)(double)e.Parameter, -1, items);
+                        Controller.Block(ClientBlockType.ManualCommand, (int)(double)e.Parameter, Actuator.PositionStop, items);
                         break;
                     case "GoToAngle":
-                        Controller.Block(ClientBlockType.ManualCommand, -1, (int)(double)e.Parameter, items);
+                        Controller.Block(ClientBlockType.ManualCommand, Actuator.PositionStop, (int)(double)e.Parameter, items);
                         break;
                     case "Auto":
                         // An unchecked Auto toggle releases the automatic block, and a checked one

@@ -660,7 +660,7 @@ namespace ZalnoTo.DomainModel
             if (controller != null && controller.Connected == true)
             {
                 // -1 for the angle leaves tilt out of this command; only the position is sent.
-                controller.Block(this, ClientBlockType.ManualCommand, pos, -1);
+                controller.Block(this, ClientBlockType.ManualCommand, pos, Actuator.PositionStop);
                 return true;
             }
             return false;
@@ -670,7 +670,7 @@ namespace ZalnoTo.DomainModel
             if (controller != null && controller.Connected == true)
             {
                 // -1 for the position leaves it out; only the tilt angle is sent.
-                controller.Block(this, ClientBlockType.ManualCommand, -1, angle);
+                controller.Block(this, ClientBlockType.ManualCommand, Actuator.PositionStop, angle);
                 return true;
             }
             return false;

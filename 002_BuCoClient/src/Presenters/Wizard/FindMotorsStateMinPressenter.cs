@@ -596,12 +596,12 @@ namespace BuCoClient.Presenters.Wizard
                     }
 
                 // -2 is passed as the second position for every group.
-                if (!Controller.Block(ClientBlockType.WizardBlock, activePosition, -2, activeActuators.Cast<IModelObject>()))
+                if (!Controller.Block(ClientBlockType.WizardBlock, activePosition, Actuator.PositionSecure, activeActuators.Cast<IModelObject>()))
                     {
                     res = false;
                     return;
                     }
-                if (!Controller.Block(ClientBlockType.WizardBlock, inactivePosition, -2, actuators.Except(activeActuators).Cast<IModelObject>()))
+                if (!Controller.Block(ClientBlockType.WizardBlock, inactivePosition, Actuator.PositionSecure, actuators.Except(activeActuators).Cast<IModelObject>()))
                     {
                     res = false;
                     return;

@@ -134,7 +134,7 @@ namespace BuCoClient.Presenters.Wizard
             Thread run = new Thread(new ThreadStart(() => {
                 abortTest.Reset();
                 List<Actuator> motors = Discovered.Where(a => a.IsMotor).ToList();
-                bool res = TestActuators(motors, 50);
+                bool res = TestActuators(motors, Actuator.PositionTest);
                 View.Dispatch(() =>
                 {
                     View.TestRunning = false;
@@ -254,7 +254,7 @@ namespace BuCoClient.Presenters.Wizard
         {
             foreach (Actuator act in actuators)
             {
-                if (!Controller.Block(act, ClientBlockType.WizardBlock, position, -2))
+                if (!Controller.Block(act, ClientBlockType.WizardBlock, position, Actuator.PositionSecure))
                 {
                     return false;
                 }

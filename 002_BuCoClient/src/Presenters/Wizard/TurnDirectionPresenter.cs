@@ -141,7 +141,7 @@ namespace BuCoClient.Presenters.Wizard
             {
                 try
                 {
-                    Controller.Block(ClientBlockType.WizardBlock, UpPosition, -2, actuators.Cast<IModelObject>());
+                    Controller.Block(ClientBlockType.WizardBlock, UpPosition, Actuator.PositionSecure, actuators.Cast<IModelObject>());
                 }
                 catch
                 {
