@@ -12,12 +12,10 @@ namespace AnimeoGUIControls
 {
     public partial class FacadeCombo : ComboBox, INotifyPropertyChanged
     {
-        public static readonly DependencyProperty FacadesProperty = DependencyProperty.Register("Facades", typeof(ICollection<Facade>), typeof(FacadeCombo), new UIPropertyMetadata(null));
+        public static readonly DependencyProperty FacadesProperty = DependencyProperty.Register("Facades", typeof(ICollection<Facade>), typeof(FacadeCombo), new UIPropertyMetadata(null, (d, e) => ((FacadeCombo)d).Facades_Changed(d, EventArgs.Empty)));
         public static readonly DependencyProperty SelectedFacadeProperty = DependencyProperty.Register("SelectedFacade", typeof(Facade), typeof(FacadeCombo), new UIPropertyMetadata(null));
 
         CompositeCollection combinedCollection;
-        bool listening;
-        ICollection<Facade> detachedFacades;
         public ICollection<Facade> Facades
         {
             get { return (ICollection<Facade>)GetValue(FacadesProperty); }
@@ -42,38 +40,12 @@ namespace AnimeoGUIControls
             DefaultItems = new ObservableCollection<string>();
             DefaultItems.Add("-- All facades --");
             InitializeComponent();
-
-            System.ComponentModel.DependencyPropertyDescriptor prop = System.ComponentModel.DependencyPropertyDescriptor.FromProperty(FacadesProperty, typeof(FacadeCombo));
-            prop.AddValueChanged(this, Facades_Changed);
-
-            DependencyPropertyDescriptor prop2 = System.ComponentModel.DependencyPropertyDescriptor.FromProperty(System.Windows.Controls.Primitives.Selector.SelectedItemProperty, typeof(FacadeCombo));
-            prop2.AddValueChanged(this, SelectedItem_Changed);
-            listening = true;
-
-            Loaded += (s, e) => AttachListeners();
-            Unloaded += (s, e) => DetachListeners();
         }
 
-        private void AttachListeners()
+        protected override void OnSelectionChanged(SelectionChangedEventArgs e)
         {
-            if (listening)
-                return;
-            DependencyPropertyDescriptor.FromProperty(FacadesProperty, typeof(FacadeCombo)).AddValueChanged(this, Facades_Changed);
-            DependencyPropertyDescriptor.FromProperty(System.Windows.Controls.Primitives.Selector.SelectedItemProperty, typeof(FacadeCombo)).AddValueChanged(this, SelectedItem_Changed);
-            listening = true;
-            if (Facades != detachedFacades)
-                Facades_Changed(this, EventArgs.Empty);
-            SelectedItem_Changed(this, EventArgs.Empty);
-        }
-
-        private void DetachListeners()
-        {
-            if (!listening)
-                return;
-            DependencyPropertyDescriptor.FromProperty(FacadesProperty, typeof(FacadeCombo)).RemoveValueChanged(this, Facades_Changed);
-            DependencyPropertyDescriptor.FromProperty(System.Windows.Controls.Primitives.Selector.SelectedItemProperty, typeof(FacadeCombo)).RemoveValueChanged(this, SelectedItem_Changed);
-            listening = false;
-            detachedFacades = Facades;
+            SelectedItem_Changed(this, e);
+            base.OnSelectionChanged(e);
         }
 
         void Facades_Changed(object sender, EventArgs e)

@@ -13,7 +13,7 @@ namespace AnimeoGUIControls
 	public partial class FunctionsTreeControl : UserControl, INotifyPropertyChanged
 	{
 		public static readonly DependencyProperty LibraryProperty =
-			DependencyProperty.Register("Library", typeof(IEnumerable <Function>), typeof(FunctionsTreeControl), new UIPropertyMetadata(null));
+			DependencyProperty.Register("Library", typeof(IEnumerable <Function>), typeof(FunctionsTreeControl), new UIPropertyMetadata(null, (d, e) => ((FunctionsTreeControl)d).Library_Changed(d, System.EventArgs.Empty)));
 
 		public IEnumerable<Function> Library
 		{
@@ -61,30 +61,6 @@ namespace AnimeoGUIControls
 		{
 			InitializeComponent();
 			this.DataContext = this;
-
-			// The dependency property has no change callback, so changes are observed here to
-			// announce the derived lists.
-			DependencyPropertyDescriptor dependencyPropertyDescriptor = DependencyPropertyDescriptor.FromProperty(FunctionsTreeControl.LibraryProperty,
-						typeof(FunctionsTreeControl));
-			dependencyPropertyDescriptor.AddValueChanged(this, Library_Changed);
-			this.Loaded += FunctionsTreeControl_Loaded;
-			this.Unloaded += FunctionsTreeControl_Unloaded;
-		}
-
-		private void FunctionsTreeControl_Loaded(object sender, RoutedEventArgs e)
-		{
-			DependencyPropertyDescriptor dependencyPropertyDescriptor = DependencyPropertyDescriptor.FromProperty(FunctionsTreeControl.LibraryProperty,
-						typeof(FunctionsTreeControl));
-			dependencyPropertyDescriptor.RemoveValueChanged(this, Library_Changed);
-			dependencyPropertyDescriptor.AddValueChanged(this, Library_Changed);
-			Library_Changed(this, System.EventArgs.Empty);
-		}
-
-		private void FunctionsTreeControl_Unloaded(object sender, RoutedEventArgs e)
-		{
-			DependencyPropertyDescriptor dependencyPropertyDescriptor = DependencyPropertyDescriptor.FromProperty(FunctionsTreeControl.LibraryProperty,
-						typeof(FunctionsTreeControl));
-			dependencyPropertyDescriptor.RemoveValueChanged(this, Library_Changed);
 		}
 
 		/// <summary>

@@ -32,18 +32,6 @@ namespace AnimeoGUIControls
         #region constructor
         public TimerSpanControl()
         {
-            DependencyPropertyDescriptor StartTimeDescriptor = DependencyPropertyDescriptor.FromProperty(StartTimeProperty, typeof(TimerSpanControl));
-            StartTimeDescriptor.AddValueChanged(this, StartTime_Changed);
-
-            DependencyPropertyDescriptor StopTimeDescriptor = DependencyPropertyDescriptor.FromProperty(StopTimeProperty, typeof(TimerSpanControl));
-            StopTimeDescriptor.AddValueChanged(this, StopTime_Changed);
-
-            DependencyPropertyDescriptor IsCollidedDescriptor = DependencyPropertyDescriptor.FromProperty(IsCollidedProperty, typeof(TimerSpanControl));
-            IsCollidedDescriptor.AddValueChanged(this, IsCollided_Changed);
-            descriptorsAttached = true;
-            Loaded += (s, e) => AttachDescriptors(true);
-            Unloaded += (s, e) => AttachDescriptors(false);
-
             InitializeComponent();
             // Only two Borders exist. The centre and right slots start on RightArea, and the left
             // and temp slots start on LeftArea. UpdateSizeGrid then places them by column.
@@ -70,32 +58,6 @@ namespace AnimeoGUIControls
             // only from that point.
             UpdateSizeGrid();
         }
-
-        private bool descriptorsAttached;
-
-        private void AttachDescriptors(bool attach)
-        {
-            if (attach == descriptorsAttached)
-                return;
-            descriptorsAttached = attach;
-            DependencyPropertyDescriptor startD = DependencyPropertyDescriptor.FromProperty(StartTimeProperty, typeof(TimerSpanControl));
-            DependencyPropertyDescriptor stopD = DependencyPropertyDescriptor.FromProperty(StopTimeProperty, typeof(TimerSpanControl));
-            DependencyPropertyDescriptor collidedD = DependencyPropertyDescriptor.FromProperty(IsCollidedProperty, typeof(TimerSpanControl));
-            if (attach)
-            {
-                startD.AddValueChanged(this, StartTime_Changed);
-                stopD.AddValueChanged(this, StopTime_Changed);
-                collidedD.AddValueChanged(this, IsCollided_Changed);
-                UpdateSizeGrid();
-                IsCollided_Changed(this, EventArgs.Empty);
-            }
-            else
-            {
-                startD.RemoveValueChanged(this, StartTime_Changed);
-                stopD.RemoveValueChanged(this, StopTime_Changed);
-                collidedD.RemoveValueChanged(this, IsCollided_Changed);
-            }
-        }
         #endregion
         #region AM/PM
         public System.Windows.Visibility AMPMVisible
@@ -115,7 +77,7 @@ namespace AnimeoGUIControls
         }
         #endregion
         #region startTime
-        public static readonly DependencyProperty StartTimeProperty = DependencyProperty.Register("StartTime", typeof(double), typeof(TimerSpanControl), new UIPropertyMetadata((double)0));
+        public static readonly DependencyProperty StartTimeProperty = DependencyProperty.Register("StartTime", typeof(double), typeof(TimerSpanControl), new UIPropertyMetadata((double)0, (d, e) => ((TimerSpanControl)d).StartTime_Changed(d, EventArgs.Empty)));
 
         private DateTime Start
         {
@@ -140,7 +102,7 @@ namespace AnimeoGUIControls
         /// <summary>
         /// 23.99 is the upper end of the bar everywhere in this control.
         /// </summary>
-        public static readonly DependencyProperty StopTimeProperty = DependencyProperty.Register("StopTime", typeof(double), typeof(TimerSpanControl), new UIPropertyMetadata(23.99));
+        public static readonly DependencyProperty StopTimeProperty = DependencyProperty.Register("StopTime", typeof(double), typeof(TimerSpanControl), new UIPropertyMetadata(23.99, (d, e) => ((TimerSpanControl)d).StopTime_Changed(d, EventArgs.Empty)));
 
         private DateTime Stop
         {
@@ -159,7 +121,7 @@ namespace AnimeoGUIControls
         }
         #endregion
         #region IsCollided
-        public static readonly DependencyProperty IsCollidedProperty = DependencyProperty.Register("IsCollided", typeof(bool), typeof(TimerSpanControl), new UIPropertyMetadata(false));
+        public static readonly DependencyProperty IsCollidedProperty = DependencyProperty.Register("IsCollided", typeof(bool), typeof(TimerSpanControl), new UIPropertyMetadata(false, (d, e) => ((TimerSpanControl)d).IsCollided_Changed(d, EventArgs.Empty)));
 
         public bool IsCollided
         {

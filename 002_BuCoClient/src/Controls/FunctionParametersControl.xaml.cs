@@ -34,14 +34,6 @@ namespace BuCoClient.Controls
 
         public FunctionParametersControl()
         {
-            // register change events for dependency properties
-            var d = DependencyPropertyDescriptor.FromProperty(
-                FunctionParametersControl.BuCoProperty,
-                typeof(FunctionParametersControl));
-            // Registered before InitializeComponent; the handler is empty, so BuCo changes have no
-            // side effect here.
-            d.AddValueChanged(this, BuCo_Changed);
-
             // Must run before LoadTemplates and before the List is touched, because the template
             // resources and the List element are created here from the XAML.
             this.InitializeComponent();
@@ -49,15 +41,6 @@ namespace BuCoClient.Controls
             // set all the data templates
             LoadTemplates();
             this.List.ItemTemplateSelector = new GenericTemplateSelector(templates);
-
-            // register change events for dependency properties
-            d = DependencyPropertyDescriptor.FromProperty(
-                FunctionParametersControl.ParametersProperty,
-                typeof(FunctionParametersControl));
-            d.AddValueChanged(this, Parameters_Changed);
-
-            this.Loaded += (s, e) => { SetDescriptorHandlers(true); Parameters_Changed(this, EventArgs.Empty); };
-            this.Unloaded += (s, e) => SetDescriptorHandlers(false);
 
             // Bindings in the layout and the list resolve against this control's own properties,
             // such as Parameters, Directions and HasNoUnselectedSensors.
@@ -71,7 +54,7 @@ namespace BuCoClient.Controls
             UnsubscribeParameters();
         }
 
-        public static readonly DependencyProperty BuCoProperty = DependencyProperty.Register("BuCo", typeof(BuCo), typeof(FunctionParametersControl), new UIPropertyMetadata(null));
+        public static readonly DependencyProperty BuCoProperty = DependencyProperty.Register("BuCo", typeof(BuCo), typeof(FunctionParametersControl), new UIPropertyMetadata(null, (d, e) => ((FunctionParametersControl)d).BuCo_Changed(d, EventArgs.Empty)));
         public BuCo BuCo
         {
             get { return (BuCo)GetValue(BuCoProperty); }
@@ -82,7 +65,7 @@ namespace BuCoClient.Controls
         {
         }
 
-        public static readonly DependencyProperty ParametersProperty = DependencyProperty.Register("Parameters", typeof(IEnumerable<FunctionParameter>), typeof(FunctionParametersControl), new UIPropertyMetadata(null));
+        public static readonly DependencyProperty ParametersProperty = DependencyProperty.Register("Parameters", typeof(IEnumerable<FunctionParameter>), typeof(FunctionParametersControl), new UIPropertyMetadata(null, (d, e) => ((FunctionParametersControl)d).Parameters_Changed(d, EventArgs.Empty)));
         public IEnumerable<FunctionParameter> Parameters
         {
             get { return (IEnumerable<FunctionParameter>)GetValue(ParametersProperty); }
@@ -255,19 +238,6 @@ namespace BuCoClient.Controls
         void SensorSelectionControl_SensorsUpdated(object sender, EventArgs e)
         {
             Changed("HasNoUnselectedSensors");
-        }
-
-        private void SetDescriptorHandlers(bool attach)
-        {
-            var b = DependencyPropertyDescriptor.FromProperty(BuCoProperty, typeof(FunctionParametersControl));
-            var p = DependencyPropertyDescriptor.FromProperty(ParametersProperty, typeof(FunctionParametersControl));
-            b.RemoveValueChanged(this, BuCo_Changed);
-            p.RemoveValueChanged(this, Parameters_Changed);
-            if (attach)
-            {
-                b.AddValueChanged(this, BuCo_Changed);
-                p.AddValueChanged(this, Parameters_Changed);
-            }
         }
 
         private void UnsubscribeParameters()
