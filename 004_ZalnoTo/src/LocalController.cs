@@ -144,11 +144,14 @@ namespace ZalnoTo
         #region IBuCoController Scripts Members
 
         /// <summary>
-        /// Replaces the text of a script with the same Name, or adds the script. temporary must
-        /// have been uploaded first. The file changes only on CommitScripts.
+        /// Replaces the text of a script with the same Name, or adds the script. With no temporary
+        /// config uploaded, an empty one is started, as CommitConfig does. The file changes only on
+        /// CommitScripts.
         /// </summary>
         public override bool UploadScript(Script script)
         {
+            if (temporary == null)
+                temporary = new BuCo(null);
             Script curScript = temporary.Scripts.FirstOrDefault(s => s.Name == script.Name);
 
             if (curScript == null)

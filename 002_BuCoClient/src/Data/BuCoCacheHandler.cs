@@ -381,9 +381,11 @@ namespace BuCoClient.Data
             }
             finally
             {
-                // This runs on every exit, including early returns. PropertyChanged is raised on
-                // the download thread.
+                // This runs on every exit, including early returns and failures, which would
+                // otherwise leave live app log lines waiting on downloadActive for good.
+                // PropertyChanged is raised on the download thread.
                 IsDownloadingCache = false;
+                downloadActive.Set();
             }
         }
 

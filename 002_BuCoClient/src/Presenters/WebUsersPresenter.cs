@@ -48,17 +48,17 @@ namespace BuCoClient.Presenters
 					{
 						// A first line that names all three columns is treated as a header and
 						// skipped; otherwise it is imported as data.
-						if (!first || !GetColumnHeaders(columns, cols))
+						if (!first || !GetColumnHeaders(ref columns, cols))
 						{
 							try
 							{
-								// Columns are always read in the order id, password, name; a line
-								// with fewer than three fields fails and is skipped without
-								// notice.
+								// Columns are read where the header put them, else in the order id,
+								// password, name; a line too short for them fails and is skipped
+								// without notice.
 								User newUser = new User(buCo) { UserType = UserType.Normal };
-								newUser.ID = cols[0];
-								newUser.Password = cols[1];
-								newUser.Name = cols[2];
+								newUser.ID = cols[columns[ColType.id]];
+								newUser.Password = cols[columns[ColType.password]];
+								newUser.Name = cols[columns[ColType.realname]];
 								buCo.Users.Add(newUser);
 							}
 							catch { }
@@ -92,7 +92,7 @@ namespace BuCoClient.Presenters
 			realname,
 		}
 
-		static bool GetColumnHeaders(Dictionary<ColType, int> columns, string[] cols)
+		static bool GetColumnHeaders(ref Dictionary<ColType, int> columns, string[] cols)
 		{
 			for (int i = 0; i < cols.Length; ++i)
 			{
@@ -122,7 +122,7 @@ namespace BuCoClient.Presenters
 			// Test if all needed columns are there
 			if (columns.Count < 3)
 			{
-				// Assigns to the local parameter only, so the caller's dictionary does not change.
+				// Without a full header the columns take their default order.
 				columns = Enum.GetValues(typeof(ColType)).Cast<ColType>().ToDictionary(c => c, t => (int)t);
 				return false;
 			}

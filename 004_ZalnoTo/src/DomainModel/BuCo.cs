@@ -1040,11 +1040,11 @@ namespace ZalnoTo.DomainModel
 		}
 		/// <summary>
 		/// Iterates over a copy of act.Groups because removal can change it. Removing the hardware
-		/// links fires ActuatorHardware_Removed, which unlinks both sides.
+		/// links fires ActuatorHardware_Removed, which unlinks both sides; it finds the actuator
+		/// only while it is still in Actuators, so the actuator is removed after its links.
 		/// </summary>
 		public void RemoveActuator(Actuator act)
 		{
-			this.Actuators.Remove(act);
 			// The unassigned state is left alone, so the actuator does not end up in the
 			// Unassigned group on its way out.
 			foreach (Group grp in act.Groups.ToList())
@@ -1057,6 +1057,7 @@ namespace ZalnoTo.DomainModel
 			{
 				this.ActuatorHardware.Remove(acthw);
 			}
+			this.Actuators.Remove(act);
 
 			if (this.RemovedActuators == null)
 			{
@@ -1452,7 +1453,7 @@ namespace ZalnoTo.DomainModel
 					this.Actuators.Remove(a);
 				}
 			}
-			var allSensors = this.Hardware.Where(h => h.IsSensorBox).SelectMany(hw => hw.Sensors).ToList();
+			var allSensors = ipio.Hardware.Where(h => h.IsSensorBox).SelectMany(hw => hw.Sensors).ToList();
 			this.RemoveAssociatedFunctions(allSensors);
 			foreach (Sensor s in allSensors)
 			{

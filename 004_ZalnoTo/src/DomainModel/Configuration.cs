@@ -143,7 +143,7 @@ namespace ZalnoTo.DomainModel
                 if (BuCo == null || BuCo.Remotes == null)
                     return false;
                 else
-                    return BuCo.Remotes.Any(r => !r.Emulated);
+                    return BuCo.Remotes.Any(r => r.Emulated);
             }
         }
 

@@ -562,7 +562,8 @@ namespace BuCoMonitor.Views
 			TcpListener l = new TcpListener(IPAddress.Any, 514);
 			l.Start();
 			FileStream fs = File.OpenWrite("syslog.log");
-			StreamWriter sw = new StreamWriter(fs);
+			// Each line reaches the file at once; the writer is never closed.
+			StreamWriter sw = new StreamWriter(fs) { AutoFlush = true };
 			while (true)
 			{
 				Socket socket = l.AcceptSocket();

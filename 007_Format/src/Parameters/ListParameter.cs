@@ -244,6 +244,11 @@ namespace Format.Parameters
 
         public void Clone(ObjT src, ref ObjT dst)
         {
+            // A blank property holds no list, so there is nothing to clone.
+            if (propInfo == null)
+            {
+                return;
+            }
             object objSrc = propInfo.GetValue(src, null);
             ICollection<ListT> collectionSrc = objSrc as ICollection<ListT>;
 
@@ -300,6 +305,11 @@ namespace Format.Parameters
 
         public bool Equals(ObjT obj1, ObjT obj2)
         {
+            // With a blank property there is no list to compare, so the objects count as equal.
+            if (propInfo == null)
+            {
+                return true;
+            }
             ICollection<ListT> collection1 = propInfo.GetValue(obj1, null) as ICollection<ListT>;
             ICollection<ListT> collection2 = propInfo.GetValue(obj2, null) as ICollection<ListT>;
             if (collection1 != null && collection2 != null) // list (or Tokenized)
@@ -318,6 +328,10 @@ namespace Format.Parameters
         public int GetHashCode(ObjT obj)
         {
             // Hashes the item count, so objects whose lists compare equal hash alike.
+            if (propInfo == null)
+            {
+                return 0;
+            }
             ICollection<ListT> collection = propInfo.GetValue(obj, null) as ICollection<ListT>;
             return collection == null ? 0 : collection.Count;
         }

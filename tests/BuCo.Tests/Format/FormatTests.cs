@@ -208,6 +208,8 @@ namespace BuCo.Tests.Format
         public void CloneCopiesEveryParameterIntoNewListItems()
         {
             var f = XmlUnit();
+            // A list without a property, which the constructors allow, has nothing to copy or compare.
+            f.Parameters.Add(new ListParameter<Unit, Item>("Extra", "", XmlItem(), (o, t) => new Item(), new XmlListTokenizer("Extra")));
             var src = SampleUnit();
             var dst = new Unit();
 

@@ -134,6 +134,12 @@ namespace BuCo.Tests.ZalnoTo
                 var copy = new BuCoConfig(null);
                 Assert.True(new LocalController(file).DownloadConfig(ref copy, ConfigDatabase.Running));
                 Assert.Equal(new[] { "A1", "A2" }, copy.Actuators.Select(a => a.ID));
+
+                // A script uploaded after the temporary config is cleared is still kept.
+                Assert.True(controller.ClearConfig(ConfigDatabase.Temporary, false));
+                Assert.True(controller.UploadScript(new Script(buco) { Name = "Later", Text = "int d;" }));
+                Assert.True(controller.DownloadScript("Later", out script));
+                Assert.Equal("int d;", script.Text);
             }
             finally
             {

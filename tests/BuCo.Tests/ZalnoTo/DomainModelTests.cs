@@ -138,6 +138,54 @@ namespace BuCo.Tests.ZalnoTo
         }
 
         [Fact]
+        public void RemovedActuatorLeavesItsHardwareOnBothSides()
+        {
+            var buco = new BuCoConfig(null);
+            var act = Model.AddActuator(buco, null, "A1", 0, 0);
+            var hw = new Hardware(buco) { ID = "H1", Type = HardwareType.SDN };
+            buco.Hardware.Add(hw);
+            buco.ActuatorHardware.Add(new ActuatorHardware(buco, "A1", "H1"));
+            Assert.Single(hw.Actuators);
+
+            buco.RemoveActuator(act);
+
+            Assert.Empty(hw.Actuators);
+            Assert.Empty(act.AvailableHardware);
+            Assert.Empty(buco.ActuatorHardware);
+        }
+
+        [Fact]
+        public void RemovedIPIOTakesOnlyTheSensorsOfItsOwnSensorBoxesAlong()
+        {
+            var buco = new BuCoConfig(null);
+            foreach (var id in new[] { "I1", "I2" })
+            {
+                buco.IPIOs.Add(new IPIO(buco) { ID = id, Name = id });
+                buco.Hardware.Add(new Hardware(buco) { ID = "OSB_" + id, Type = HardwareType.OSB1, IPIO_ID = id });
+                buco.Sensors.Add(new Sensor(buco) { ID = "S_" + id, HardwareID = "OSB_" + id });
+            }
+
+            buco.RemoveIPIO(buco.IPIOs.Single(i => i.ID == "I1"));
+
+            Assert.Equal(new[] { "S_I2" }, buco.Sensors.Select(s => s.ID));
+            Assert.Equal(new[] { "OSB_I2" }, buco.Hardware.Select(h => h.ID));
+            Assert.DoesNotContain(buco.IPIOs, i => i.ID == "I1");
+        }
+
+        [Fact]
+        public void ConfigurationTellsWebRemotesFromPhysicalOnes()
+        {
+            var buco = new BuCoConfig(null);
+            var config = new Configuration(buco, null);
+            buco.Remotes.Add(new Remote(buco) { ID = "R1" });
+
+            Assert.True(config.HasRemotes);
+            Assert.False(config.HasWebRemotes);
+            buco.Remotes.Add(new Remote(buco) { ID = "W1", Emulated = true });
+            Assert.True(config.HasWebRemotes);
+        }
+
+        [Fact]
         public void ASensorAndItsCopyInAnotherBuCoAreOneSensorInSetOperations()
         {
             var buco = new BuCoConfig(null);

@@ -239,16 +239,16 @@ namespace BuCoClient.Presenters.Wizard
                     Remote overwrite = null;
                     // FindRemote may return a remote that is already in the configuration. If so,
                     // the technician must confirm that its settings are overwritten, and declining
-                    // stays on this page.
+                    // stays on this page without keeping the remote.
                     if (Configuration.Controller.FindRemote(RemoteDiscoverP.DiscoveredRemoteID, Configuration.BuCo, out overwrite))
                     {
-                        ReplaceDoneP.NewRemote = overwrite;
                         var existing = Configuration.BuCo.Remotes.FirstOrDefault(r => r.ID == overwrite.ID);
                         if (existing != null)
                         {
                             if (!View.AskReplaceOverwriteRemoteConfig(ReplaceDoneP.OldRemote.Name, existing.Name))
                                 return this.RemoteDiscover;
                         }
+                        ReplaceDoneP.NewRemote = overwrite;
                     }
                     return ReplaceDone;
                 }
